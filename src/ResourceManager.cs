@@ -1,0 +1,7 @@
+/// <summary>
+/// Loads the game's resources; serverConfig holds the server's feature switches.
+/// </summary>
+public class ResourceManager
+{
+	public static JsonTree serverConfig = new JsonTree();
+}
