@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -17,6 +18,10 @@ public class GlobalManager : XSmartBehaviour
 	public EventController eventService;
 
 	public JsonTree settings;
+
+	public GameState currentState = new GameState("Boot");
+
+	Dictionary<string, GameState> m_states = new Dictionary<string, GameState>();
 
 	public static DateTime serverUTCTime
 	{
@@ -38,6 +43,32 @@ public class GlobalManager : XSmartBehaviour
 
 		SettingMgr.instance.Start();
 		gameObject.AddComponent<BatteryMgr>().LateInit();
+	}
+
+	public void AddState(GameState state)
+	{
+		m_states[state.name] = state;
+	}
+
+	/// <summary>
+	/// Leaves the current state and enters the named one, firing "leave_&lt;name&gt;_state" and
+	/// "enter_&lt;name&gt;_state".
+	/// </summary>
+	public void GotoState(string stateName, bool isBackground, JsonTree ps)
+	{
+		GameState next;
+		if (!m_states.TryGetValue(stateName, out next))
+		{
+			next = new GameState(stateName);
+			AddState(next);
+		}
+		Debug.Log("goto state " + stateName);
+		GameState last = currentState;
+		last.Leave();
+		eventService.FireEvent("leave_" + last.name + "_state");
+		currentState = next;
+		next.Enter(ps ?? new JsonTree(), isBackground);
+		eventService.FireEvent("enter_" + next.name + "_state", ps);
 	}
 
 	public new static void Assert(bool condition)
