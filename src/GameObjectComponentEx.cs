@@ -14,4 +14,76 @@ public static class GameObjectComponentEx
 	{
 		return go.CheckAddComponent<PropController>();
 	}
+
+	// ---- the main actor's controllers ----
+
+	public static SyncController GetSyncController(this GameObject go)
+	{
+		return go.CheckAddComponent<SyncController>();
+	}
+
+	public static FeatureController GetFeatureController(this GameObject go)
+	{
+		return go.CheckAddComponent<FeatureController>();
+	}
+
+	public static GuideController GetGuideController(this GameObject go)
+	{
+		return go.CheckAddComponent<GuideController>();
+	}
+
+	public static HeroController GetHeroController(this GameObject go)
+	{
+		return go.CheckAddComponent<HeroController>();
+	}
+
+	public static ItemController GetItemController(this GameObject go)
+	{
+		return go.CheckAddComponent<ItemController>();
+	}
+
+	public static ExploreController GetExploreController(this GameObject go)
+	{
+		return go.CheckAddComponent<ExploreController>();
+	}
+
+	public static TwmController GetTwmController(this GameObject go)
+	{
+		return go.CheckAddComponent<TwmController>();
+	}
+
+	public static MainActorController GetMainActorController(this GameObject go)
+	{
+		return go.CheckAddComponent<MainActorController>();
+	}
+
+	public static NationController GetNationCotroller(this GameObject go)
+	{
+		return go.CheckAddComponent<NationController>();
+	}
+
+	public static PlayerLocalStorageController GetPlayerLocalStorageController(this GameObject go)
+	{
+		return go.CheckAddComponent<PlayerLocalStorageController>();
+	}
+
+	public static PropertyCDController GetPropertyCDController(this GameObject go)
+	{
+		return go.CheckAddComponent<PropertyCDController>();
+	}
+
+	public static ArenaController GetArenaController(this GameObject go)
+	{
+		return go.CheckAddComponent<ArenaController>();
+	}
+
+	public static MainlineController GetMainlineController(this GameObject go)
+	{
+		return go.CheckAddComponent<MainlineController>();
+	}
+
+	public static GameCenterController GetGameCenterController(this GameObject go)
+	{
+		return go.CheckAddComponent<GameCenterController>();
+	}
 }

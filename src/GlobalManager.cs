@@ -25,7 +25,7 @@ public class GlobalManager : XSmartBehaviour
 
 	public static DateTime serverUTCTime
 	{
-		get { return DateTime.UtcNow; }
+		get { return TimeMgr.instance.serverUTCTime; }
 	}
 
 	void Awake()
@@ -43,6 +43,7 @@ public class GlobalManager : XSmartBehaviour
 
 		SettingMgr.instance.Start();
 		gameObject.AddComponent<BatteryMgr>().LateInit();
+		StartLogin();
 	}
 
 	public void AddState(GameState state)
@@ -84,5 +85,32 @@ public class GlobalManager : XSmartBehaviour
 	public static void LogException(Exception e)
 	{
 		Debug.LogException(e);
+	}
+
+	// ---- the server link, the sign-in and the main actor ----
+
+	public static RequestMgr requestMgr;
+
+	public static GameObject main_actor;
+
+	public static GameObject sdk_node;
+
+	public HttpClient http = new HttpClient();
+
+	/// <summary>
+	/// The signed-in account: userID, token, login_platform_id.
+	/// </summary>
+	public JsonTree userInfo = new JsonTree();
+
+	void StartLogin()
+	{
+		requestMgr = new RequestMgr(settings.GetString("server"));
+		main_actor = null;
+		sdk_node = new GameObject("SdkNode");
+		TrackingMgr.instance.InitTrackingSystem();
+		AddState(new UserPlatformLoginState());
+		AddState(new LoginState());
+		AddState(new CityState());
+		GotoState("UserPlatformLogin", false, null);
 	}
 }

@@ -1,0 +1,60 @@
+// Stand-in for AppsFlyer (AppsFlyer Unity plugin 4.x): keeps the settings and records each call in `calls`.
+using System.Collections.Generic;
+using System.Linq;
+
+public static class AppsFlyer
+{
+	/// <summary>
+	/// Every call, as "Method arg arg...", oldest first.
+	/// </summary>
+	public static List<string> calls = new List<string>();
+
+	public static string appsFlyerKey;
+	public static string appID;
+	public static string customerUserID;
+	public static bool isDebug;
+
+	public static void setAppsFlyerKey(string key)
+	{
+		Record("setAppsFlyerKey", key);
+		appsFlyerKey = key;
+	}
+
+	public static void setAppID(string appleAppId)
+	{
+		Record("setAppID", appleAppId);
+		appID = appleAppId;
+	}
+
+	public static void setCustomerUserID(string id)
+	{
+		Record("setCustomerUserID", id);
+		customerUserID = id;
+	}
+
+	public static void setIsDebug(bool shouldEnable)
+	{
+		Record("setIsDebug", shouldEnable);
+		isDebug = shouldEnable;
+	}
+
+	public static void trackAppLaunch()
+	{
+		Record("trackAppLaunch");
+	}
+
+	public static void trackEvent(string eventName, string eventValue)
+	{
+		Record("trackEvent", eventName, eventValue);
+	}
+
+	public static void trackRichEvent(string eventName, Dictionary<string, string> eventValues)
+	{
+		Record("trackRichEvent", eventName, string.Join(",", eventValues.Select(kv => kv.Key + "=" + kv.Value)));
+	}
+
+	static void Record(string method, params object[] args)
+	{
+		calls.Add(string.Join(" ", new object[] { method }.Concat(args)));
+	}
+}
