@@ -73,7 +73,7 @@ public class QuavenorAppsFlyerProvider : MonoBehaviour {
     void OnTutorialSuccess(XEvent ev)
     {
         Debug.Log("appsflyer OnTutorialSuccess ");
-        AppsFlyer.trackEvent(" tutorial_completed", VersionNo.core_version_string);
+        AppsFlyer.trackEvent("tutorial_completed", VersionNo.core_version_string);
     }
     void OnNewRole(XEvent ev)
     {
