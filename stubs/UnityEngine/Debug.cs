@@ -1,0 +1,34 @@
+// Stand-in for UnityEngine.Debug (Unity engine): "[log] msg" lines on standard output, also raised as EngineHost.logMessageReceived.
+using System;
+
+namespace UnityEngine {
+	public static class Debug {
+		public static bool isDebugBuild { get { return true; } }
+
+		static void Write(string type, object message) {
+			string text = message == null ? "Null" : message.ToString();
+			Console.Out.WriteLine("[" + type + "] " + text);
+			EngineHost.RaiseLog(type, text);
+		}
+
+		public static void Log(object message) { Write("log", message); }
+		public static void Log(object message, Object context) { Write("log", message); }
+		public static void LogWarning(object message) { Write("warning", message); }
+		public static void LogWarning(object message, Object context) { Write("warning", message); }
+		public static void LogError(object message) { Write("error", message); }
+		public static void LogError(object message, Object context) { Write("error", message); }
+		public static void LogException(Exception exception) { Write("error", exception); }
+		public static void LogException(Exception exception, Object context) { Write("error", exception); }
+		public static void LogFormat(string format, params object[] args) { Write("log", string.Format(format, args)); }
+		public static void LogWarningFormat(string format, params object[] args) { Write("warning", string.Format(format, args)); }
+		public static void LogErrorFormat(string format, params object[] args) { Write("error", string.Format(format, args)); }
+
+		public static void Assert(bool condition) { Assert(condition, "Assertion failed"); }
+
+		public static void Assert(bool condition, object message) {
+			if (!condition) {
+				Write("error", message);
+			}
+		}
+	}
+}

@@ -1,0 +1,9 @@
+// Stand-in for UnityEngine.RaycastHit (Unity engine): what Physics.Raycast hit.
+namespace UnityEngine {
+	public struct RaycastHit {
+		public Collider collider { get; internal set; }
+		public Vector3 point { get; internal set; }
+		public float distance { get; internal set; }
+		public Transform transform { get { return collider != null ? collider.transform : null; } }
+	}
+}

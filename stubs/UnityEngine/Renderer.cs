@@ -1,0 +1,8 @@
+// Stand-in for UnityEngine.Renderer (Unity engine): nothing is drawn; the material and enabled state are kept.
+namespace UnityEngine {
+	public class Renderer : Component {
+		public bool enabled { get; set; } = true;
+		public Material sharedMaterial { get; set; }
+		public Material material { get { return sharedMaterial; } set { sharedMaterial = value; } }
+	}
+}

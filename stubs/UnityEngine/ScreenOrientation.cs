@@ -1,0 +1,12 @@
+// Stand-in for UnityEngine.ScreenOrientation (Unity engine).
+namespace UnityEngine {
+	public enum ScreenOrientation {
+		Unknown = 0,
+		Portrait = 1,
+		PortraitUpsideDown = 2,
+		LandscapeLeft = 3,
+		LandscapeRight = 4,
+		AutoRotation = 5,
+		Landscape = 3
+	}
+}

@@ -1,0 +1,7 @@
+// Stand-in for UnityEngine.SendMessageOptions (Unity engine).
+namespace UnityEngine {
+	public enum SendMessageOptions {
+		RequireReceiver,
+		DontRequireReceiver
+	}
+}

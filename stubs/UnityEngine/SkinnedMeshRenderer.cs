@@ -1,0 +1,5 @@
+// Stand-in for UnityEngine.SkinnedMeshRenderer (Unity engine): a Renderer.
+namespace UnityEngine {
+	public class SkinnedMeshRenderer : Renderer {
+	}
+}

@@ -1,0 +1,100 @@
+// Stand-in for UnityEngine.Vector3 (Unity engine): 3D vector with Unity's approximate ==.
+using System;
+using System.Globalization;
+
+namespace UnityEngine {
+	public struct Vector3 {
+		public float x;
+		public float y;
+		public float z;
+
+		public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
+		public Vector3(float x, float y) { this.x = x; this.y = y; z = 0f; }
+
+		public static Vector3 zero { get { return new Vector3(0f, 0f, 0f); } }
+		public static Vector3 one { get { return new Vector3(1f, 1f, 1f); } }
+		public static Vector3 up { get { return new Vector3(0f, 1f, 0f); } }
+		public static Vector3 down { get { return new Vector3(0f, -1f, 0f); } }
+		public static Vector3 left { get { return new Vector3(-1f, 0f, 0f); } }
+		public static Vector3 right { get { return new Vector3(1f, 0f, 0f); } }
+		public static Vector3 forward { get { return new Vector3(0f, 0f, 1f); } }
+		public static Vector3 back { get { return new Vector3(0f, 0f, -1f); } }
+
+		public float sqrMagnitude { get { return x * x + y * y + z * z; } }
+		public float magnitude { get { return (float)Math.Sqrt(x * x + y * y + z * z); } }
+		public Vector3 normalized { get { return Normalize(this); } }
+
+		public void Normalize() { this = Normalize(this); }
+		public void Set(float newX, float newY, float newZ) { x = newX; y = newY; z = newZ; }
+		public void Scale(Vector3 scale) { x *= scale.x; y *= scale.y; z *= scale.z; }
+
+		public static Vector3 Normalize(Vector3 v) { float m = v.magnitude; return m > 1E-05f ? v / m : zero; }
+		public static float Magnitude(Vector3 a) { return a.magnitude; }
+		public static float SqrMagnitude(Vector3 a) { return a.sqrMagnitude; }
+		public static float Distance(Vector3 a, Vector3 b) { return (a - b).magnitude; }
+		public static float Dot(Vector3 a, Vector3 b) { return a.x * b.x + a.y * b.y + a.z * b.z; }
+		public static Vector3 Cross(Vector3 a, Vector3 b) { return new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x); }
+		public static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
+		public static Vector3 Min(Vector3 a, Vector3 b) { return new Vector3(Math.Min(a.x, b.x), Math.Min(a.y, b.y), Math.Min(a.z, b.z)); }
+		public static Vector3 Max(Vector3 a, Vector3 b) { return new Vector3(Math.Max(a.x, b.x), Math.Max(a.y, b.y), Math.Max(a.z, b.z)); }
+		public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { t = Mathf.Clamp01(t); return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t); }
+
+		public static Vector3 Project(Vector3 vector, Vector3 onNormal) {
+			float d = Dot(onNormal, onNormal);
+			return d < Mathf.Epsilon ? zero : onNormal * (Dot(vector, onNormal) / d);
+		}
+
+		public static float Angle(Vector3 from, Vector3 to) {
+			float d = Mathf.Clamp(Dot(from.normalized, to.normalized), -1f, 1f);
+			return (float)Math.Acos(d) * Mathf.Rad2Deg;
+		}
+
+		public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta) {
+			Vector3 d = target - current;
+			float m = d.magnitude;
+			if (m <= maxDistanceDelta || m == 0f) {
+				return target;
+			}
+			return current + d / m * maxDistanceDelta;
+		}
+
+		// The direction is interpolated by angle and the length linearly.
+		public static Vector3 Slerp(Vector3 a, Vector3 b, float t) {
+			t = Mathf.Clamp01(t);
+			float ma = a.magnitude, mb = b.magnitude;
+			if (ma < 1E-05f || mb < 1E-05f) {
+				return Lerp(a, b, t);
+			}
+			Vector3 na = a / ma, nb = b / mb;
+			float angle = (float)Math.Acos(Mathf.Clamp(Dot(na, nb), -1f, 1f));
+			Vector3 dir;
+			if (angle < 1E-05f) {
+				dir = na;
+			} else if (Math.PI - angle < 1E-05f) {
+				dir = Lerp(na, nb, t).normalized;
+				if (dir.sqrMagnitude == 0f) {
+					Vector3 axis = Cross(na, Math.Abs(na.x) < 0.9f ? right : up).normalized;
+					dir = Quaternion.AngleAxis(180f * t, axis) * na;
+				}
+			} else {
+				float s = (float)Math.Sin(angle);
+				dir = na * ((float)Math.Sin((1f - t) * angle) / s) + nb * ((float)Math.Sin(t * angle) / s);
+			}
+			return dir * (ma + (mb - ma) * t);
+		}
+
+		public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
+		public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
+		public static Vector3 operator -(Vector3 a) { return new Vector3(-a.x, -a.y, -a.z); }
+		public static Vector3 operator *(Vector3 a, float d) { return new Vector3(a.x * d, a.y * d, a.z * d); }
+		public static Vector3 operator *(float d, Vector3 a) { return new Vector3(a.x * d, a.y * d, a.z * d); }
+		public static Vector3 operator /(Vector3 a, float d) { return new Vector3(a.x / d, a.y / d, a.z / d); }
+		public static bool operator ==(Vector3 a, Vector3 b) { return (a - b).sqrMagnitude < 9.99999944E-11f; }
+		public static bool operator !=(Vector3 a, Vector3 b) { return !(a == b); }
+
+		public override bool Equals(object o) { return o is Vector3 v && x.Equals(v.x) && y.Equals(v.y) && z.Equals(v.z); }
+		public override int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2); }
+		public override string ToString() { return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1})", x, y, z); }
+		public string ToString(string format) { return "(" + x.ToString(format, CultureInfo.InvariantCulture) + ", " + y.ToString(format, CultureInfo.InvariantCulture) + ", " + z.ToString(format, CultureInfo.InvariantCulture) + ")"; }
+	}
+}
