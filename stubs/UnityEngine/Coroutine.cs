@@ -16,10 +16,9 @@ namespace UnityEngine {
 		bool m_running;
 		bool m_done;
 
-		internal Coroutine(MonoBehaviour owner, IEnumerator routine, string methodName) {
+		internal Coroutine(MonoBehaviour owner, IEnumerator routine) {
 			m_owner = owner;
 			m_root = routine;
-			m_methodName = methodName;
 			m_stack.Push(routine);
 			EngineHost.s_coroutines.Add(this);
 			Step();

@@ -3,8 +3,6 @@ using System;
 
 namespace UnityEngine {
 	public static class Debug {
-		public static bool isDebugBuild { get { return true; } }
-
 		static void Write(string type, object message) {
 			string text = message == null ? "Null" : message.ToString();
 			Console.Out.WriteLine("[" + type + "] " + text);
@@ -17,11 +15,20 @@ namespace UnityEngine {
 		public static void LogWarning(object message, Object context) { Write("warning", message); }
 		public static void LogError(object message) { Write("error", message); }
 		public static void LogError(object message, Object context) { Write("error", message); }
-		public static void LogException(Exception exception) { Write("error", exception); }
-		public static void LogException(Exception exception, Object context) { Write("error", exception); }
+		public static void LogException(Exception exception) { Write("error", Describe(exception)); }
+		public static void LogException(Exception exception, Object context) { Write("error", Describe(exception)); }
+
+		static string Describe(Exception e) {
+			string s = e.GetType().FullName + ": " + e.Message;
+			foreach (string line in (e.StackTrace ?? "").Split('\n')) {
+				if (line.Contains("System.Reflection.") || line.Contains("InvokeStub_")) {
+					break;
+				}
+				s += "\n" + line.TrimEnd();
+			}
+			return s;
+		}
 		public static void LogFormat(string format, params object[] args) { Write("log", string.Format(format, args)); }
-		public static void LogWarningFormat(string format, params object[] args) { Write("warning", string.Format(format, args)); }
-		public static void LogErrorFormat(string format, params object[] args) { Write("error", string.Format(format, args)); }
 
 		public static void Assert(bool condition) { Assert(condition, "Assertion failed"); }
 

@@ -1,8 +1,6 @@
 // Stand-in for UnityEngine.DisallowMultipleComponent (Unity engine): editor metadata, no effect.
-using System;
-
 namespace UnityEngine {
-	[AttributeUsage(AttributeTargets.Class)]
-	public sealed class DisallowMultipleComponent : Attribute {
+	[System.AttributeUsage(System.AttributeTargets.Class)]
+	public sealed class DisallowMultipleComponent : System.Attribute {
 	}
 }

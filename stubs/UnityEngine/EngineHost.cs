@@ -29,12 +29,7 @@ namespace UnityEngine {
 		// (type, message), type being "log", "warning" or "error".
 		public static event Action<string, string> logMessageReceived;
 
-		internal static void RaiseLog(string type, string message) {
-			Action<string, string> h = logMessageReceived;
-			if (h != null) {
-				h(type, message);
-			}
-		}
+		internal static void RaiseLog(string type, string message) { logMessageReceived?.Invoke(type, message); }
 
 		// The live root GameObjects, in order.
 		public static GameObject[] roots { get { return s_roots.ToArray(); } }
@@ -113,17 +108,17 @@ namespace UnityEngine {
 			}
 		}
 
-		static void SendToActive(string message, object arg) {
+		static void SendToActive(string message, object arg, int maxParams) {
 			foreach (MonoBehaviour mb in s_behaviours.ToArray()) {
 				if (mb.m_awoken && !mb.m_destroyed && mb.m_gameObject.activeInHierarchy) {
-					mb.Send(message, arg);
+					mb.Send(message, arg, maxParams);
 				}
 			}
 		}
 
-		public static void ApplicationPause(bool paused) { SendToActive("OnApplicationPause", paused); }
+		public static void ApplicationPause(bool paused) { SendToActive("OnApplicationPause", paused, 1); }
 
-		public static void Quit() { SendToActive("OnApplicationQuit", null); }
+		public static void Quit() { SendToActive("OnApplicationQuit", null, 0); }
 
 		// Live GameObjects depth first from the roots; inactive subtrees are skipped unless asked for.
 		internal static IEnumerable<GameObject> LiveObjects(bool includeInactive) {

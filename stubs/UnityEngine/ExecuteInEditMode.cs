@@ -1,8 +1,6 @@
 // Stand-in for UnityEngine.ExecuteInEditMode (Unity engine): editor metadata, no effect.
-using System;
-
 namespace UnityEngine {
-	[AttributeUsage(AttributeTargets.Class)]
-	public sealed class ExecuteInEditMode : Attribute {
+	[System.AttributeUsage(System.AttributeTargets.Class)]
+	public sealed class ExecuteInEditMode : System.Attribute {
 	}
 }

@@ -14,12 +14,6 @@ namespace UnityEngine {
 
 		public GameObject(string name) : this(name, false) { }
 
-		public GameObject(string name, params Type[] components) : this(name, false) {
-			foreach (Type t in components) {
-				AddComponent(t);
-			}
-		}
-
 		internal GameObject(string name, bool template) {
 			m_name = name;
 			m_template = template;
@@ -172,10 +166,6 @@ namespace UnityEngine {
 			return list.ToArray();
 		}
 
-		public Component[] GetComponents(Type type) {
-			return m_components.FindAll(c => type.IsInstanceOfType(c)).ToArray();
-		}
-
 		// Depth first, this object included; inactive objects are skipped unless asked for.
 		public T GetComponentInChildren<T>(bool includeInactive = false) {
 			List<T> list = new List<T>(1);
@@ -253,17 +243,13 @@ namespace UnityEngine {
 		}
 
 		// Calls the method on every script of this object (not when it is inactive).
-		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) {
-			if (!Deliver(methodName, value, false) && options == SendMessageOptions.RequireReceiver) {
+		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { Message(methodName, value, options, false); }
+		public void SendMessage(string methodName, SendMessageOptions options) { Message(methodName, null, options, false); }
+		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { Message(methodName, value, options, true); }
+
+		void Message(string methodName, object value, SendMessageOptions options, bool children) {
+			if (!Deliver(methodName, value, children) && options == SendMessageOptions.RequireReceiver) {
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
-			}
-		}
-
-		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
-
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) {
-			if (!Deliver(methodName, value, true) && options == SendMessageOptions.RequireReceiver) {
-				Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
 			}
 		}
 

@@ -4,7 +4,6 @@ namespace UnityEngine {
 		public static Color color { get; set; } = Color.white;
 
 		public static void DrawCube(Vector3 center, Vector3 size) { }
-		public static void DrawWireCube(Vector3 center, Vector3 size) { }
 		public static void DrawRay(Vector3 from, Vector3 direction) { }
 		public static void DrawLine(Vector3 from, Vector3 to) { }
 		public static void DrawSphere(Vector3 center, float radius) { }

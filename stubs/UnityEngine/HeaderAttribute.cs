@@ -1,9 +1,7 @@
 // Stand-in for UnityEngine.HeaderAttribute (Unity engine): editor metadata, no effect.
-using System;
-
 namespace UnityEngine {
-	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-	public sealed class HeaderAttribute : Attribute {
+	[System.AttributeUsage(System.AttributeTargets.Field, AllowMultiple = true)]
+	public sealed class HeaderAttribute : System.Attribute {
 		public readonly string header;
 
 		public HeaderAttribute(string header) { this.header = header; }

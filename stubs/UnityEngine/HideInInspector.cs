@@ -1,8 +1,6 @@
 // Stand-in for UnityEngine.HideInInspector (Unity engine): editor metadata, no effect.
-using System;
-
 namespace UnityEngine {
-	[AttributeUsage(AttributeTargets.Field)]
-	public sealed class HideInInspector : Attribute {
+	[System.AttributeUsage(System.AttributeTargets.Field)]
+	public sealed class HideInInspector : System.Attribute {
 	}
 }

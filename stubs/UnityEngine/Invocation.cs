@@ -24,7 +24,7 @@ namespace UnityEngine {
 				} else {
 					EngineHost.s_invocations.Remove(inv);
 				}
-				if (!inv.m_owner.Send(inv.m_method)) {
+				if (!inv.m_owner.Send(inv.m_method, null, 0)) {
 					Debug.LogError("Trying to Invoke method: " + inv.m_owner.GetType().Name + "." + inv.m_method + " couldn't be called.");
 				}
 			}

@@ -12,16 +12,14 @@ namespace UnityEngine {
 		internal bool m_started;
 		internal bool m_enableSent;
 
-		public static void print(object message) { Debug.Log(message); }
-
-		// A method of that name with at most one parameter, of any access, declared in the class or a base.
-		internal static MethodInfo FindMethod(Type type, string name) {
-			KeyValuePair<Type, string> key = new KeyValuePair<Type, string>(type, name);
+		// A method of that name with at most maxParams parameters, of any access, declared in the class or a base.
+		internal static MethodInfo FindMethod(Type type, string name, int maxParams = 1) {
+			KeyValuePair<Type, string> key = new KeyValuePair<Type, string>(type, name + maxParams);
 			MethodInfo found;
 			if (!s_methods.TryGetValue(key, out found)) {
 				for (Type t = type; t != null && t != typeof(MonoBehaviour) && found == null; t = t.BaseType) {
 					foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
-						if (m.Name == name && !m.IsGenericMethodDefinition && m.GetParameters().Length <= 1) {
+						if (m.Name == name && !m.IsGenericMethodDefinition && m.GetParameters().Length <= maxParams) {
 							found = m;
 							break;
 						}
@@ -32,9 +30,12 @@ namespace UnityEngine {
 			return found;
 		}
 
-		// Calls the message if the script has it; an IEnumerator result runs as a coroutine.
-		internal bool Send(string name, object arg = null) {
-			MethodInfo m = FindMethod(GetType(), name);
+		// An engine message: a method without parameters.
+		internal bool Send(string name) { return Send(name, null, 0); }
+
+		// Calls the method if the script has it; an IEnumerator result runs as a coroutine.
+		internal bool Send(string name, object arg, int maxParams = 1) {
+			MethodInfo m = FindMethod(GetType(), name, maxParams);
 			if (m == null) {
 				return false;
 			}
@@ -68,10 +69,9 @@ namespace UnityEngine {
 			if ((object)m_gameObject == null || m_gameObject.m_template || m_destroyed || !m_awoken) {
 				return;
 			}
-			if (m_enabled && !m_enableSent && m_gameObject.activeInHierarchy) {
-				m_enableSent = true;
-				Send("OnEnable");
-			} else if (!m_enabled && m_enableSent) {
+			if (m_enabled) {
+				Activate();
+			} else if (m_enableSent) {
 				m_enableSent = false;
 				Send("OnDisable");
 			}
@@ -120,11 +120,11 @@ namespace UnityEngine {
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
 				return null;
 			}
-			return new Coroutine(this, routine, null);
+			return new Coroutine(this, routine);
 		}
 
 		public Coroutine StartCoroutine(string methodName, object value = null) {
-			MethodInfo m = FindMethod(GetType(), methodName);
+			MethodInfo m = FindMethod(GetType(), methodName, 1);
 			if (m == null || !typeof(IEnumerator).IsAssignableFrom(m.ReturnType)) {
 				Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
 				return null;

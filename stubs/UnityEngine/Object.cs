@@ -20,25 +20,13 @@ namespace UnityEngine {
 
 		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
-		public override bool Equals(object o) {
-			if (o != null && !(o is Object)) {
-				return false;
-			}
-			return this == (Object)o;
-		}
+		public override bool Equals(object o) { return (o == null || o is Object) && this == (Object)o; }
 
 		public override int GetHashCode() { return m_id; }
 
 		public static bool operator ==(Object a, Object b) {
-			bool an = (object)a == null, bn = (object)b == null;
-			if (an && bn) {
-				return true;
-			}
-			if (an) {
-				return b.m_destroyed;
-			}
-			if (bn) {
-				return a.m_destroyed;
+			if ((object)a == null || (object)b == null) {
+				return ((object)a == null || a.m_destroyed) && ((object)b == null || b.m_destroyed);
 			}
 			return ReferenceEquals(a, b);
 		}

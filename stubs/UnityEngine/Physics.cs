@@ -35,10 +35,6 @@ namespace UnityEngine {
 			return hit;
 		}
 
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) {
-			return Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask);
-		}
-
 		static bool Overlap(Collider a, Collider b) {
 			SphereCollider s = a as SphereCollider;
 			if (s != null) {

@@ -1,4 +1,5 @@
 // Stand-in for UnityEngine.PlayerPrefs (Unity engine): typed values in the JSON file EngineHost.playerPrefsPath, written on every change.
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text.Json;
@@ -22,21 +23,17 @@ namespace UnityEngine {
 				return;
 			}
 			using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(s_loadedPath))) {
-				JsonElement e;
-				if (doc.RootElement.TryGetProperty("ints", out e)) {
-					foreach (JsonProperty p in e.EnumerateObject()) {
-						s_ints[p.Name] = p.Value.GetInt32();
-					}
-				}
-				if (doc.RootElement.TryGetProperty("floats", out e)) {
-					foreach (JsonProperty p in e.EnumerateObject()) {
-						s_floats[p.Name] = p.Value.GetSingle();
-					}
-				}
-				if (doc.RootElement.TryGetProperty("strings", out e)) {
-					foreach (JsonProperty p in e.EnumerateObject()) {
-						s_strings[p.Name] = p.Value.GetString();
-					}
+				Read(doc.RootElement, "ints", s_ints, e => e.GetInt32());
+				Read(doc.RootElement, "floats", s_floats, e => e.GetSingle());
+				Read(doc.RootElement, "strings", s_strings, e => e.GetString());
+			}
+		}
+
+		static void Read<T>(JsonElement root, string section, Dictionary<string, T> into, Func<JsonElement, T> get) {
+			JsonElement e;
+			if (root.TryGetProperty(section, out e)) {
+				foreach (JsonProperty p in e.EnumerateObject()) {
+					into[p.Name] = get(p.Value);
 				}
 			}
 		}

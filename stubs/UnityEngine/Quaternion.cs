@@ -53,10 +53,6 @@ namespace UnityEngine {
 
 		public static float Dot(Quaternion a, Quaternion b) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w; }
 
-		public static float Angle(Quaternion a, Quaternion b) {
-			return (float)Math.Acos(Math.Min(Math.Abs(Dot(a, b)), 1f)) * 2f * Mathf.Rad2Deg;
-		}
-
 		public static Quaternion FromToRotation(Vector3 from, Vector3 to) {
 			Vector3 axis = Vector3.Cross(from, to);
 			float angle = Vector3.Angle(from, to);

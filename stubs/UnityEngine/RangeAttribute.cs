@@ -1,9 +1,7 @@
 // Stand-in for UnityEngine.RangeAttribute (Unity engine): editor metadata, no effect.
-using System;
-
 namespace UnityEngine {
-	[AttributeUsage(AttributeTargets.Field)]
-	public sealed class RangeAttribute : Attribute {
+	[System.AttributeUsage(System.AttributeTargets.Field)]
+	public sealed class RangeAttribute : System.Attribute {
 		public readonly float min;
 		public readonly float max;
 

@@ -1,8 +1,6 @@
 // Stand-in for UnityEngine.SerializeField (Unity engine): editor metadata, no effect.
-using System;
-
 namespace UnityEngine {
-	[AttributeUsage(AttributeTargets.Field)]
-	public sealed class SerializeField : Attribute {
+	[System.AttributeUsage(System.AttributeTargets.Field)]
+	public sealed class SerializeField : System.Attribute {
 	}
 }

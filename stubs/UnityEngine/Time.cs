@@ -7,7 +7,6 @@ namespace UnityEngine {
 		public static float time { get { return (float)s_time; } }
 		public static float deltaTime { get; private set; }
 		public static float unscaledDeltaTime { get; private set; }
-		public static float unscaledTime { get { return (float)s_realtime; } }
 		public static float realtimeSinceStartup { get { return (float)s_realtime; } }
 		public static int frameCount { get; private set; }
 		public static float timeScale { get; set; } = 1f;

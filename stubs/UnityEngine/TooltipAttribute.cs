@@ -1,9 +1,7 @@
 // Stand-in for UnityEngine.TooltipAttribute (Unity engine): editor metadata, no effect.
-using System;
-
 namespace UnityEngine {
-	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-	public sealed class TooltipAttribute : Attribute {
+	[System.AttributeUsage(System.AttributeTargets.Field, AllowMultiple = true)]
+	public sealed class TooltipAttribute : System.Attribute {
 		public readonly string tooltip;
 
 		public TooltipAttribute(string tooltip) { this.tooltip = tooltip; }

@@ -45,7 +45,6 @@ namespace UnityEngine {
 		}
 
 		public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
-		public Vector3 InverseTransformDirection(Vector3 direction) { return Quaternion.Inverse(rotation) * direction; }
 
 		static Vector3 Divide(Vector3 a, Vector3 b) {
 			return new Vector3(b.x == 0f ? 0f : a.x / b.x, b.y == 0f ? 0f : a.y / b.y, b.z == 0f ? 0f : a.z / b.z);
@@ -59,8 +58,6 @@ namespace UnityEngine {
 				rotation = Quaternion.LookRotation(d, worldUp);
 			}
 		}
-
-		public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
 
 		public Transform parent { get { return m_parent; } set { SetParent(value, true); } }
 
@@ -117,19 +114,10 @@ namespace UnityEngine {
 			m_parent = null;
 		}
 
-		List<Transform> Siblings() {
-			if ((object)m_parent != null) {
-				return m_parent.m_children;
-			}
-			List<Transform> roots = EngineHost.s_roots.ConvertAll(go => go.transform);
-			return roots.Contains(this) ? roots : new List<Transform> { this };
-		}
-
 		public int childCount { get { return m_children.Count; } }
 		public Transform GetChild(int index) { return m_children[index]; }
-		public int GetSiblingIndex() { return Siblings().IndexOf(this); }
+		public int GetSiblingIndex() { return (object)m_parent != null ? m_parent.m_children.IndexOf(this) : EngineHost.s_roots.IndexOf(m_gameObject); }
 		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-		public void SetAsFirstSibling() { SetSiblingIndex(0); }
 
 		public void SetSiblingIndex(int index) {
 			if ((object)m_parent == null) {
@@ -140,15 +128,6 @@ namespace UnityEngine {
 			}
 			m_parent.m_children.Remove(this);
 			m_parent.m_children.Insert(Mathf.Clamp(index, 0, m_parent.m_children.Count), this);
-		}
-
-		public bool IsChildOf(Transform parent) {
-			for (Transform t = this; (object)t != null; t = t.m_parent) {
-				if (t == parent) {
-					return true;
-				}
-			}
-			return false;
 		}
 
 		// A child by name, or a descendant by a path "a/b/c"; inactive ones are found too.
@@ -172,8 +151,6 @@ namespace UnityEngine {
 			}
 			return t;
 		}
-
-		public Transform FindChild(string name) { return Find(name); }
 
 		public IEnumerator GetEnumerator() { return m_children.ToArray().GetEnumerator(); }
 	}

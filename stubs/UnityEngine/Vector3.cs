@@ -58,29 +58,11 @@ namespace UnityEngine {
 			return current + d / m * maxDistanceDelta;
 		}
 
-		// The direction is interpolated by angle and the length linearly.
+		// The direction and the length are interpolated apart.
 		public static Vector3 Slerp(Vector3 a, Vector3 b, float t) {
 			t = Mathf.Clamp01(t);
-			float ma = a.magnitude, mb = b.magnitude;
-			if (ma < 1E-05f || mb < 1E-05f) {
-				return Lerp(a, b, t);
-			}
-			Vector3 na = a / ma, nb = b / mb;
-			float angle = (float)Math.Acos(Mathf.Clamp(Dot(na, nb), -1f, 1f));
-			Vector3 dir;
-			if (angle < 1E-05f) {
-				dir = na;
-			} else if (Math.PI - angle < 1E-05f) {
-				dir = Lerp(na, nb, t).normalized;
-				if (dir.sqrMagnitude == 0f) {
-					Vector3 axis = Cross(na, Math.Abs(na.x) < 0.9f ? right : up).normalized;
-					dir = Quaternion.AngleAxis(180f * t, axis) * na;
-				}
-			} else {
-				float s = (float)Math.Sin(angle);
-				dir = na * ((float)Math.Sin((1f - t) * angle) / s) + nb * ((float)Math.Sin(t * angle) / s);
-			}
-			return dir * (ma + (mb - ma) * t);
+			Vector3 dir = Lerp(a.normalized, b.normalized, t).normalized;
+			return (dir == zero ? Lerp(a, b, t).normalized : dir) * (a.magnitude + (b.magnitude - a.magnitude) * t);
 		}
 
 		public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
@@ -95,6 +77,5 @@ namespace UnityEngine {
 		public override bool Equals(object o) { return o is Vector3 v && x.Equals(v.x) && y.Equals(v.y) && z.Equals(v.z); }
 		public override int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2); }
 		public override string ToString() { return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1})", x, y, z); }
-		public string ToString(string format) { return "(" + x.ToString(format, CultureInfo.InvariantCulture) + ", " + y.ToString(format, CultureInfo.InvariantCulture) + ", " + z.ToString(format, CultureInfo.InvariantCulture) + ")"; }
 	}
 }
