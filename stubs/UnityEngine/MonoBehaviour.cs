@@ -6,7 +6,7 @@ using System.Reflection;
 
 namespace UnityEngine {
 	public class MonoBehaviour : Behaviour {
-		static readonly Dictionary<KeyValuePair<Type, string>, MethodInfo> s_methods = new Dictionary<KeyValuePair<Type, string>, MethodInfo>();
+		static readonly Dictionary<(Type, string, int), MethodInfo> s_methods = new Dictionary<(Type, string, int), MethodInfo>();
 
 		internal bool m_awoken;
 		internal bool m_started;
@@ -14,7 +14,7 @@ namespace UnityEngine {
 
 		// A method of that name with at most maxParams parameters, of any access, declared in the class or a base.
 		internal static MethodInfo FindMethod(Type type, string name, int maxParams = 1) {
-			KeyValuePair<Type, string> key = new KeyValuePair<Type, string>(type, name + maxParams);
+			(Type, string, int) key = (type, name, maxParams);
 			MethodInfo found;
 			if (!s_methods.TryGetValue(key, out found)) {
 				for (Type t = type; t != null && t != typeof(MonoBehaviour) && found == null; t = t.BaseType) {
