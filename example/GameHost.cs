@@ -35,12 +35,92 @@ public static class GameHost
 		case "click":
 		case "input":
 		case "show":
-			return "nothing is shown";
+		case "open":
+			return RunUI(parts);
 		case "quit":
 			EngineHost.Quit();
 			return null;
 		default:
-			return "commands: frames N, click <path>, input <path> <text>, show, quit";
+			return "commands: frames N, open <screen>, click <path>, input <path> <text>, show, quit";
+		}
+	}
+
+	// ---- the UI: paths are "<screen>/<path below it>" ----
+
+	static string RunUI(string[] parts)
+	{
+		if (UIMgr.instance == null) return "nothing is shown";
+		if (parts[0] == "show") return ShowScreens();
+		if (parts.Length < 2) return "usage: " + parts[0] + (parts[0] == "open" ? " <screen>" : " <path>");
+		if (parts[0] == "open")
+		{
+			UIMgr.instance.ShowUI(parts[1]);
+			EngineHost.Frame();
+			return UIMgr.instance.IsUIActive(parts[1]) ? "opened " + parts[1] : "no screen " + parts[1];
+		}
+		GameObject go = FindUIObject(parts[1]);
+		if (go == null) return "no " + parts[1];
+		string done;
+		if (parts[0] == "click")
+		{
+			done = UICamera.Click(go) ? "clicked " + parts[1] : "can't click " + parts[1];
+		}
+		else
+		{
+			UIInput field = go.GetComponent<UIInput>();
+			if (field == null) return "no input at " + parts[1];
+			field.value = parts.Length > 2 ? parts[2] : "";
+			done = "typed into " + parts[1];
+		}
+		EngineHost.Frame();
+		return done;
+	}
+
+	/// <summary>
+	/// The object at "Screen/path": the path below the screen, or below the nearest object
+	/// named as its first part (so "SelectLangUI/Ok" finds SelectLangUI/UI/Ok).
+	/// </summary>
+	public static GameObject FindUIObject(string path)
+	{
+		int slash = path.IndexOf('/');
+		GameObject ui = UIMgr.instance.FindUI(slash < 0 ? path : path.Substring(0, slash));
+		return ui == null || slash < 0 ? ui : ui.FindSubObjectRecursiveByPath(path.Substring(slash + 1));
+	}
+
+	static string ShowScreens()
+	{
+		StringBuilder sb = new StringBuilder();
+		foreach (Transform screen in UIMgr.instance.transform)
+		{
+			if (screen.gameObject.activeSelf && screen.GetComponent<UIPanel>() != null)
+				ShowTree(screen, "", sb);
+		}
+		return sb.Length > 0 ? sb.ToString().TrimEnd('\n') : "nothing is shown";
+	}
+
+	/// <summary>
+	/// One line per active object: its name, then its label's text (and colour, unless white),
+	/// sprite, button state and input value.
+	/// </summary>
+	static void ShowTree(Transform t, string indent, StringBuilder sb)
+	{
+		sb.Append(indent).Append(t.name);
+		UILabel label = t.GetComponent<UILabel>();
+		if (label != null)
+		{
+			sb.Append(" \"").Append(label.text).Append('"');
+			if (label.color != Color.white) sb.Append(" ").Append(label.color);
+		}
+		UISprite sprite = t.GetComponent<UISprite>();
+		if (sprite != null && !string.IsNullOrEmpty(sprite.spriteName)) sb.Append(" sprite=").Append(sprite.spriteName);
+		UIButton button = t.GetComponent<UIButton>();
+		if (button != null) sb.Append(button.isEnabled ? " [button]" : " [button, disabled]");
+		UIInput field = t.GetComponent<UIInput>();
+		if (field != null) sb.Append(" input=\"").Append(field.value).Append('"');
+		sb.Append('\n');
+		foreach (Transform child in t)
+		{
+			if (child.gameObject.activeSelf) ShowTree(child, indent + "  ", sb);
 		}
 	}
 }

@@ -43,6 +43,7 @@ public class GlobalManager : XSmartBehaviour
 
 		SettingMgr.instance.Start();
 		gameObject.AddComponent<BatteryMgr>().LateInit();
+		StartUI();
 	}
 
 	public void AddState(GameState state)
@@ -84,5 +85,27 @@ public class GlobalManager : XSmartBehaviour
 	public static void LogException(Exception e)
 	{
 		Debug.LogException(e);
+	}
+
+	// ---- UI ----
+
+	public static Camera mainCamera;
+
+	public static bool isQuitting;
+
+	void OnApplicationQuit()
+	{
+		isQuitting = true;
+	}
+
+	/// <summary>
+	/// The UI root (UIMgr, the styles, the UI font) from its view, then the language and its font.
+	/// </summary>
+	void StartUI()
+	{
+		isQuitting = false;
+		NGUITools.AddChild(null, Resources.Load("ui/UIRoot") as GameObject).name = "UIRoot";
+		LocalizationMgr.instance.Start();
+		LocalizationMgr.instance.LateStart();
 	}
 }

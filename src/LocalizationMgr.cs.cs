@@ -389,7 +389,7 @@ public class LocalizationMgr
 		
 		// Walks units from largest to smallest and skips unset ones. Each unit with a nonzero
 		// count appends count plus unit, and the remainder carries down. Only unit 1 gets a
-		// fraction, computed as remainder / precision. For example, with unit_1_val 10000 and
+		// fraction: remainder / precision, zero-padded. For example, with unit_1_val 10000 and
 		// precision 100, 1234567 gives 123 and remainder 4567, so the output is "123.45" plus the
 		// unit.
 		for (int i = 3; i > 0; --i)
@@ -414,7 +414,7 @@ public class LocalizationMgr
 					{
 						units = (int) (val/((float)pres));
 						sb.Append(".");
-						sb.Append(units);
+						sb.Append(units.ToString("D" + ((cfgVal / pres).ToString().Length - 1)));
 					}
 				}
 				sb.Append(unit);

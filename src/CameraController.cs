@@ -1,0 +1,19 @@
+using UnityEngine;
+
+/// <summary>
+/// The main camera's controller: blurs the scene behind a modal screen that asks for it.
+/// </summary>
+public class CameraController : MonoBehaviour
+{
+	public bool isBlur;
+
+	public void StartBlur()
+	{
+		isBlur = true;
+	}
+
+	public void StopBlur()
+	{
+		isBlur = false;
+	}
+}

@@ -1,0 +1,47 @@
+/// <summary>
+/// A hit's damage. Its statics turn a fighter's ratings into rates, with the factors of the
+/// formula config: a rating counts against the level as value / (value + level * factor).
+/// </summary>
+public class DamageObject
+{
+	public static float GetAttackSpeed(float value)
+	{
+		return value / ConfigManager.formula.GetFloat("attack_speed_factor", 100f);
+	}
+
+	public static float GetHpRecoverRate(float value, int level)
+	{
+		return Rate(value, level, "hp_recover");
+	}
+
+	public static float GetRageRecoverRate(float value, int level)
+	{
+		return Rate(value, level, "rage_recover");
+	}
+
+	public static float GetCriticalRate(float value, int level)
+	{
+		return Rate(value, level, "critical");
+	}
+
+	public static float GetMissRate(float value, int level)
+	{
+		return Rate(value, level, "miss");
+	}
+
+	public static float GetBloodAbsorbRate(float value, int level)
+	{
+		return Rate(value, level, "blood_absorb");
+	}
+
+	public static float GetHealUpgradeRate(float value, int level)
+	{
+		return Rate(value, level, "heal_upgrade");
+	}
+
+	static float Rate(float value, int level, string name)
+	{
+		float k = level * ConfigManager.formula.GetFloat(name + "_factor", 100f);
+		return value + k > 0 ? value / (value + k) : 0f;
+	}
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// The buttons of a message box.
+/// </summary>
+public enum MessageBoxMode
+{
+	OK,
+	OK_CANCEL,
+}

@@ -1,0 +1,22 @@
+using System;
+
+/// <summary>
+/// The server's clock (UTC) and the player's.
+/// </summary>
+public class TimeMgr
+{
+	static TimeMgr s_instance = new TimeMgr();
+
+	public static TimeMgr instance
+	{
+		get { return s_instance; }
+	}
+
+	/// <summary>
+	/// A time on the server's clock as the player's local time.
+	/// </summary>
+	public DateTime ServerHoursToLocalHours(DateTime serverTime)
+	{
+		return DateTime.SpecifyKind(serverTime, DateTimeKind.Utc).ToLocalTime();
+	}
+}
