@@ -19,6 +19,7 @@ public static class TestGame
 		string prefs = Path.Combine(Path.GetTempPath(), "game-tests-prefs.json");
 		if (freshPrefs) File.Delete(prefs);
 		EngineHost.playerPrefsPath = prefs;
+		if (freshPrefs) PlayerPrefs.DeleteAll();
 		log.Clear();
 		return GameHost.Boot();
 	}
