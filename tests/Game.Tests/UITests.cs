@@ -77,6 +77,7 @@ public class UITests
 		LocalizationMgr.instance.Start();
 		Assert.Equal("Chinese-S", LocalizationMgr.language);
 		Assert.Equal("Chinese-S", PlayerPrefs.GetString("Language"));
+		Assert.Equal("ui_zh", UIMgr.instance.GetComponentInChildren<UIFont>().dynamicFont.name);
 	}
 
 	[Fact]
