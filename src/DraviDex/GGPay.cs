@@ -39,7 +39,7 @@ namespace DraviDex
 
         public Loader loader;
         public GGPayPopup popup;
-        public GGPayWebViewController webview_ctrl;
+        public WebViewController webview_ctrl;
         
 		public Transform slider;
         public GameObject[] visual;
@@ -252,7 +252,7 @@ namespace DraviDex
 
         public void PopupWithText(string description)
         {
-            popup.Pop("This is a kuy.\n You okay?");
+            popup.Pop(description);
         }
 
         public void SetOtherParameter(string other)
@@ -461,19 +461,20 @@ namespace DraviDex
 
             if (r_json["result"].Value == "true")
             {
-                for (int i = 0; i < r_json["data"].Count; i++)
+                JSONNode deduct_json = r_json;
+                for (int i = 0; i < deduct_json["data"].Count; i++)
                 {
                     Debug.Log("GetDeductCoinResult..." + i);
 
                     yield return StartCoroutine(GG.instance.UpdateUnixTimestamp());
                     unixtimestamp = GG.instance.unixtimestamp;
 
-                    hash_param = GG.instance.app_id + "|" + r_json["data"][i]["transaction_id"].Value + "|" + unixtimestamp + "|" + GG.instance.app_secret;
+                    hash_param = GG.instance.app_id + "|" + deduct_json["data"][i]["transaction_id"].Value + "|" + unixtimestamp + "|" + GG.instance.app_secret;
                     hash_value = GG.GetMD5(hash_param);
 
                     url = API.get_deduct_coin_result;
                     url = url + "app_id=" + GG.instance.app_id;
-                    url = url + "&transaction_id=" + r_json["data"][i]["transaction_id"].Value;
+                    url = url + "&transaction_id=" + deduct_json["data"][i]["transaction_id"].Value;
                     url = url + "&unixtimestamp=" + unixtimestamp;
                     url = url + "&hash_value=" + hash_value;
 

@@ -136,6 +136,10 @@ namespace DraviDex {
 				case "close_guest":
 					GG.instance.Open();
 					break;
+				case "close_keyboard":
+					keyboard.active = false;
+					back_button_action = "close_main";
+					break;
 				case "":
 					break;
 				}

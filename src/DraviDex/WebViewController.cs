@@ -81,7 +81,6 @@ namespace DraviDex {
 				webview.GoBack();
 				platform.Loading(false);
 				platform.Popup("Please allow permission to continue.", 2f);
-				UnloadEvent();
 			}
 		}
 

@@ -1,0 +1,34 @@
+using UnityEngine;
+
+namespace DraviDex
+{
+    /// <summary>
+    /// The pay popup's 3D buttons: a tap answers the popup (yes, no) or goes to a page (coin, more, result: check the DLP payment).
+    /// </summary>
+    public class GGPayButton : MonoBehaviour
+    {
+        public string action;
+
+        void OnMouseDown()
+        {
+            switch (action)
+            {
+                case "yes":
+                    GGPay.instance.popup.return_value = 2;
+                    break;
+                case "no":
+                    GGPay.instance.popup.return_value = 1;
+                    break;
+                case "coin":
+                    GGPay.instance.Open(1);
+                    break;
+                case "more":
+                    GGPay.instance.DoMore();
+                    break;
+                case "result":
+                    GGPay.instance.DoRequestDLPResult();
+                    break;
+            }
+        }
+    }
+}
