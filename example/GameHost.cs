@@ -36,6 +36,8 @@ public static class GameHost
 		case "input":
 		case "show":
 			return "nothing is shown";
+		case "gg":
+			return GGScreens.Run(line);
 		case "quit":
 			EngineHost.Quit();
 			return null;

@@ -3,7 +3,7 @@ using UnityEngine;
 namespace DraviDex
 {
     /// <summary>
-    /// The pay popup's 3D buttons: a tap answers the popup (yes, no) or goes to a page (coin, more, result: check the DLP payment).
+    /// The pay popup's 3D buttons: a tap answers the popup (yes; no or ok) or acts on GGPay (coin, more, google; result: check the DLP payment).
     /// </summary>
     public class GGPayButton : MonoBehaviour
     {
@@ -17,6 +17,7 @@ namespace DraviDex
                     GGPay.instance.popup.return_value = 2;
                     break;
                 case "no":
+                case "ok":
                     GGPay.instance.popup.return_value = 1;
                     break;
                 case "coin":
@@ -24,6 +25,9 @@ namespace DraviDex
                     break;
                 case "more":
                     GGPay.instance.DoMore();
+                    break;
+                case "google":
+                    GGPay.instance.DoGoogle();
                     break;
                 case "result":
                     GGPay.instance.DoRequestDLPResult();

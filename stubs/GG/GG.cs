@@ -1,5 +1,6 @@
 // Stand-in for GG (the GG platform SDK core: sign-in, its screens' services and helpers). It signs nobody in: it records
-// what it is asked (asked) and logs it. Open and Exit open and close the login view; LoginFacebook opens the web sign-in view.
+// what it is asked (asked) and logs it. Open and Exit open and close the login view (view); LoginFacebook opens the web
+// sign-in view through openWebView, which whoever builds the screens sets.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -30,7 +31,7 @@ namespace DraviDex
 		public ParticleSystem loader;
 		public GGPopup pop;
 		public GameObject view;
-		public GameObject web_view;
+		public Action<string> openWebView;
 		public List<string> asked = new List<string>();
 
 		void Awake()
@@ -74,7 +75,7 @@ namespace DraviDex
 		public void LoginFacebook()
 		{
 			Ask("LoginFacebook");
-			web_view.SendMessage("Load", "http://auth.portal.example/Authenticate_V3/FacebookGateWay.aspx?app_id=" + app_id);
+			openWebView("http://auth.portal.example/Authenticate_V3/FacebookGateWay.aspx?app_id=" + app_id);
 		}
 
 		public IEnumerator AuthenSSO(string name, string pwd)

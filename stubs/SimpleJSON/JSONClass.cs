@@ -24,6 +24,6 @@ public class JSONClass : JSONNode
 
 	public override string ToString()
 	{
-		return "{" + string.Join(",", m_fields.Select(f => JsonSerializer.Serialize(f.Key) + ":" + f.Value)) + "}";
+		return "{" + string.Join(",", m_fields.Select(f => JsonSerializer.Serialize(f.Key) + ":" + f.Value.ToString())) + "}";
 	}
 }

@@ -54,6 +54,9 @@ namespace UnityEngine {
 			Input.s_mouseHeld = leftButton;
 		}
 
+		// URLs starting with prefix go to target instead (over settings.json's "host_map"), until Reset.
+		public static void MapHost(string prefix, string target) { WWW.MapHost(prefix, target); }
+
 		// One frame: Time, Start, FixedUpdate, triggers, Update, coroutines, Invoke timers, LateUpdate,
 		// end-of-frame coroutines, then the deferred destroys.
 		public static void Frame() {
@@ -64,6 +67,7 @@ namespace UnityEngine {
 				RunStarts();
 				Broadcast("FixedUpdate");
 				Physics.UpdateTriggers();
+				Input.SendMouseEvents();
 				Broadcast("Update");
 				Coroutine.RunPass(false);
 				Invocation.RunPass();

@@ -32,6 +32,29 @@ namespace UnityEngine {
 			s_mouseWasHeld = s_mouseHeld;
 		}
 
+		// Unity's mouse events, also made from touches: OnMouseDown to the object whose collider a new touch or
+		// mouse press lands on, through the cameras from the highest depth.
+		internal static void SendMouseEvents() {
+			foreach (Touch t in s_touches) {
+				if (t.phase == TouchPhase.Began) {
+					MouseDown(t.position);
+				}
+			}
+			if (s_mouseDown) {
+				MouseDown(mousePosition);
+			}
+		}
+
+		static void MouseDown(Vector3 position) {
+			foreach (Camera c in System.Linq.Enumerable.OrderByDescending(Camera.allCameras, c => c.depth)) {
+				RaycastHit hit;
+				if (Physics.Raycast(c.ScreenPointToRay(position), out hit, Mathf.Infinity, c.cullingMask & Physics.DefaultRaycastLayers)) {
+					hit.collider.gameObject.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
+					return;
+				}
+			}
+		}
+
 		internal static void EndFrame() {
 			s_touches = new Touch[0];
 			s_keys.Clear();

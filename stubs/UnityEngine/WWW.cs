@@ -60,6 +60,13 @@ namespace UnityEngine {
 			return url;
 		}
 
+		internal static void MapHost(string prefix, string target) {
+			MapUrl("");
+			s_hostMap.RemoveAll(p => p.Key == prefix);
+			s_hostMap.Add(new KeyValuePair<string, string>(prefix, target));
+			s_hostMap.Sort((a, b) => b.Key.Length.CompareTo(a.Key.Length));
+		}
+
 		async Task Send(string target, byte[] postData, Dictionary<string, string> headers) {
 			try {
 				HttpRequestMessage req = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, target);
