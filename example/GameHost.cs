@@ -37,6 +37,8 @@ public static class GameHost
 		case "show":
 		case "open":
 			return RunUI(parts);
+		case "gg":
+			return GGScreens.Run(line);
 		case "quit":
 			EngineHost.Quit();
 			return null;
