@@ -1,5 +1,8 @@
+using UnityEngine;
+
 /// <summary>
-/// The city: shows MainUI, and returns to it when a screen of the city closes.
+/// The city: its camera (GlobalManager.mainCamera) and MainUI, which it returns to when a screen
+/// of the city closes.
 /// </summary>
 public class CityState : GameState
 {
@@ -9,6 +12,11 @@ public class CityState : GameState
 
 	public override void Enter(JsonTree ps, bool isBackground)
 	{
+		if (GlobalManager.mainCamera == null)
+		{
+			GlobalManager.mainCamera = new GameObject("MainCamera").AddComponent<Camera>();
+			GlobalManager.mainCamera.gameObject.AddComponent<CameraController>();
+		}
 		UIMgr.instance.ShowUI("MainUI");
 	}
 

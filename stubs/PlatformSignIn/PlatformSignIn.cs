@@ -1,4 +1,4 @@
-// Stand-in for the publisher platform's sign-in SDK: signs a device in as a guest account, answering a frame later, and records each call.
+// Stand-in for the publisher platform's sign-in SDK: signs a device in as a guest account, answering a frame later (or once a test lets it), and records each call.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -12,9 +12,9 @@ public static class PlatformSignIn
 	public static List<string> calls = new List<string>();
 
 	/// <summary>
-	/// The error the sign-ins answer with while it is set (a test's own switch); null: they succeed.
+	/// While set (a test's own switch), the sign-ins wait: the player has not finished them.
 	/// </summary>
-	public static string failWith;
+	public static bool hold;
 
 	/// <summary>
 	/// Signs the device in; onDone gets (error, userID, token), error "ok" on success.
@@ -22,12 +22,7 @@ public static class PlatformSignIn
 	public static IEnumerator SignIn(string deviceID, Action<string, string, string> onDone)
 	{
 		calls.Add("SignIn " + deviceID);
-		yield return null;
-		if (failWith != null)
-		{
-			onDone(failWith, null, null);
-			yield break;
-		}
+		do yield return null; while (hold);
 		byte[] hash = SHA256.HashData(Encoding.UTF8.GetBytes(platformID + ":" + deviceID));
 		onDone("ok", platformID + "_" + deviceID, Convert.ToHexString(hash, 0, 16).ToLowerInvariant());
 	}
