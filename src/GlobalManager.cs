@@ -128,6 +128,7 @@ public class GlobalManager : XSmartBehaviour
 	void StartLogin()
 	{
 		requestMgr = new RequestMgr(settings.GetString("server"));
+		TimeMgr.instance.SyncServerTime(DateTime.UtcNow);
 		main_actor = null;
 		sdk_node = new GameObject("SdkNode");
 		TrackingMgr.instance.InitTrackingSystem();

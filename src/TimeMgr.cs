@@ -20,17 +20,19 @@ public class TimeMgr
 		return DateTime.SpecifyKind(serverTime, DateTimeKind.Utc).ToLocalTime();
 	}
 
-	// ---- the server's clock, set from its replies ----
+	// ---- the server's clock: the time it last told, plus the time run since ----
 
-	TimeSpan m_offset;
+	DateTime m_syncedTime = DateTime.UtcNow;
+	float m_syncedAt;
 
 	public DateTime serverUTCTime
 	{
-		get { return DateTime.UtcNow + m_offset; }
+		get { return m_syncedTime.AddSeconds(UnityEngine.Time.realtimeSinceStartup - m_syncedAt); }
 	}
 
 	public void SyncServerTime(DateTime serverUTCTime)
 	{
-		m_offset = serverUTCTime.ToUniversalTime() - DateTime.UtcNow;
+		m_syncedTime = serverUTCTime;
+		m_syncedAt = UnityEngine.Time.realtimeSinceStartup;
 	}
 }

@@ -9,7 +9,7 @@ public static class Program
 {
 	public static void Main(string[] args)
 	{
-		string file = args.Length > 0 ? args[0] : "stubs/GameServer/player.json";
+		string file = args.Length > 0 ? args[0] : Path.Combine(AppContext.BaseDirectory, "player.json");
 		int port = args.Length > 1 ? int.Parse(args[1]) : 8642;
 		GameServer server = new GameServer(File.ReadAllText(file), port);
 		server.Start();
