@@ -52,12 +52,12 @@ public class RequestMgr
 
 	IEnumerator Send(string url, JsonTree req, bool showWaiting, Action<string, JsonTree> done)
 	{
-		if (showWaiting && m_waiting++ == 0) UIMgr.instance.ShowUI("WaitingUI");
+		if (showWaiting && m_waiting++ == 0) UIMgr.instance.ShowUI("WaitingUI", null, false);
 		string path = url.StartsWith("/") ? url : "/" + url;
 		Dictionary<string, string> headers = new Dictionary<string, string> { { "Content-Type", "application/json" } };
 		WWW www = new WWW(server + path, Encoding.UTF8.GetBytes((req ?? new JsonTree()).ToString()), headers);
 		yield return www;
-		if (showWaiting && --m_waiting == 0) UIMgr.instance.CloseUI("WaitingUI");
+		if (showWaiting && --m_waiting == 0) UIMgr.instance.SystemCloseUI("WaitingUI");
 
 		JsonTree reply = string.IsNullOrEmpty(www.error) ? JsonTree.Parse(www.text) : null;
 		string error = reply != null ? reply.GetString("error", "ok") : "s_network_error";
