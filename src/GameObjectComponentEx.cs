@@ -86,4 +86,9 @@ public static class GameObjectComponentEx
 	{
 		return go.CheckAddComponent<GameCenterController>();
 	}
+
+	public static PayController GetPayController(this GameObject go)
+	{
+		return go.CheckAddComponent<PayController>();
+	}
 }

@@ -208,7 +208,7 @@ public class PayController : XActorBehaviour
         }
 
         // Cheapest first.
-        ls.Sort((o1, o2) => o1.GetInt("price").CompareTo(o2.GetInt("price")));
+        ls.Sort((o1, o2) => o1.GetFloat("price").CompareTo(o2.GetFloat("price")));
 
         return ls;
     }
@@ -245,7 +245,7 @@ public class PayController : XActorBehaviour
         Debug.Log("RequestServerVerification " + c_order_id);
         order.SetString("get_req", get_req);
         // order_day feeds the expiry check in __VerifyOrderAsync.
-        order.SetInt("order_day", System.DateTime.Now.DayOfYear);
+        order.SetInt("order_day", (int)(System.DateTime.Now.Ticks / System.TimeSpan.TicksPerDay));
         __StartVerify(order);
         // Saved after the status becomes wait_verify, so the order is verified again after a
         // restart.
@@ -319,10 +319,10 @@ public class PayController : XActorBehaviour
             yield break;
         }
 
-        int cur_day = System.DateTime.Now.DayOfYear;
+        int cur_day = (int)(System.DateTime.Now.Ticks / System.TimeSpan.TicksPerDay);
         int order_day = order.GetInt("order_day");
-        // Compares day-of-year values. For example, order_day 100 and today 104 give 4, which is
-        // past the default 3, so the order fails.
+        // Compares day numbers, which run on across years. For example, order_day 100 and today
+        // 104 give 4, which is past the default 3, so the order fails.
         int delta = System.Math.Abs(cur_day - order_day);
         if (delta > ConfigManager.misc.GetInt("order_expire_days",3))
         {

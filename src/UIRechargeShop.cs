@@ -381,7 +381,7 @@ public class UIRechargeShop : XUI
                 wobj.gameObject.FindSubObject("bought").SetActive(false);
             }
 
-            btn.isEnabled = true;
+            if (giftPlan == null) btn.isEnabled = true;
 
             if (btn.isEnabled)
             {

@@ -44,4 +44,14 @@ public class XList : MonoBehaviour
 		}
 		m_count = count;
 	}
+
+	/// <summary>
+	/// Back to the list's start, in the scroll view that holds it.
+	/// </summary>
+	public void UpdateScroll()
+	{
+		UIScrollView view = NGUITools.FindInParents<UIScrollView>(gameObject);
+		if (view != null)
+			view.ResetPosition();
+	}
 }

@@ -12,7 +12,8 @@ using System.Threading.Tasks;
 /// "nation"}, "replies": {"/path": reply}}. A request is a POST of a JSON body to the path; the
 /// reply is {"error":"ok","res":{...},"props":{...},"sync":{...}}, taken from "replies" ({} when
 /// the path is not listed), with "error" "ok" and "res.server_time" (UTC now) filled in when the
-/// listed reply lacks them. The login path also gets "res.player" and "res.global_data".
+/// listed reply lacks them. The login path also gets "res.player" and "res.global_data". A listed
+/// string is the whole reply, as plain text (e.g. to a GET).
 /// </summary>
 public class GameServer
 {
@@ -72,7 +73,9 @@ public class GameServer
 		lock (log) log.Add(line);
 		Console.WriteLine(line);
 
-		JsonObject reply = (m_data["replies"]?[path]?.DeepClone() as JsonObject) ?? new JsonObject();
+		JsonNode listed = m_data["replies"]?[path];
+		if (listed is JsonValue) return listed.GetValue<string>();
+		JsonObject reply = (listed?.DeepClone() as JsonObject) ?? new JsonObject();
 		if (reply["error"] == null) reply["error"] = "ok";
 		JsonObject res = reply["res"] as JsonObject;
 		if (res == null) reply["res"] = res = new JsonObject();
