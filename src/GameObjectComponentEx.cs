@@ -14,4 +14,11 @@ public static class GameObjectComponentEx
 	{
 		return go.CheckAddComponent<PropController>();
 	}
+
+	// ---- the player's tasks ----
+
+	public static TaskController GetTaskController(this GameObject go)
+	{
+		return go.CheckAddComponent<TaskController>();
+	}
 }
