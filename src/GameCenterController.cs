@@ -214,8 +214,8 @@ public class GameCenterController : XActorBehaviour
                 Debug.Log(ach.id+" steps "+ach.currentSteps);
             }
 
-            RefreshAchievements();
             m_gc_ok = true;
+            RefreshAchievements();
             Debug.Log("google achievements load ok");
             if (m_waitShowAchievements) {
                 ShowArchievementUI();
