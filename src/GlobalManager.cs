@@ -25,7 +25,7 @@ public class GlobalManager : XSmartBehaviour
 
 	public static DateTime serverUTCTime
 	{
-		get { return DateTime.UtcNow; }
+		get { return TimeMgr.instance.serverUTCTime; }
 	}
 
 	void Awake()
@@ -43,6 +43,8 @@ public class GlobalManager : XSmartBehaviour
 
 		SettingMgr.instance.Start();
 		gameObject.AddComponent<BatteryMgr>().LateInit();
+		StartUI();
+		StartLogin();
 	}
 
 	public void AddState(GameState state)
@@ -84,5 +86,55 @@ public class GlobalManager : XSmartBehaviour
 	public static void LogException(Exception e)
 	{
 		Debug.LogException(e);
+	}
+
+	// ---- UI ----
+
+	public static Camera mainCamera;
+
+	public static bool isQuitting;
+
+	void OnApplicationQuit()
+	{
+		isQuitting = true;
+	}
+
+	/// <summary>
+	/// The UI root (UIMgr, the styles, the UI font) from its view, then the language and its font.
+	/// </summary>
+	void StartUI()
+	{
+		isQuitting = false;
+		NGUITools.AddChild(null, Resources.Load("ui/UIRoot") as GameObject).name = "UIRoot";
+		LocalizationMgr.instance.Start();
+		LocalizationMgr.instance.LateStart();
+	}
+
+	// ---- the server link, the sign-in and the main actor ----
+
+	public static RequestMgr requestMgr;
+
+	public static GameObject main_actor;
+
+	public static GameObject sdk_node;
+
+	public HttpClient http = new HttpClient();
+
+	/// <summary>
+	/// The signed-in account: userID, token, login_platform_id.
+	/// </summary>
+	public JsonTree userInfo = new JsonTree();
+
+	void StartLogin()
+	{
+		requestMgr = new RequestMgr(settings.GetString("server"));
+		TimeMgr.instance.SyncServerTime(DateTime.UtcNow);
+		main_actor = null;
+		sdk_node = new GameObject("SdkNode");
+		TrackingMgr.instance.InitTrackingSystem();
+		AddState(new UserPlatformLoginState());
+		AddState(new LoginState());
+		AddState(new CityState());
+		GotoState("UserPlatformLogin", false, null);
 	}
 }
