@@ -33,4 +33,19 @@ public class HeroController : XActorBehaviour, IEnumerable<JsonTree>
 			+ hero.GetFloat("def") * f.GetFloat("combat_power_def")
 			+ hero.GetFloat("hp") * f.GetFloat("combat_power_hp"));
 	}
+
+	// ---- achievements ----
+
+	/// <summary>
+	/// How many of the player's heroes have this "quality".
+	/// </summary>
+	public int GetHeroCountByQuality(int quality)
+	{
+		int count = 0;
+		foreach (JsonTree hero in this)
+		{
+			if (hero.GetInt("quality") == quality) count++;
+		}
+		return count;
+	}
 }

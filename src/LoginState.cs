@@ -53,6 +53,10 @@ public class LoginState : GameState
 		actor.AddComponent<MainActorController>();
 		actor.AddComponent<PlayerLocalStorageController>();
 		actor.AddComponent<PropertyCDController>();
+		// notifications and achievements
+		actor.AddComponent<TaskController>();
+		actor.AddComponent<NotificationController>();
+		actor.AddComponent<GameCenterController>();
 		yield return null;
 		GlobalManager.instance.eventService.FireEvent("main_player_create");
 		GlobalManager.instance.GotoState("City", false, null);
