@@ -39,6 +39,10 @@ public static class GameHost
 			return RunUI(parts);
 		case "gg":
 			return GGScreens.Run(line);
+		case "pause":
+		case "resume":
+			EngineHost.ApplicationPause(parts[0] == "pause");
+			return parts[0] + "d";
 		case "quit":
 			EngineHost.Quit();
 			return null;
