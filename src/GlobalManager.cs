@@ -137,4 +137,13 @@ public class GlobalManager : XSmartBehaviour
 		AddState(new CityState());
 		GotoState("UserPlatformLogin", false, null);
 	}
+
+	// ---- the tutorial guide and the server's clock in the player's zone ----
+
+	public GuideMgr guideMgr = new GuideMgr();
+
+	public static DateTime serverLocalTime
+	{
+		get { return TimeMgr.instance.ServerHoursToLocalHours(serverUTCTime); }
+	}
 }

@@ -33,4 +33,31 @@ public class HeroController : XActorBehaviour, IEnumerable<JsonTree>
 			+ hero.GetFloat("def") * f.GetFloat("combat_power_def")
 			+ hero.GetFloat("hp") * f.GetFloat("combat_power_hp"));
 	}
+
+	// ---- heroes by uid, and the heroes not yet activated ----
+
+	public JsonTree GetHeroByUID(string heroUID)
+	{
+		return string.IsNullOrEmpty(heroUID) ? null : gameObject.GetPropController().GetSubJsonTree("hero." + heroUID);
+	}
+
+	/// <summary>
+	/// The hero rows of the "object" config (type "hero") that the player has no hero of and that
+	/// pass filter.
+	/// </summary>
+	public List<JsonTree> GetNoActivateHeros(System.Func<JsonTree, bool> filter)
+	{
+		HashSet<string> owned = new HashSet<string>();
+		foreach (JsonTree hero in this)
+		{
+			owned.Add(hero.GetString("id"));
+		}
+		List<JsonTree> heros = new List<JsonTree>();
+		foreach (KeyValuePair<string, object> kv in ConfigManager.GetConfig("object"))
+		{
+			JsonTree cfg = kv.Value as JsonTree;
+			if (cfg != null && cfg.GetString("type") == "hero" && !owned.Contains(kv.Key) && filter(cfg)) heros.Add(cfg);
+		}
+		return heros;
+	}
 }

@@ -53,6 +53,12 @@ public class LoginState : GameState
 		actor.AddComponent<MainActorController>();
 		actor.AddComponent<PlayerLocalStorageController>();
 		actor.AddComponent<PropertyCDController>();
+		actor.AddComponent<ChatController>();
+		actor.AddComponent<FriendController>();
+		actor.AddComponent<SignInController>();
+		actor.AddComponent<EquipController>();
+		actor.AddComponent<MemoryController>();
+		actor.AddComponent<ReviewController>();
 		yield return null;
 		GlobalManager.instance.eventService.FireEvent("main_player_create");
 		GlobalManager.instance.GotoState("City", false, null);

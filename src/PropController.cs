@@ -83,7 +83,8 @@ public class PropController : XObjectBehaviour
 	}
 
 	/// <summary>
-	/// Merges a tree of changed properties into the properties and fires their events.
+	/// Merges a tree of changed properties into the properties and fires their events; a null
+	/// value removes its key.
 	/// </summary>
 	public void UpdatePropertySet(JsonTree changes)
 	{
@@ -105,6 +106,10 @@ public class PropController : XObjectBehaviour
 			if (sub != null && old != null && to.GetObject(kv.Key) is JsonTree)
 			{
 				Merge(old, sub, path + ".", changed);
+			}
+			else if (kv.Value == null)
+			{
+				to.Remove(kv.Key);
 			}
 			else
 			{
