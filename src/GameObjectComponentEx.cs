@@ -86,4 +86,11 @@ public static class GameObjectComponentEx
 	{
 		return go.CheckAddComponent<GameCenterController>();
 	}
+
+	// ---- the player's tasks ----
+
+	public static TaskController GetTaskController(this GameObject go)
+	{
+		return go.CheckAddComponent<TaskController>();
+	}
 }

@@ -59,6 +59,10 @@ public class LoginState : GameState
 		actor.AddComponent<EquipController>();
 		actor.AddComponent<MemoryController>();
 		actor.AddComponent<ReviewController>();
+		// notifications and achievements
+		actor.AddComponent<TaskController>();
+		actor.AddComponent<NotificationController>();
+		actor.AddComponent<GameCenterController>();
 		yield return null;
 		GlobalManager.instance.eventService.FireEvent("main_player_create");
 		GlobalManager.instance.GotoState("City", false, null);
