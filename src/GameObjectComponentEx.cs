@@ -93,4 +93,9 @@ public static class GameObjectComponentEx
 	{
 		return go.CheckAddComponent<TaskController>();
 	}
+
+	public static PayController GetPayController(this GameObject go)
+	{
+		return go.CheckAddComponent<PayController>();
+	}
 }

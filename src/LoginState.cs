@@ -63,6 +63,7 @@ public class LoginState : GameState
 		actor.AddComponent<TaskController>();
 		actor.AddComponent<NotificationController>();
 		actor.AddComponent<GameCenterController>();
+		actor.AddComponent<PayController>();
 		yield return null;
 		GlobalManager.instance.eventService.FireEvent("main_player_create");
 		GlobalManager.instance.GotoState("City", false, null);
