@@ -9,4 +9,9 @@ public class UIFlowTip : XUI
 	{
 		UIMgr.instance.ShowUI("FlowTipUI", JsonTree.Create("res_type", resType, "pos", worldPos, "count", count), false);
 	}
+
+	public static void FlowGetRewards(Vector3 worldPos, JsonTree rewards)
+	{
+		UIMgr.instance.ShowUI("FlowTipUI", JsonTree.Create("rewards", rewards, "pos", worldPos), false);
+	}
 }
