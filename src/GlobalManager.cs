@@ -32,6 +32,7 @@ public class GlobalManager : XSmartBehaviour
 	{
 		s_instance = this;
 		eventService = gameObject.AddComponent<EventController>();
+		StartCameras();
 	}
 
 	protected override void OnStart()
@@ -107,5 +108,30 @@ public class GlobalManager : XSmartBehaviour
 		NGUITools.AddChild(null, Resources.Load("ui/UIRoot") as GameObject).name = "UIRoot";
 		LocalizationMgr.instance.Start();
 		LocalizationMgr.instance.LateStart();
+	}
+
+	// ---- cameras ----
+
+	public static Camera uiCamera;
+
+	/// <summary>
+	/// The scene's camera (tagged MainCamera, with its CameraController) and the UI's
+	/// (orthographic, one unit a pixel, seeing only the UI layer).
+	/// </summary>
+	void StartCameras()
+	{
+		GameObject main = new GameObject("MainCamera");
+		main.tag = "MainCamera";
+		main.transform.position = new Vector3(0, 10, -10);
+		main.transform.LookAt(Vector3.zero);
+		mainCamera = main.AddComponent<Camera>();
+		mainCamera.cullingMask = ~(1 << LayerMask.NameToLayer("UI"));
+		main.AddComponent<CameraController>();
+		GameObject ui = new GameObject("UICamera");
+		ui.layer = LayerMask.NameToLayer("UI");
+		uiCamera = ui.AddComponent<Camera>();
+		uiCamera.orthographic = true;
+		uiCamera.orthographicSize = Screen.height / 2f;
+		uiCamera.cullingMask = 1 << ui.layer;
 	}
 }

@@ -240,4 +240,71 @@ public class UIMgr : MonoBehaviour
 	{
 		NGUIEx.RefreshTextKeys(gameObject);
 	}
+
+	// ---- placing and moving widgets, UI effects ----
+
+	public enum UISlideType
+	{
+		LEFT_TO_RIGHT,
+		RIGHT_TO_LEFT
+	}
+
+	/// <summary>
+	/// The size of the whole screen in UI units (one a pixel).
+	/// </summary>
+	public static Vector2 desktopFullSize
+	{
+		get { return new Vector2(Screen.width, Screen.height); }
+	}
+
+	/// <summary>
+	/// Where a point of the scene is seen on the UI.
+	/// </summary>
+	public static Vector3 WorldPosToUIWorldPos(Vector3 worldPos)
+	{
+		Vector3 viewport = GlobalManager.mainCamera.WorldToViewportPoint(worldPos);
+		viewport.z = 0;
+		return GlobalManager.uiCamera.ViewportToWorldPoint(viewport);
+	}
+
+	/// <summary>
+	/// Puts the widget just above refWidget, or just below it when refWidget is in the upper half
+	/// of the screen, centred on it.
+	/// </summary>
+	public static void SetWidgetPosNearRef(UIWidget widget, UIWidget refWidget)
+	{
+		Vector3[] r = refWidget.worldCorners;
+		Vector3[] w = widget.worldCorners;
+		Vector3 refCentre = (r[0] + r[2]) / 2;
+		Vector3 centre = (w[0] + w[2]) / 2;
+		float halfHeight = (w[1].y - w[0].y) / 2;
+		bool below = GlobalManager.uiCamera.WorldToViewportPoint(refCentre).y > 0.5f;
+		Vector3 target = new Vector3(refCentre.x, below ? r[0].y - halfHeight : r[1].y + halfHeight, centre.z);
+		widget.transform.position += target - centre;
+	}
+
+	/// <summary>
+	/// Slides the object in to where it is, from half a screen to its left (LEFT_TO_RIGHT) or
+	/// right, in 0.3 s.
+	/// </summary>
+	public static void SlideOutEffect(GameObject go, UISlideType type, EventDelegate.Callback onFinish)
+	{
+		Vector3 to = go.transform.localPosition;
+		float offset = desktopFullSize.x / 2;
+		go.transform.localPosition = to + new Vector3(type == UISlideType.LEFT_TO_RIGHT ? -offset : offset, 0, 0);
+		TweenPosition.Begin(go, 0.3f, to).SetOnFinished(onFinish);
+	}
+
+	/// <summary>
+	/// Plays the effect fxID (its view; an empty object named after it when there is none) on the
+	/// widget for duration seconds.
+	/// </summary>
+	public void PlayFX(UIWidget widget, string fxID, float duration)
+	{
+		GameObject res = Resources.Load(fxID) as GameObject;
+		GameObject fx = res != null ? NGUITools.AddChild(widget.gameObject, res) : new GameObject();
+		fx.transform.SetParent(widget.transform, false);
+		fx.name = System.IO.Path.GetFileName(fxID);
+		Destroy(fx, duration);
+	}
 }

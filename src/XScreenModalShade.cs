@@ -28,4 +28,24 @@ public class XScreenModalShade : MonoBehaviour
 		if (shade != null)
 			shade.SetActive(false);
 	}
+
+	// ---- the guide's highlight ----
+
+	/// <summary>
+	/// Lights a round area of the shade (its child "Highlight"), centred on worldPos.
+	/// </summary>
+	public void SetAreaHighlight(Vector3 worldPos, int radius)
+	{
+		GameObject area = gameObject.FindSubObject("Highlight");
+		if (area == null)
+		{
+			area = new GameObject("Highlight");
+			area.transform.SetParent(transform, false);
+			area.AddComponent<UISprite>().spriteName = "guide_highlight";
+		}
+		area.transform.position = worldPos;
+		UISprite sprite = area.GetComponent<UISprite>();
+		sprite.width = radius * 2;
+		sprite.height = radius * 2;
+	}
 }
