@@ -16,4 +16,14 @@ public class CameraController : MonoBehaviour
 	{
 		isBlur = false;
 	}
+
+	/// <summary>
+	/// The scene the camera looks at ("City"...).
+	/// </summary>
+	public string state;
+
+	public void GotoState(string stateName, JsonTree ps)
+	{
+		state = stateName;
+	}
 }

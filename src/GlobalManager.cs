@@ -25,7 +25,7 @@ public class GlobalManager : XSmartBehaviour
 
 	public static DateTime serverUTCTime
 	{
-		get { return DateTime.UtcNow; }
+		get { return TimeMgr.instance.serverUTCTime; }
 	}
 
 	void Awake()
@@ -45,6 +45,7 @@ public class GlobalManager : XSmartBehaviour
 		SettingMgr.instance.Start();
 		gameObject.AddComponent<BatteryMgr>().LateInit();
 		StartUI();
+		StartLogin();
 	}
 
 	public void AddState(GameState state)
@@ -110,23 +111,44 @@ public class GlobalManager : XSmartBehaviour
 		LocalizationMgr.instance.LateStart();
 	}
 
+	// ---- the server link, the sign-in and the main actor ----
+
+	public static RequestMgr requestMgr;
+
+	public static GameObject main_actor;
+
+	public static GameObject sdk_node;
+
+	public HttpClient http = new HttpClient();
+
+	/// <summary>
+	/// The signed-in account: userID, token, login_platform_id.
+	/// </summary>
+	public JsonTree userInfo = new JsonTree();
+
+	void StartLogin()
+	{
+		requestMgr = new RequestMgr(settings.GetString("server"));
+		TimeMgr.instance.SyncServerTime(DateTime.UtcNow);
+		main_actor = null;
+		sdk_node = new GameObject("SdkNode");
+		TrackingMgr.instance.InitTrackingSystem();
+		AddState(new UserPlatformLoginState());
+		AddState(new LoginState());
+		AddState(new CityState());
+		GotoState("UserPlatformLogin", false, null);
+	}
+
 	// ---- cameras ----
 
 	public static Camera uiCamera;
 
 	/// <summary>
-	/// The scene's camera (tagged MainCamera, with its CameraController) and the UI's
-	/// (orthographic, one unit a pixel, seeing only the UI layer).
+	/// The UI's camera: orthographic, one unit a pixel, seeing only the UI layer. (The scene's,
+	/// mainCamera, comes with the city.)
 	/// </summary>
 	void StartCameras()
 	{
-		GameObject main = new GameObject("MainCamera");
-		main.tag = "MainCamera";
-		main.transform.position = new Vector3(0, 10, -10);
-		main.transform.LookAt(Vector3.zero);
-		mainCamera = main.AddComponent<Camera>();
-		mainCamera.cullingMask = ~(1 << LayerMask.NameToLayer("UI"));
-		main.AddComponent<CameraController>();
 		GameObject ui = new GameObject("UICamera");
 		ui.layer = LayerMask.NameToLayer("UI");
 		uiCamera = ui.AddComponent<Camera>();

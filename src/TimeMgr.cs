@@ -19,4 +19,20 @@ public class TimeMgr
 	{
 		return DateTime.SpecifyKind(serverTime, DateTimeKind.Utc).ToLocalTime();
 	}
+
+	// ---- the server's clock: the time it last told, plus the time run since ----
+
+	DateTime m_syncedTime = DateTime.UtcNow;
+	float m_syncedAt;
+
+	public DateTime serverUTCTime
+	{
+		get { return m_syncedTime.AddSeconds(UnityEngine.Time.realtimeSinceStartup - m_syncedAt); }
+	}
+
+	public void SyncServerTime(DateTime serverUTCTime)
+	{
+		m_syncedTime = serverUTCTime;
+		m_syncedAt = UnityEngine.Time.realtimeSinceStartup;
+	}
 }

@@ -7,7 +7,7 @@ public class UserPlatformMgr
 {
 	static UserPlatformMgr s_instance = new UserPlatformMgr();
 
-	public ILoginAdapter currentLoginAdapter;
+	public ILoginAdapter currentLoginAdapter = new PlatformLoginAdapter();
 
 	public static UserPlatformMgr instance
 	{
@@ -22,4 +22,9 @@ public class UserPlatformMgr
 		if (currentLoginAdapter != null)
 			yield return GlobalManager.instance.StartCoroutine(currentLoginAdapter.StartExitGame());
 	}
+
+	/// <summary>
+	/// The pay channel of the pay adapter in use, for the analytics.
+	/// </summary>
+	public string curPayChannelID = string.Empty;
 }

@@ -1,0 +1,89 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// The player's heroes: the "hero" property, a tree of heroes by uid.
+/// </summary>
+public class HeroController : XActorBehaviour, IEnumerable<JsonTree>
+{
+	public IEnumerator<JsonTree> GetEnumerator()
+	{
+		JsonTree heros = gameObject.GetPropController().GetSubJsonTree("hero");
+		if (heros == null) yield break;
+		foreach (KeyValuePair<string, object> kv in heros)
+		{
+			if (kv.Value is JsonTree) yield return (JsonTree)kv.Value;
+		}
+	}
+
+	IEnumerator IEnumerable.GetEnumerator()
+	{
+		return GetEnumerator();
+	}
+
+	/// <summary>
+	/// A hero's attack, defence and hp weighed by the formula config's "combat_power_atk",
+	/// "combat_power_def" and "combat_power_hp".
+	/// </summary>
+	public static int GetCombatPower(JsonTree hero)
+	{
+		JsonTree f = ConfigManager.formula;
+		return Mathf.RoundToInt(hero.GetFloat("atk") * f.GetFloat("combat_power_atk")
+			+ hero.GetFloat("def") * f.GetFloat("combat_power_def")
+			+ hero.GetFloat("hp") * f.GetFloat("combat_power_hp"));
+	}
+
+	// ---- hero info for the guide and the playground ----
+
+	/// <summary>
+	/// The grow points each hero level needs, from level 1 (config "hero_grow", by level).
+	/// </summary>
+	public static List<int> s_heroGrowList
+	{
+		get
+		{
+			List<int> list = new List<int>();
+			JsonTree grow = ConfigManager.GetConfig("hero_grow");
+			for (int level = 1; grow.ContainsKey(level.ToString()); level++)
+				list.Add(grow.GetSubJsonTree(level.ToString()).GetInt("grow"));
+			return list;
+		}
+	}
+
+	/// <summary>
+	/// The player's hero of that config id, or else the hero's config row.
+	/// </summary>
+	public JsonTree GetHeroByID(string heroID)
+	{
+		JsonTree cfg = ConfigManager.GetConfig("object", heroID);
+		foreach (JsonTree hero in this)
+		{
+			if (hero.GetString("id") == heroID)
+			{
+				if (hero.prototype == null)
+					hero.prototype = cfg;
+				return hero;
+			}
+		}
+		return cfg;
+	}
+
+	/// <summary>
+	/// The row of config "quality_level" for a quality level: its "quality".
+	/// </summary>
+	public static JsonTree QualityLevelToQuality(int qualityLevel)
+	{
+		return ConfigManager.GetConfig("quality_level", qualityLevel);
+	}
+
+	public static string QualityToName(int quality)
+	{
+		return Localization.Get("s_quality_" + quality);
+	}
+
+	public static string GetTalentSpriteName(JsonTree hero)
+	{
+		return "talent_" + hero.GetString("talent");
+	}
+}
