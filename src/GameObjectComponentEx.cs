@@ -14,4 +14,41 @@ public static class GameObjectComponentEx
 	{
 		return go.CheckAddComponent<PropController>();
 	}
+
+	// ---- the components of a unit in battle ----
+
+	public static AnimationController GetAnimationController(this GameObject go)
+	{
+		return go.CheckAddComponent<AnimationController>();
+	}
+
+	public static AvatarController GetAvatarController(this GameObject go)
+	{
+		return go.CheckAddComponent<AvatarController>();
+	}
+
+	public static BehaviorController GetBehaviorController(this GameObject go)
+	{
+		return go.CheckAddComponent<BehaviorController>();
+	}
+
+	public static CombatController GetCombatController(this GameObject go)
+	{
+		return go.CheckAddComponent<CombatController>();
+	}
+
+	public static EffectController GetEffectController(this GameObject go)
+	{
+		return go.CheckAddComponent<EffectController>();
+	}
+
+	public static FormationController GetFormationController(this GameObject go)
+	{
+		return go.CheckAddComponent<FormationController>();
+	}
+
+	public static MoveController GetMoveController(this GameObject go)
+	{
+		return go.CheckAddComponent<MoveController>();
+	}
 }

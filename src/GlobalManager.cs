@@ -85,4 +85,104 @@ public class GlobalManager : XSmartBehaviour
 	{
 		Debug.LogException(e);
 	}
+
+	// ---- battles ----
+
+	public BattleState currentBattleState;
+
+	public static CombatRandom combatRandom = new CombatRandom(0);
+
+	/// <summary>
+	/// Starts a battle of ps's "a_player" against its "b_player" (see BattleState) and enters the
+	/// Battle state.
+	/// </summary>
+	public void StartBattle(string battleType, JsonTree ps)
+	{
+		if (currentBattleState != null) Destroy(currentBattleState.gameObject);
+		currentBattleState = new GameObject("Battle").AddComponent<BattleState>();
+		currentBattleState.Init(battleType, ps);
+		GotoState("Battle", false, ps);
+	}
+
+	public List<GameObject> FindXObjects(FindParam param)
+	{
+		return currentBattleState.FindXObjects(param);
+	}
+
+	public List<GameObject> FindXObjectsByLineMode(string camp, TARGET_CAMP targetCamp, Vector3 pos, int radiusMin, int radiusMax, Predicate<GameObject> filter = null, int maxCount = 0, GameObject self = null)
+	{
+		return currentBattleState.FindXObjectsByLineMode(camp, targetCamp, pos, radiusMin, radiusMax, 0, filter, maxCount, self);
+	}
+
+	public List<GameObject> FindXObjectsByLineMode(string camp, TARGET_CAMP targetCamp, Vector3 pos, int radiusMin, int radiusMax, int near, Predicate<GameObject> filter, int maxCount, GameObject self)
+	{
+		return currentBattleState.FindXObjectsByLineMode(camp, targetCamp, pos, radiusMin, radiusMax, near, filter, maxCount, self);
+	}
+
+	/// <summary>
+	/// The first, middle and last rows (near to far) of an area from refPos.
+	/// </summary>
+	public Vector3 GetAreaFrontPoint(Vector3 attackDir, Vector3 refPos, float near, float far)
+	{
+		return GridManager.instance.GetAreaPoint(attackDir, refPos, near);
+	}
+
+	public Vector3 GetAreaCenterPoint(Vector3 attackDir, Vector3 refPos, float near, float far)
+	{
+		return GridManager.instance.GetAreaPoint(attackDir, refPos, (near + far) / 2);
+	}
+
+	public Vector3 GetAreaFarPoint(Vector3 attackDir, Vector3 refPos, float near, float far)
+	{
+		return GridManager.instance.GetAreaPoint(attackDir, refPos, far);
+	}
+
+	/// <summary>
+	/// The middle of the field's first row edge; positions are measured from it along the rows.
+	/// </summary>
+	public Vector3 GetMidLineOrigin()
+	{
+		return new Vector3(GridManager.instance.fieldWidth / 2, 0, 0);
+	}
+
+	/// <summary>
+	/// Camp "1" attacks towards +z, camp "2" towards -z.
+	/// </summary>
+	public static Vector3 GetAttackDirection()
+	{
+		return Vector3.forward;
+	}
+
+	public static Vector3 GetAttackDirection(GameObject go)
+	{
+		return GetCampAttackDirection(go);
+	}
+
+	public static Vector3 GetAttackDirection(Vector3 attackerPos, Vector3 refPos, string attackerCamp)
+	{
+		return attackerCamp == "1" ? Vector3.forward : Vector3.back;
+	}
+
+	public static Vector3 GetCampAttackDirection(GameObject go)
+	{
+		return GetAttackDirection(go.GetPosition(), go.GetPosition(), go.GetCombatController().camp);
+	}
+
+	public static bool IsPositiveAttackDirection(GameObject go)
+	{
+		return go.GetCombatController().camp == "1";
+	}
+
+	/// <summary>
+	/// The battlefield is flat.
+	/// </summary>
+	public static float GetHeight(float x, float z)
+	{
+		return 0;
+	}
+
+	public static int GetLayerMask(string layerName)
+	{
+		return 1 << LayerMask.NameToLayer(layerName);
+	}
 }

@@ -1,7 +1,14 @@
+using UnityEngine;
+
 /// <summary>
 /// Loads the game's resources; serverConfig holds the server's feature switches.
 /// </summary>
 public class ResourceManager
 {
 	public static JsonTree serverConfig = new JsonTree();
+
+	public static Material LoadMaterial(string path)
+	{
+		return Resources.Load<Material>(path);
+	}
 }

@@ -270,6 +270,7 @@ public class XMoveState : XBehaviorState
 			if (skillID != null) {
 				
 				OnMoveOver();
+				return;
 			}
 		}
 
@@ -1065,7 +1066,7 @@ public class XSkillExecuteState : XBehaviorState
 			// An unknown spot filter only logs; the result still reports success with no spots.
 			default:
 				Debug.LogError("target type is found spot, target filter config error, filterType:"
-				+ targetFilter + " skill id:" + skillProp.GetString("id"));
+				+ spotFilter + " skill id:" + skillProp.GetString("id"));
 				break;
 			}
 

@@ -89,6 +89,12 @@ public abstract class XObjectEffect : XEffect
 
 	protected GameObject gameObject;
 
+	protected GameObject m_gameObject { get { return gameObject; } }
+
+	protected GameObject m_obj { get { return gameObject; } }
+
+	protected GameObject target { get { return gameObject; } }
+
     protected JsonTree m_attackerNakedNcp;
 
     protected JsonTree m_attackerEcp;

@@ -1,0 +1,14 @@
+/// <summary>
+/// Dizzy: the unit is stunned for its time, then goes back to what it did.
+/// </summary>
+public class XDizzyState : XCompatibleState
+{
+	public XDizzyState(string name, BehaviorController ctrl) : base(name, ctrl)
+	{
+	}
+
+	protected override string clip
+	{
+		get { return "Stun"; }
+	}
+}
