@@ -107,15 +107,16 @@ public class BattleState : MonoBehaviour
 			foreach (GameObject unit in all) Wake(unit);
 			return;
 		}
+		if (m_over && (Time.time >= m_overTime || all.All(u => u.IsDead() || u.GetBehaviorController().currentStateName == "CombatOver")))
+		{
+			Finish();
+			return;
+		}
 		foreach (GameObject unit in all)
 		{
 			if (unit != null) unit.GetBehaviorController().Think();
 		}
-		if (m_over)
-		{
-			if (Time.time >= m_overTime || all.All(u => u.IsDead() || u.GetBehaviorController().currentStateName == "CombatOver")) Finish();
-			return;
-		}
+		if (m_over) return;
 		bool aStands = Stands(aPlayerFormation);
 		bool bStands = Stands(bPlayerFormation);
 		float maxTime = m_ps.GetFloat("max_battle_time");

@@ -198,7 +198,7 @@ public class CombatController : XObjectBehaviour
 		bool prepare = skill.prop.GetFloat("prepare_time") > 0;
 		if (!prepare) gameObject.GetAnimationController().Play(skill.prop.GetString("execute_action_id"));
 		skill.Use();
-		Debug.Log(gameObject.name + " uses " + skillID + " on " + target.name);
+		Debug.Log(gameObject.name + " uses " + skillID);
 		JsonTree cfg = JsonTree.Create("skillProp", skill.prop, "refPos", target.GetPosition());
 		return gameObject.GetBehaviorController().GotoState(prepare ? "SkillPrepare" : "SkillExecute", cfg) ? skill : null;
 	}

@@ -31,6 +31,7 @@ public class XCompatibleState : XBehaviorState
 		string fxID = state_ps.GetString("fx_id");
 		m_fxUID = string.IsNullOrEmpty(fxID) ? null : m_avatarCtrl.AddFX(gameObject, fxID);
 		m_overTime = GetTime() + keepTime;
+		Debug.Log(gameObject.name + " is " + name.TrimStart('_') + " for " + keepTime + " s");
 	}
 
 	public override void Update()
