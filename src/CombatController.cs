@@ -242,7 +242,7 @@ public class CombatController : XObjectBehaviour
 			bool magical = ctx.damageType == DAMAGE_TYPE.MAGICAL_ATTACK || ctx.damageType == DAMAGE_TYPE.MAGICAL_AND_HEAL;
 			float defense = cp.GetFloat(magical ? "magical_defense" : "physical_defense");
 			res.value = Stat(ctx.attackerNcp, ctx.attackerEcp, ctx.attackerEcpPercent, ctx.skillProp, "attack") * rate
-				* (1 - DamageObject.GetRate(defense, level, "defense_factor"));
+				* (1 - DamageObject.GetDefenseRate(defense, level));
 			critical = GlobalManager.combatRandom.value < DamageObject.GetCriticalRate(Stat(ctx.attackerNcp, ctx.attackerEcp, ctx.attackerEcpPercent, ctx.skillProp, "critical_attack"), level);
 			if (critical) res.value *= ConfigManager.formula.GetFloat("critical_damage", 1.5f);
 			res.value = Mathf.Max(1, Mathf.Round(res.value + ctx.addDmgValue));

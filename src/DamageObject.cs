@@ -1,12 +1,60 @@
-using UnityEngine;
-
 /// <summary>
-/// The damage formulas. A rate stat (critical, miss, blood absorb, heal output...) is worth
-/// value / (value + factor * level), with the factor from the "formula" config: the same stat is
-/// worth less against a higher level.
+/// A hit's damage. Its statics turn a fighter's ratings into rates, with the factors of the
+/// formula config: a rating counts against the level as value / (value + level * factor).
 /// </summary>
 public class DamageObject
 {
+	public static float GetAttackSpeed(float value)
+	{
+		return value / ConfigManager.formula.GetFloat("attack_speed_factor", 100f);
+	}
+
+	public static float GetHpRecoverRate(float value, int level)
+	{
+		return Rate(value, level, "hp_recover");
+	}
+
+	public static float GetRageRecoverRate(float value, int level)
+	{
+		return Rate(value, level, "rage_recover");
+	}
+
+	public static float GetCriticalRate(float value, int level)
+	{
+		return Rate(value, level, "critical");
+	}
+
+	public static float GetMissRate(float value, int level)
+	{
+		return Rate(value, level, "miss");
+	}
+
+	public static float GetBloodAbsorbRate(float value, int level)
+	{
+		return Rate(value, level, "blood_absorb");
+	}
+
+	public static float GetHealUpgradeRate(float value, int level)
+	{
+		return Rate(value, level, "heal_upgrade");
+	}
+
+	static float Rate(float value, int level, string name)
+	{
+		float k = level * ConfigManager.formula.GetFloat(name + "_factor", 100f);
+		return value + k > 0 ? value / (value + k) : 0f;
+	}
+
+	// ---- a hit in battle ----
+
+	/// <summary>
+	/// The share of a hit that defense takes off.
+	/// </summary>
+	public static float GetDefenseRate(float value, int level)
+	{
+		return Rate(value, level, "defense");
+	}
+
 	public static DamageContext GetDamageContext(AttackContext ctx)
 	{
 		DamageContext dmg;
@@ -23,49 +71,5 @@ public class DamageObject
 		dmg.directDmgValue = -1;
 		dmg.addDmgValue = 0;
 		return dmg;
-	}
-
-	public static float GetRate(float value, int level, string factor)
-	{
-		if (value <= 0) return 0;
-		return value / (value + ConfigManager.formula.GetFloat(factor) * Mathf.Max(1, level));
-	}
-
-	/// <summary>
-	/// The speed of attacks: attack_speed is a percent added to the normal speed.
-	/// </summary>
-	public static float GetAttackSpeed(float value)
-	{
-		return 1 + value / 100f;
-	}
-
-	public static float GetCriticalRate(float value, int level)
-	{
-		return GetRate(value, level, "critical_factor");
-	}
-
-	public static float GetMissRate(float value, int level)
-	{
-		return GetRate(value, level, "miss_factor");
-	}
-
-	public static float GetBloodAbsorbRate(float value, int level)
-	{
-		return GetRate(value, level, "blood_absorb_factor");
-	}
-
-	public static float GetHealUpgradeRate(float value, int level)
-	{
-		return GetRate(value, level, "heal_output_factor");
-	}
-
-	public static float GetHpRecoverRate(float value, int level)
-	{
-		return GetRate(value, level, "hp_recover_factor");
-	}
-
-	public static float GetRageRecoverRate(float value, int level)
-	{
-		return GetRate(value, level, "rage_recover_factor");
 	}
 }
