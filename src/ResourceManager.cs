@@ -7,6 +7,11 @@ public class ResourceManager
 {
 	public static JsonTree serverConfig = new JsonTree();
 
+	public static Material LoadMaterial(string path)
+	{
+		return Resources.Load<Material>(path);
+	}
+
 	/// <summary>
 	/// The texture at the path (a blank placeholder named after it when there is no picture).
 	/// </summary>
