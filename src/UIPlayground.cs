@@ -101,7 +101,7 @@ public class UIPlayground : XUI
     private void vbScaleAnimation()
     {
         JsonTree itemconfig = ConfigManager.GetConfig("item", "2001");
-        TimeSequence ts = gameObject.CheckAddComponent<TimeSequence>();
+        TimeSequence ts = xWidget<XViewBox>("vb").gameObject.CheckAddComponent<TimeSequence>();
         ts.Clear();
 
         XViewBox viewbox = xWidget<XViewBox>("vb");

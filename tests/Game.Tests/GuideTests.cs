@@ -21,6 +21,115 @@ public class GuideTests
 	}
 
 	[Fact]
+	public void GuideClickCoversTheTargetButtonAndClicksItThrough()
+	{
+		TestGame.Boot();
+		GameHost.Run("open PlaygroundUI");
+		JsonTree result = null;
+		UIGuideClick.ShowGuideUI(JsonTree.Create("ui", "PlaygroundUI", "widget_path", "play", "words", "guide_click_play", "is_force", true), e => result = e);
+		EngineHost.Frame();
+		Near(new Vector3(300, -200, 0), Find("GuideClickUI/Btn").transform.position);
+		Assert.Equal(0.5f, Find("GuideClickUI/ModalShade").GetComponent<UISprite>().color.a);
+		Near(new Vector3(300, -200, 0), Find("GuideClickUI/ModalShade/Highlight").transform.position);
+		Assert.Equal(80, Find("GuideClickUI/ModalShade/Highlight").GetComponent<UISprite>().width);
+		Assert.Equal("Tap here to play.", Text("GuideClickUI/Words"));
+		Near(new Vector3(300, -100, 0), Find("GuideClickUI/SayArea").transform.position);
+		Assert.True(Find("GuideClickUI").GetComponent<UIPanel>().depth > Find("PlaygroundUI").GetComponent<UIPanel>().depth);
+
+		GameHost.Run("click GuideClickUI/Btn");
+		Assert.False(UIMgr.instance.IsUIActive("GuideClickUI"));
+		Assert.False(result.GetBool("cancel"));
+		Assert.Equal("item_2001", Find("PlaygroundUI/vb/icon").GetComponent<UISprite>().spriteName);
+
+		UIGuideClick.ShowGuideUI(JsonTree.Create("ui", "PlaygroundUI", "widget_path", "no_such_button"), e => result = e);
+		EngineHost.Frame();
+		Assert.False(UIMgr.instance.IsUIActive("GuideClickUI"));
+		Assert.True(result.GetBool("cancel"));
+	}
+
+	[Fact]
+	public void HeroDialogShowsTheConfiguredHeroWithItsTipAndNextClosesIt()
+	{
+		TestGame.Boot();
+		int calls = 0;
+		UIGuideHeroDialog.Say(JsonTree.Create("hero_id", "bahamut", "camp", "2", "words", "guide_hero_talk", "action_id", "Win", "is_show_hero_intro", true), e => calls++);
+		EngineHost.Frame();
+		Assert.False(Find("HeroDialogUI/MyHero").activeSelf);
+		Assert.Equal("Bahamut", Text("HeroDialogUI/EnemyHeroName/name"));
+		Assert.Equal("Follow me into battle!", Text("HeroDialogUI/Words"));
+		GameObject model = GameObject.Find("ModelPreview_2/hero_bahamut");
+		Assert.Equal(Vector3.one * 1.5f, model.transform.localScale);
+		Assert.Equal("Win", Find("HeroDialogUI/EnemyHero").GetComponent<XModelPreviewer>().prefixAnimName);
+
+		Assert.Equal("[a336ed]Bahamut[-](Dragon King)", Text("HeroDialogUI/TipPanel/name"));
+		Assert.Equal("[a336ed]Epic[-]", Text("HeroDialogUI/TipPanel/HeroQuality"));
+		Assert.Equal("Front-line tank", Text("HeroDialogUI/TipPanel/position_desc"));
+		Assert.Equal("talent_tank", Find("HeroDialogUI/TipPanel/icon_talent").GetComponent<UISprite>().spriteName);
+		Assert.Equal("A dragon who guards the border.", Text("HeroDialogUI/TipPanel/desc"));
+		Assert.Equal("Undead Legion", Text("HeroDialogUI/TipPanel/camp"));
+		Assert.Equal("hero_bahamut", Find("HeroDialogUI/TipPanel/vb/icon").GetComponent<UISprite>().spriteName);
+		Assert.True(Find("HeroDialogUI/TipPanel").transform.position.x < -250);
+		EngineHost.Frames(10);
+		Near(new Vector3(-250, 100, 0), Find("HeroDialogUI/TipPanel").transform.position);
+
+		GameHost.Run("click HeroDialogUI/NextBtn");
+		Assert.False(UIMgr.instance.IsUIActive("HeroDialogUI"));
+		Assert.Equal(1, calls);
+	}
+
+	[Fact]
+	public void HeroDialogWithoutAHeroShowsTheFirstHeroOfTheBattlesFormation()
+	{
+		TestGame.Boot();
+		JsonTree team = JsonTree.Create("a1", JsonTree.Create("id", "archer"), "a2", JsonTree.Create("id", "warrior"));
+		PlaybackMgr.instance.StartPlayback("playback", JsonTree.Create("seed", 1, "a_player", JsonTree.Create("name", "a", "heros", team), "b_player", JsonTree.Create("name", "b", "heros", team.Clone())));
+		EngineHost.Frame();
+		UIGuideHeroDialog.Say(JsonTree.Create("camp", "1", "words", "guide_hero_talk"), e => { });
+		EngineHost.Frame();
+		Assert.True(Find("HeroDialogUI/MyHero").activeSelf);
+		Assert.False(Find("HeroDialogUI/EnemyHero").activeSelf);
+		Assert.False(Find("HeroDialogUI/TipPanel").activeSelf);
+		Assert.Equal("Warrior", Text("HeroDialogUI/MyHeroName/name"));
+		Assert.NotNull(GameObject.Find("ModelPreview_2/hero_warrior"));
+	}
+
+	[Fact]
+	public void PlaygroundPlayDrivesItsWidgetsOverFrames()
+	{
+		TestGame.Boot();
+		GameHost.Run("open PlaygroundUI");
+		Assert.Equal("10/100", Text("PlaygroundUI/XGrowProcessBar/value"));
+		Assert.Equal("1", Text("PlaygroundUI/XGrowProcessBar/level"));
+		GameHost.Run("click PlaygroundUI/play");
+		Assert.Equal(new[] { true, true, true, false, false }, Enumerable.Range(0, 5).Select(i => Find("PlaygroundUI/star/" + i).activeSelf));
+		Assert.Equal("1", Find("PlaygroundUI/star/0").GetComponent<UISprite>().spriteName);
+		Assert.NotNull(Find("PlaygroundUI/abcd/pointOfInterest"));
+		Transform vb = Find("PlaygroundUI/vb").transform;
+		Assert.True(vb.localScale.x > 2);
+		Assert.Equal("item_2001", Find("PlaygroundUI/vb/icon").GetComponent<UISprite>().spriteName);
+
+		EngineHost.Frames(15);
+		Assert.Equal(Vector3.one, vb.localScale);
+		Assert.Equal("vb_glow", Find("PlaygroundUI/vb/glow").GetComponent<UISprite>().spriteName);
+		EngineHost.Frames(10);
+		Assert.False(Find("PlaygroundUI/vb/glow").activeSelf);
+
+		GameHost.Run("click PlaygroundUI/XCheckbox");
+		Assert.True(Find("PlaygroundUI/XCheckbox/check").activeSelf);
+		EngineHost.Frames(40);
+		Assert.Equal("2", Text("PlaygroundUI/XGrowProcessBar/level"));
+		Assert.Equal("102/150", Text("PlaygroundUI/XGrowProcessBar/value"));
+		Assert.Equal("1254", Text("PlaygroundUI/counter"));
+		Assert.Equal(Enumerable.Range(0, 4).Select(i => Find("PlaygroundUI/layout_1/" + i).transform.position),
+			Enumerable.Range(0, 4).Select(i => Find("PlaygroundUI/skill_list/" + i).transform.position));
+
+		EngineHost.Frames(150);
+		Assert.Null(Find("PlaygroundUI/abcd/pointOfInterest"));
+		Assert.Equal(Enumerable.Range(0, 4).Select(i => Find("PlaygroundUI/layout_2/" + i).transform.position),
+			Enumerable.Range(0, 4).Select(i => Find("PlaygroundUI/skill_list/" + i).transform.position));
+	}
+
+	[Fact]
 	public void GuideDialogShowsTheWordsAndCallsBackOnClose()
 	{
 		TestGame.Boot();
