@@ -34,6 +34,21 @@ public class HeroController : XActorBehaviour, IEnumerable<JsonTree>
 			+ hero.GetFloat("hp") * f.GetFloat("combat_power_hp"));
 	}
 
+	// ---- achievements ----
+
+	/// <summary>
+	/// How many of the player's heroes have this "quality".
+	/// </summary>
+	public int GetHeroCountByQuality(int quality)
+	{
+		int count = 0;
+		foreach (JsonTree hero in this)
+		{
+			if (hero.GetInt("quality") == quality) count++;
+		}
+		return count;
+	}
+
 	// ---- hero info for the guide and the playground ----
 
 	/// <summary>
