@@ -44,4 +44,32 @@ public class DamageObject
 		float k = level * ConfigManager.formula.GetFloat(name + "_factor", 100f);
 		return value + k > 0 ? value / (value + k) : 0f;
 	}
+
+	// ---- a hit in battle ----
+
+	/// <summary>
+	/// The share of a hit that defense takes off.
+	/// </summary>
+	public static float GetDefenseRate(float value, int level)
+	{
+		return Rate(value, level, "defense");
+	}
+
+	public static DamageContext GetDamageContext(AttackContext ctx)
+	{
+		DamageContext dmg;
+		dmg.attacker = ctx.attacker;
+		dmg.attackerUID = ctx.attackerUID;
+		dmg.attackerID = ctx.attackerID;
+		dmg.attackerLevel = ctx.attackerLevel;
+		dmg.attackerNcp = ctx.attackerNakedNcp;
+		dmg.attackerEcp = ctx.effectEcp;
+		dmg.attackerEcpPercent = ctx.effectEcpPercent;
+		dmg.camp = ctx.camp;
+		dmg.damageType = ctx.skillProp.GetEnum<DAMAGE_TYPE>("damage_type");
+		dmg.skillProp = ctx.skillProp;
+		dmg.directDmgValue = -1;
+		dmg.addDmgValue = 0;
+		return dmg;
+	}
 }

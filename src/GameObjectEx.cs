@@ -11,6 +11,24 @@ public static class GameObjectEx
 		return c != null ? c : go.AddComponent<T>();
 	}
 
+	// ---- placing a unit ----
+
+	public static void SetPosition(this GameObject go, Vector3 pos)
+	{
+		go.transform.position = pos;
+	}
+
+	public static void LookAt(this GameObject go, GameObject target)
+	{
+		go.transform.LookAt(target.transform.position);
+	}
+
+	public static void SyncTransform(this GameObject go, GameObject from)
+	{
+		go.transform.position = from.transform.position;
+		go.transform.rotation = from.transform.rotation;
+	}
+
 	/// <summary>
 	/// The child at the path below go ("a/b"), as Transform.Find; null when there is none.
 	/// </summary>

@@ -79,4 +79,57 @@ public class HeroController : XActorBehaviour, IEnumerable<JsonTree>
 		}
 		return count;
 	}
+
+	// ---- hero info for the guide and the playground ----
+
+	/// <summary>
+	/// The grow points each hero level needs, from level 1 (config "hero_grow", by level).
+	/// </summary>
+	public static List<int> s_heroGrowList
+	{
+		get
+		{
+			List<int> list = new List<int>();
+			JsonTree grow = ConfigManager.GetConfig("hero_grow");
+			for (int level = 1; grow.ContainsKey(level.ToString()); level++)
+				list.Add(grow.GetSubJsonTree(level.ToString()).GetInt("grow"));
+			return list;
+		}
+	}
+
+	/// <summary>
+	/// The player's hero of that config id, or else the hero's config row.
+	/// </summary>
+	public JsonTree GetHeroByID(string heroID)
+	{
+		JsonTree cfg = ConfigManager.GetConfig("object", heroID);
+		foreach (JsonTree hero in this)
+		{
+			if (hero.GetString("id") == heroID)
+			{
+				if (hero.prototype == null)
+					hero.prototype = cfg;
+				return hero;
+			}
+		}
+		return cfg;
+	}
+
+	/// <summary>
+	/// The row of config "quality_level" for a quality level: its "quality".
+	/// </summary>
+	public static JsonTree QualityLevelToQuality(int qualityLevel)
+	{
+		return ConfigManager.GetConfig("quality_level", qualityLevel);
+	}
+
+	public static string QualityToName(int quality)
+	{
+		return Localization.Get("s_quality_" + quality);
+	}
+
+	public static string GetTalentSpriteName(JsonTree hero)
+	{
+		return "talent_" + hero.GetString("talent");
+	}
 }
