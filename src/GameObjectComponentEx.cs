@@ -86,4 +86,16 @@ public static class GameObjectComponentEx
 	{
 		return go.CheckAddComponent<GameCenterController>();
 	}
+
+	// ---- mail and lottery (issue 6) ----
+
+	public static MailController GetMailController(this GameObject go)
+	{
+		return go.CheckAddComponent<MailController>();
+	}
+
+	public static LotteryController GetLotteryController(this GameObject go)
+	{
+		return go.CheckAddComponent<LotteryController>();
+	}
 }

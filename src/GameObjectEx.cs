@@ -50,4 +50,17 @@ public static class GameObjectEx
 		if (head == null || slash < 0) return head;
 		return head.FindSubObject(path.Substring(slash + 1));
 	}
+
+	// ---- children and scale (issue 6) ----
+
+	public static System.Collections.Generic.IEnumerable<GameObject> GetSubObjects(this GameObject go)
+	{
+		foreach (Transform child in go.transform)
+			yield return child.gameObject;
+	}
+
+	public static void SetScale(this GameObject go, Vector3 scale)
+	{
+		go.transform.localScale = scale;
+	}
 }

@@ -240,4 +240,19 @@ public class UIMgr : MonoBehaviour
 	{
 		NGUIEx.RefreshTextKeys(gameObject);
 	}
+
+	// ---- helpers of the mail, lottery and get-hero screens (issue 6) ----
+
+	public static GameObject MutualActivate(GameObject parent, string childName)
+	{
+		return NGUIEx.MutualActivate(parent, childName);
+	}
+
+	/// <summary>
+	/// There is no audio here: the sound is only logged.
+	/// </summary>
+	public void PlaySound(string soundID)
+	{
+		Debug.Log("sound " + soundID);
+	}
 }

@@ -44,4 +44,24 @@ public class XList : MonoBehaviour
 		}
 		m_count = count;
 	}
+
+	// ---- scrolling (issue 6) ----
+
+	public enum AUTO_SCROLL_MODE
+	{
+		NONE,
+		FIRST,
+	}
+
+	public AUTO_SCROLL_MODE autoScrollMode;
+
+	/// <summary>
+	/// With FIRST, scrolls the list's scroll view back to its first item.
+	/// </summary>
+	public void UpdateScroll()
+	{
+		UIScrollView view = NGUITools.FindInParents<UIScrollView>(gameObject);
+		if (autoScrollMode == AUTO_SCROLL_MODE.FIRST && view != null)
+			view.ResetPosition();
+	}
 }

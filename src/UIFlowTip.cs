@@ -1,0 +1,57 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Rewards floating up from a point of the screen: one line a resource ("money", "diamond", "tw",
+/// "honor") and one an item of "item_list" ("id:count"), gone after a second.
+/// </summary>
+public class UIFlowTip : XUI
+{
+	static readonly string[] s_resources = { "money", "diamond", "tw", "honor" };
+
+	private UIFlowTip()
+	{
+		m_clickThrough = true;
+		isNeedGoBack = false;
+	}
+
+	protected override void OnShow(XEvent e)
+	{
+		base.OnShow(e);
+		JsonTree rewards = e.ps.GetSubJsonTree("rewards") ?? new JsonTree();
+		List<string> lines = new List<string>();
+		foreach (string res in s_resources)
+		{
+			if (rewards.GetInt(res) != 0)
+				lines.Add(Localization.Get("s_res_" + res) + " +" + rewards.GetInt(res));
+		}
+		foreach (ID_Count ic in JsonTree.ToID_CountArray(rewards.GetStringList("item_list")))
+		{
+			JsonTree item = ConfigManager.GetConfig("item", ic.id);
+			lines.Add(Localization.Get(item != null ? item.GetString("name") : ic.id) + " x" + ic.count);
+		}
+		XList list = xWidget<XList>("lines");
+		list.Resize(lines.Count);
+		for (int i = 0; i < lines.Count; i++)
+			list[i].GetComponent<UILabel>().text = lines[i];
+
+		EventDelegate.Callback onFinish = e.ps.GetObject("on_finish") as EventDelegate.Callback;
+		topFrame.transform.position = (Vector3)e.ps.GetObject("pos");
+		TweenPosition.Begin(topFrame, 1, topFrame.transform.localPosition + new Vector3(0, 100, 0)).SetOnFinished(delegate
+		{
+			CloseUI();
+			if (onFinish != null)
+				onFinish();
+		});
+	}
+
+	public static void FlowGetRewards(Vector3 worldPos, JsonTree rewards)
+	{
+		FlowGetRewards(worldPos, rewards, null);
+	}
+
+	public static void FlowGetRewards(Vector3 worldPos, JsonTree rewards, EventDelegate.Callback onFinish)
+	{
+		UIMgr.instance.ShowUI("FlowTipUI", JsonTree.Create("pos", worldPos, "rewards", rewards, "on_finish", onFinish), false);
+	}
+}
