@@ -122,6 +122,7 @@ public class UISaleItem : XUI
         // Unsellable items hide the unit-price panel, but the running total below is still set up.
         if (m_item.GetBool("can_sale"))
         {
+            xPriceObj.SetActive(true);
             xPriceObj.GetComponent<XItemPricePanel>().SetPrice(m_item);
         }
         else

@@ -54,9 +54,9 @@ public class XViewBox : MonoBehaviour
 				return;
 			}
 		}
-		List<string> items = reward.GetStringList("item_list");
-		if (items != null && items.Count >= 2)
-			SetItem(items[0], int.Parse(items[1]));
+		List<ID_Count> items = JsonTree.ToID_CountArray(reward.GetStringList("item_list"));
+		if (items.Count > 0)
+			SetItem(items[0].id, items[0].count);
 		else
 			Clear();
 	}
