@@ -12,7 +12,6 @@ public class UIFlowTip : XUI
 	private UIFlowTip()
 	{
 		m_clickThrough = true;
-		isNeedGoBack = false;
 	}
 
 	protected override void OnShow(XEvent e)
