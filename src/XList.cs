@@ -53,10 +53,10 @@ public class XList : MonoBehaviour
 		FIRST,
 	}
 
-	public AUTO_SCROLL_MODE autoScrollMode;
+	public AUTO_SCROLL_MODE autoScrollMode = AUTO_SCROLL_MODE.FIRST;
 
 	/// <summary>
-	/// With FIRST, scrolls the list's scroll view back to its first item.
+	/// Back to the list's start, in the scroll view that holds it (with FIRST).
 	/// </summary>
 	public void UpdateScroll()
 	{
