@@ -106,6 +106,7 @@ public class JsonTree : IEnumerable<KeyValuePair<string, object>>
 
 	object Find(string key)
 	{
+		if (key == null) return null;
 		object val;
 		if (m_dict.TryGetValue(key, out val)) return val;
 		int dot = key.IndexOf('.');

@@ -307,4 +307,19 @@ public class UIMgr : MonoBehaviour
 		fx.name = System.IO.Path.GetFileName(fxID);
 		Destroy(fx, duration);
 	}
+
+	// ---- helpers of the mail, lottery and get-hero screens (issue 6) ----
+
+	public static GameObject MutualActivate(GameObject parent, string childName)
+	{
+		return NGUIEx.MutualActivate(parent, childName);
+	}
+
+	/// <summary>
+	/// There is no audio here: the sound is only logged.
+	/// </summary>
+	public void PlaySound(string soundID)
+	{
+		Debug.Log("sound " + soundID);
+	}
 }

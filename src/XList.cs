@@ -45,13 +45,23 @@ public class XList : MonoBehaviour
 		m_count = count;
 	}
 
+	// ---- scrolling (issue 6) ----
+
+	public enum AUTO_SCROLL_MODE
+	{
+		NONE,
+		FIRST,
+	}
+
+	public AUTO_SCROLL_MODE autoScrollMode = AUTO_SCROLL_MODE.FIRST;
+
 	/// <summary>
-	/// Back to the list's start, in the scroll view that holds it.
+	/// Back to the list's start, in the scroll view that holds it (with FIRST).
 	/// </summary>
 	public void UpdateScroll()
 	{
 		UIScrollView view = NGUITools.FindInParents<UIScrollView>(gameObject);
-		if (view != null)
+		if (autoScrollMode == AUTO_SCROLL_MODE.FIRST && view != null)
 			view.ResetPosition();
 	}
 }

@@ -203,7 +203,7 @@ public class SocialTests : IDisposable
 			Reply(d, "/friend/takeAllStamina", "{\"res\":{\"count\":3}}");
 		});
 		FriendController f = Get<FriendController>();
-		List<string> tips = Shows("FlowTipUI", ps => ps.GetString("res_type") + " " + ps.GetInt("count"));
+		List<string> tips = Shows("FlowTipUI", ps => string.Join(",", ps.GetSubJsonTree("rewards").GetKeys().ConvertAll(k => k + " " + ps.GetInt("rewards." + k))));
 		List<string> messages = new List<string>();
 		Assert.True(Guide.IsNeedHandle("actor.friend.friendList"));
 		foreach (Action a in new Action[] { () => f.TakeStamina("u2", Cb), () => f.GiveStamina("u2", Cb), () => f.GiveAllStamina(Cb),
@@ -294,8 +294,8 @@ public class SocialTests : IDisposable
 	{
 		Login(d =>
 		{
-			Set(d, "items", "{\"scroll\":{\"count\":2},\"soul_3\":{\"count\":10}}");
-			Reply(d, "/memory/activate", "{\"props\":{\"money\":4000,\"items\":{\"scroll\":{\"count\":0}},\"hero\":{\"h1\":{\"quality\":1}}}}");
+			Set(d, "items", "{\"scroll\":2,\"soul_3\":10}");
+			Reply(d, "/memory/activate", "{\"props\":{\"money\":4000,\"items\":{\"scroll\":0},\"hero\":{\"h1\":{\"quality\":1}}}}");
 		});
 		List<string> shown = Shows("HeroQualityLevelupUI", ps => ps.GetString("hero.uid") + " " + ps.GetInt("old_quality") + "."
 			+ ps.GetInt("old_sub_quality") + ">" + ps.GetInt("new_quality") + "." + ps.GetInt("new_sub_quality"));
