@@ -39,11 +39,13 @@ public static class GameHost
 			return RunUI(parts);
 		case "gg":
 			return GGScreens.Run(line);
+		case "playback":
+			return Playback(parts);
 		case "quit":
 			EngineHost.Quit();
 			return null;
 		default:
-			return "commands: frames N, open <screen>, click <path>, input <path> <text>, show, quit";
+			return "commands: frames N, open <screen>, click <path>, input <path> <text>, show, playback <report file>, quit";
 		}
 	}
 
@@ -124,5 +126,20 @@ public static class GameHost
 		{
 			if (child.gameObject.activeSelf) ShowTree(child, indent + "  ", sb);
 		}
+	}
+
+	// ---- battles ----
+
+	/// <summary>
+	/// Replays the battle report in the file (a path, or a file next to the program).
+	/// </summary>
+	static string Playback(string[] parts)
+	{
+		string path = parts.Length > 1 ? parts[1] : "report.json";
+		if (!File.Exists(path)) path = Path.Combine(AppContext.BaseDirectory, path);
+		JsonTree report = File.Exists(path) ? JsonTree.Parse(File.ReadAllText(path)) : null;
+		if (report == null) return "usage: playback <report file>";
+		PlaybackMgr.instance.StartPlayback("playback", report);
+		return "playback started";
 	}
 }

@@ -98,6 +98,7 @@ public class GridManager
 	public void SetWantGo(GameObject go, int gridID)
 	{
 		m_want[gridID] = go;
+		Debug.Log(go.name + " walks to cell " + gridID % columns + "," + gridID / columns);
 	}
 
 	public void ClearWantGo(GameObject go, int gridID)
