@@ -36,6 +36,8 @@ public class CombatTests
 		return side.First(u => u != null && u.name.EndsWith(name));
 	}
 
+	static readonly string[] fighting = { "Alert", "AlertWait", "Move", "SkillExecute" };
+
 	static string State(GameObject unit)
 	{
 		return unit.GetBehaviorController().currentStateName;
@@ -117,6 +119,63 @@ public class CombatTests
 		float start = Time.time;
 		Until(() => State(warrior) != state, 200);
 		Assert.InRange(Time.time - start, 0.1f, 2.5f);
-		Assert.Contains(State(warrior), new[] { "Alert", "AlertWait", "Move", "SkillExecute" });
+		Assert.Contains(State(warrior), fighting);
+	}
+
+	static void Kill(GameObject unit)
+	{
+		DamageContext hit = new DamageContext();
+		hit.directDmgValue = unit.GetCombatController().GetHP();
+		CombatController.DoDamage(unit, hit, 1);
+	}
+
+	[Fact]
+	public void AFallenFighterLeavesACorpseOrRelivesWhereAllowed()
+	{
+		JsonTree report = Report(7);
+		report.SetBool("a_player.heros.a1.can_relive", true);
+		BattleState battle = Start(report);
+		GameObject warrior = Unit(battle.aPlayerFormation, "a1"), archer = Unit(battle.bPlayerFormation, "b3");
+		Vector3 archerAt = archer.GetPosition();
+		Kill(archer);
+		Kill(warrior);
+		Assert.Equal("Death", State(archer));
+		Assert.Contains("archer#b3 dies", TestGame.log);
+
+		Until(() => archer == null, 200);
+		Assert.True(archer == null);
+		List<GameObject> corpses = GlobalManager.instance.FindXObjectsByLineMode("1", TARGET_CAMP.CORPSE, archerAt, 1, 1);
+		Assert.Single(corpses);
+		Assert.Equal(archerAt, corpses[0].GetPosition());
+
+		Assert.Contains("warrior#a1 will relive", TestGame.log);
+		Until(() => State(warrior) != "Relive", 200);
+		Assert.Equal(warrior.GetCombatController().GetMaxHP(), warrior.GetCombatController().GetHP());
+		Assert.Equal("Alert", State(warrior));
+	}
+
+	[Fact]
+	public void ASleeperWakesWhenAnEnemyEntersItsAlerter()
+	{
+		JsonTree report = Report(7);
+		report.SetFloat("b_player.heros.b2.sleep_alert_radius", 2.5f);
+		BattleState battle = Start(report);
+		GameObject sleeper = Unit(battle.bPlayerFormation, "b2");
+		Assert.Equal("Sleep", State(sleeper));
+		Assert.NotNull(GameObject.Find("alerter of warrior#b2"));
+
+		Until(() => State(sleeper) != "Sleep", 600);
+		Assert.Contains(battle.aPlayerFormation, u => Vector3.Distance(u.GetPosition(), sleeper.GetPosition()) < 2.5f + GridManager.cellSize / 2);
+		Assert.Contains(State(sleeper), fighting);
+		EngineHost.Frame();
+		Assert.Null(GameObject.Find("alerter of warrior#b2"));
+	}
+
+	[Fact]
+	public void ASkillDescriptionShowsItsEffectValues()
+	{
+		TestGame.Boot();
+		JsonTree heal = JsonTree.Create("level", 3);
+		Assert.Equal("Adds 16 attack, 16 at most.", TagParser.instance.ParseSkillDesc(heal, "Adds {dmg_heal_power} attack, %dmg_heal_power% at most{note}."));
 	}
 }
