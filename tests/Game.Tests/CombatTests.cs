@@ -178,4 +178,126 @@ public class CombatTests
 		JsonTree heal = JsonTree.Create("level", 3);
 		Assert.Equal("Adds 16 attack, 16 at most.", TagParser.instance.ParseSkillDesc(heal, "Adds {dmg_heal_power} attack, %dmg_heal_power% at most{note}."));
 	}
+
+	class Step : IState
+	{
+		List<string> m_calls;
+		bool m_onlyToRelive;
+
+		public Step(string name, List<string> calls, bool onlyToRelive = false)
+		{
+			this.name = name;
+			m_calls = calls;
+			m_onlyToRelive = onlyToRelive;
+		}
+
+		public override void Start(JsonTree cfg) { base.Start(cfg); m_calls.Add("start " + name); }
+		public override void Restart(JsonTree cfg) { m_calls.Add("restart " + name); }
+		public override void End() { m_calls.Add("end " + name); }
+		public override void Pause() { base.Pause(); m_calls.Add("pause " + name); }
+		public override void Resume() { base.Resume(); m_calls.Add("resume " + name); }
+		public override bool CanTransferTo(string next, JsonTree ps) { return !m_onlyToRelive || next == "Relive"; }
+	}
+
+	[Fact]
+	public void TheStateMachineTransfersPausesAndResumes()
+	{
+		List<string> calls = new List<string>();
+		FSM<IState> fsm = new FSM<IState>();
+		foreach (string name in new[] { "Alert", "Dizzy", "Relive" }) fsm.AddState(new Step(name, calls));
+		fsm.AddState(new Step("Death", calls, true));
+		fsm.SetDefaultState("Alert");
+
+		fsm.GotoState("Alert");
+		fsm.GotoState("Dizzy", false, true, null);
+		fsm.ResumeLastState();
+		Assert.Equal(new[] { "start Alert", "pause Alert", "start Dizzy", "end Dizzy", "resume Alert" }, calls);
+
+		calls.Clear();
+		fsm.GotoState("Dizzy");
+		fsm.ResumeLastState();
+		fsm.GotoState("Alert");
+		fsm.GotoState("Alert", true, false, null);
+		Assert.Equal(new[] { "end Alert", "start Dizzy", "end Dizzy", "start Alert", "restart Alert", "end Alert", "start Alert" }, calls);
+
+		fsm.GotoState("Death");
+		Assert.False(fsm.GotoState("Alert"));
+		Assert.True(fsm.GotoState("Relive"));
+		Assert.Equal("Relive", fsm.current.name);
+		Assert.False(fsm.GotoState("Missing"));
+	}
+
+	static GameObject At(int x, int z)
+	{
+		GameObject go = new GameObject(x + "," + z);
+		go.transform.position = GridManager.instance.GetGridCenter(z * GridManager.columns + x);
+		return go;
+	}
+
+	[Fact]
+	public void TheGridCountsRowsAndFindsTheNextFreeCell()
+	{
+		TestGame.Boot();
+		GridManager grid = GridManager.instance = new GridManager();
+		GameObject self = At(2, 3), target = At(0, 10);
+		Assert.Equal(7, grid.GetGridZDistance(self.GetPosition(), target.GetPosition()));
+
+		FindGridResult next = grid.FindEmptyGridToGo(self, target, 1);
+		Assert.Equal(FIND_GRID_RESULT.FOUND, next.result);
+		Assert.Equal(4 * GridManager.columns + 2, next.grid_id);
+		grid.SetStandPos(At(2, 4));
+		Assert.Equal(4 * GridManager.columns + 1, grid.FindEmptyGridToGo(self, target, 1).grid_id);
+		grid.SetWantGo(At(0, 0), 4 * GridManager.columns + 1);
+		Assert.Equal(4 * GridManager.columns + 3, grid.FindEmptyGridToGo(self, target, 1).grid_id);
+		grid.SetStandPos(At(3, 4));
+		grid.SetStandPos(At(0, 4));
+		Assert.Equal(4 * GridManager.columns + 4, grid.FindEmptyGridToGo(self, target, 1).grid_id);
+		grid.SetStandPos(At(4, 4));
+		Assert.Equal(FIND_GRID_RESULT.NO_SPACE, grid.FindEmptyGridToGo(self, target, 1).result);
+		Assert.Equal(FIND_GRID_RESULT.ALREADY_IN_POSITION, grid.FindEmptyGridToGo(At(1, 7), target, 3).result);
+
+		grid.SetStandPos(self);
+		grid.SetStandPos(At(2, 2));
+		Assert.Equal(2 * GridManager.columns + 1, grid.FindEmptyGridNearby(self));
+	}
+
+	[Fact]
+	public void SearchesTakeUnitsByCampRowsAndOrder()
+	{
+		BattleState battle = Start(Report(7));
+		GameObject warrior = Unit(battle.aPlayerFormation, "a1");
+		GameObject b1 = Unit(battle.bPlayerFormation, "b1"), b2 = Unit(battle.bPlayerFormation, "b2"), b3 = Unit(battle.bPlayerFormation, "b3");
+		FindParam p = new FindParam();
+		p.Reset();
+		p.attackerCamp = "1";
+		p.attackerPos = warrior.GetPosition();
+		p.refPos = b1.GetPosition();
+		p.self = warrior;
+		p.near = 1;
+		p.far = 1;
+		Assert.Equal(new[] { b1, b2 }, GlobalManager.instance.FindXObjects(p));
+		p.far = 3;
+		p.filter = TARGET_FILTER_TYPE.FARTHEST;
+		Assert.Equal(new[] { b3, b2, b1 }, GlobalManager.instance.FindXObjects(p));
+		p.filter = TARGET_FILTER_TYPE.CLOSET;
+		p.num = 1;
+		Assert.Equal(new[] { b1 }, GlobalManager.instance.FindXObjects(p));
+		p.refPos = warrior.GetPosition();
+		p.num = 0;
+		Assert.Empty(GlobalManager.instance.FindXObjects(p));
+
+		p.Reset();
+		p.attackerCamp = "1";
+		p.self = warrior;
+		p.targetCamp = TARGET_CAMP.MY_TREAM;
+		Assert.Equal(2, GlobalManager.instance.FindXObjects(p).Count);
+		p.includeSelf = true;
+		p.formationTypes = new List<int> { 1, 3 };
+		Assert.Equal(new[] { "warrior#a1", "archer#a3" }, GlobalManager.instance.FindXObjects(p).Select(u => u.name));
+
+		Assert.Equal(new[] { b1, b2, b3 }, GlobalManager.instance.FindXObjectsByLineMode("1", TARGET_CAMP.ENEMY, b1.GetPosition(), 1, 3));
+		Assert.Equal(new[] { b1, b3 }, GlobalManager.instance.FindXObjectsByLineMode("1", TARGET_CAMP.ENEMY, b1.GetPosition(), 1, 3, 1, null, 0, null));
+		Assert.Equal(new[] { b2 }, GlobalManager.instance.FindXObjectsByLineMode("1", TARGET_CAMP.ENEMY, b1.GetPosition(), 1, 1, u => u != b1, 0, null));
+		Assert.Equal(6, GlobalManager.instance.FindXObjectsByLineMode("2", TARGET_CAMP.ENEMY_AND_SELF_TREAM, b1.GetPosition(), 1, 16).Count);
+	}
 }
