@@ -123,4 +123,16 @@ public static class GameObjectComponentEx
 	{
 		return go.CheckAddComponent<GameCenterController>();
 	}
+
+	// ---- the player's tasks ----
+
+	public static TaskController GetTaskController(this GameObject go)
+	{
+		return go.CheckAddComponent<TaskController>();
+	}
+
+	public static PayController GetPayController(this GameObject go)
+	{
+		return go.CheckAddComponent<PayController>();
+	}
 }
