@@ -2,9 +2,10 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// The unit's animations. Nothing is drawn: the clip lengths come from the "animation" config
-/// row of the unit's model (its "res_path"), and the clip's time runs on the unit's own clock,
-/// which stops while the unit is paused. Animation events fire at a point of the clip that plays.
+/// The unit's animations. Nothing is drawn or heard: the clip lengths come from the "animation"
+/// config row of the unit's model (its "res_path"), and the clip's time runs on the unit's own
+/// clock, which stops while the unit is paused. Animation events fire at a point of the clip that
+/// plays.
 /// </summary>
 public class AnimationController : XObjectBehaviour
 {
@@ -20,7 +21,6 @@ public class AnimationController : XObjectBehaviour
 	List<AnimationEvent> m_events = new List<AnimationEvent>();
 
 	public string currentClip { get; private set; }
-	public string currentSound { get; private set; }
 
 	JsonTree clips
 	{
@@ -54,7 +54,6 @@ public class AnimationController : XObjectBehaviour
 	public void Play(string anim, bool loop, JsonTree ps)
 	{
 		currentClip = anim;
-		currentSound = ps != null ? ps.GetString("sound") : null;
 		m_clipStart = m_time;
 	}
 
