@@ -137,4 +137,42 @@ public class GlobalManager : XSmartBehaviour
 		AddState(new CityState());
 		GotoState("UserPlatformLogin", false, null);
 	}
+
+	// ---- the 2D world under the screens, random numbers ----
+
+	static GameObject s_pressed2D;
+
+	/// <summary>
+	/// A tap at the point reaches the 2D object there (OnClick).
+	/// </summary>
+	public static void RayCast2DClick(Vector3 worldPos)
+	{
+		Collider2D hit = Physics2D.OverlapPoint(worldPos);
+		if (hit != null)
+			hit.gameObject.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+	}
+
+	/// <summary>
+	/// A press at the point reaches the 2D object there (OnPress), and its release the same object.
+	/// </summary>
+	public static void RayCast2DPress(Vector3 worldPos, bool isPress)
+	{
+		if (isPress)
+		{
+			Collider2D hit = Physics2D.OverlapPoint(worldPos);
+			s_pressed2D = hit != null ? hit.gameObject : null;
+		}
+		if (s_pressed2D != null)
+			s_pressed2D.SendMessage("OnPress", isPress, SendMessageOptions.DontRequireReceiver);
+		if (!isPress)
+			s_pressed2D = null;
+	}
+
+	/// <summary>
+	/// A random int from min to max, both included.
+	/// </summary>
+	public static int GetRandomRangeInt(int min, int max)
+	{
+		return UnityEngine.Random.Range(min, max + 1);
+	}
 }

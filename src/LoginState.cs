@@ -5,7 +5,8 @@ using UnityEngine;
 /// Logs the signed-in account in to the game server. The reply's "player" tree becomes the main
 /// actor: a GameObject with PropController holding the properties (its prototype the player's
 /// "actor_grow" row) and the account controllers. Once they have started, "main_player_create"
-/// fires and the game goes to "City". A failed login is reported and creates no actor.
+/// fires and the game goes to "City". A failed login is reported and creates no actor. A player
+/// without a nation first chooses one (SelectMainlandUI), and the login goes again with it.
 /// </summary>
 public class LoginState : GameState
 {
@@ -18,6 +19,8 @@ public class LoginState : GameState
 		JsonTree userInfo = GlobalManager.instance.userInfo;
 		JsonTree req = JsonTree.Create("userID", userInfo.GetString("userID"), "token", userInfo.GetString("token"),
 			"login_platform_id", userInfo.GetString("login_platform_id"));
+		req.SetString("mainland_id", PlayerPrefs.GetString("mainland_id"));
+		req.SetString("nation_id", PlayerPrefs.GetString("nation_id"));
 		GlobalManager.requestMgr.Request("/user/login", req, OnLogin, true, true);
 	}
 
@@ -33,7 +36,21 @@ public class LoginState : GameState
 		}
 		TimeMgr.instance.SyncServerTime(res.GetTime("server_time", System.DateTime.UtcNow));
 		GlobalDataMgr.instance.SetData(res.GetSubJsonTree("global_data"));
-		GlobalManager.instance.StartCoroutine(CreateMainActor(player));
+		if (string.IsNullOrEmpty(player.GetString("nation_id")))
+		{
+			UISelectMainland.Show(OnNationSelected);
+			return;
+		}
+		GlobalManager.instance.StartCoroutine(LoadingMgr.instance.Load(CreateMainActor(player), 1));
+	}
+
+	/// <summary>
+	/// A player without a nation has chosen one: the login goes again with it.
+	/// </summary>
+	void OnNationSelected()
+	{
+		UIMgr.instance.CloseUI("SelectMainlandUI");
+		GlobalManager.instance.GotoState("Login", false, null);
 	}
 
 	IEnumerator CreateMainActor(JsonTree player)

@@ -113,4 +113,12 @@ public static class NGUIEx
 		}
 		return active;
 	}
+
+	/// <summary>
+	/// Makes cb the one thing a press or a release on the object does.
+	/// </summary>
+	public static void SetPressListener(this GameObject go, UIEventListener.BoolDelegate cb)
+	{
+		UIEventListener.Get(go).onPress = cb;
+	}
 }

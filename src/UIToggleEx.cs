@@ -44,4 +44,13 @@ public class UIToggleEx : MonoBehaviour
 		if (notify && m_cb != null)
 			m_cb();
 	}
+
+	/// <summary>
+	/// Takes up the tabs as they are now, makes the named one current and calls the listener.
+	/// </summary>
+	public void SetTab(string tabName)
+	{
+		RefreshTab();
+		SetTab(tabName, true);
+	}
 }
