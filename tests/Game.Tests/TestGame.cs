@@ -20,7 +20,7 @@ public static class TestGame
 
 	public static GameObject Boot(bool freshPrefs = true)
 	{
-		string prefs = Path.Combine(Path.GetTempPath(), "game-tests-prefs.json");
+		string prefs = Path.Combine(Path.GetTempPath(), "game-tests-prefs-" + Environment.ProcessId + ".json");
 		if (freshPrefs) File.Delete(prefs);
 		EngineHost.playerPrefsPath = prefs;
 		if (freshPrefs) PlayerPrefs.DeleteAll();
