@@ -138,6 +138,15 @@ public class GlobalManager : XSmartBehaviour
 		GotoState("UserPlatformLogin", false, null);
 	}
 
+	// ---- the tutorial guide and the server's clock in the player's zone ----
+
+	public GuideMgr guideMgr = new GuideMgr();
+
+	public static DateTime serverLocalTime
+	{
+		get { return TimeMgr.instance.ServerHoursToLocalHours(serverUTCTime); }
+	}
+
 	// ---- the 2D world under the screens, random numbers ----
 
 	static GameObject s_pressed2D;

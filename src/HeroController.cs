@@ -3,7 +3,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// The player's heroes: the "hero" property, a tree of heroes by uid.
+/// The player's heroes: the "hero" property, a tree of heroes by uid (a hero without "uid" gets
+/// its key).
 /// </summary>
 public class HeroController : XActorBehaviour, IEnumerable<JsonTree>
 {
@@ -13,7 +14,10 @@ public class HeroController : XActorBehaviour, IEnumerable<JsonTree>
 		if (heros == null) yield break;
 		foreach (KeyValuePair<string, object> kv in heros)
 		{
-			if (kv.Value is JsonTree) yield return (JsonTree)kv.Value;
+			JsonTree hero = kv.Value as JsonTree;
+			if (hero == null) continue;
+			if (!hero.ContainsKey("uid")) hero.SetString("uid", kv.Key);
+			yield return hero;
 		}
 	}
 
@@ -32,5 +36,47 @@ public class HeroController : XActorBehaviour, IEnumerable<JsonTree>
 		return Mathf.RoundToInt(hero.GetFloat("atk") * f.GetFloat("combat_power_atk")
 			+ hero.GetFloat("def") * f.GetFloat("combat_power_def")
 			+ hero.GetFloat("hp") * f.GetFloat("combat_power_hp"));
+	}
+
+	// ---- heroes by uid, and the heroes not yet activated ----
+
+	public JsonTree GetHeroByUID(string heroUID)
+	{
+		return string.IsNullOrEmpty(heroUID) ? null : gameObject.GetPropController().GetSubJsonTree("hero." + heroUID);
+	}
+
+	/// <summary>
+	/// The hero rows of the "object" config (type "hero") that the player has no hero of and that
+	/// pass filter.
+	/// </summary>
+	public List<JsonTree> GetNoActivateHeros(System.Func<JsonTree, bool> filter)
+	{
+		HashSet<string> owned = new HashSet<string>();
+		foreach (JsonTree hero in this)
+		{
+			owned.Add(hero.GetString("id"));
+		}
+		List<JsonTree> heros = new List<JsonTree>();
+		foreach (KeyValuePair<string, object> kv in ConfigManager.GetConfig("object"))
+		{
+			JsonTree cfg = kv.Value as JsonTree;
+			if (cfg != null && cfg.GetString("type") == "hero" && !owned.Contains(kv.Key) && filter(cfg)) heros.Add(cfg);
+		}
+		return heros;
+	}
+
+	// ---- achievements ----
+
+	/// <summary>
+	/// How many of the player's heroes have this "quality".
+	/// </summary>
+	public int GetHeroCountByQuality(int quality)
+	{
+		int count = 0;
+		foreach (JsonTree hero in this)
+		{
+			if (hero.GetInt("quality") == quality) count++;
+		}
+		return count;
 	}
 }
