@@ -14,6 +14,8 @@ public static class XColorTable
 		case "green": return Color.green;
 		case "blue": return Color.blue;
 		case "black": return Color.black;
+		case "orange": return orange;
+		case "purple": return purple;
 		default: return Color.white;
 		}
 	}

@@ -1,22 +1,36 @@
 using UnityEngine;
 
 /// <summary>
-/// A progress bar that slides to its target value, the whole bar in one second.
+/// A progress bar (the UIProgressBar on its object) that slides to the value it is given, by
+/// speed (the whole bar) a second.
 /// </summary>
 public class XSmoothSlideBar : MonoBehaviour
 {
+	public float speed = 1f;
 	float m_target;
+
+	UIProgressBar bar
+	{
+		get { return GetComponent<UIProgressBar>(); }
+	}
+
+	/// <summary>
+	/// Shows the value at once.
+	/// </summary>
+	public void SetTargetValue(float value)
+	{
+		SetTargetValue(value, false);
+	}
 
 	public void SetTargetValue(float value, bool animate)
 	{
 		m_target = value;
 		if (!animate)
-			GetComponent<UIProgressBar>().value = value;
+			bar.value = value;
 	}
 
 	void Update()
 	{
-		UIProgressBar bar = GetComponent<UIProgressBar>();
-		bar.value = Mathf.MoveTowards(bar.value, m_target, Time.deltaTime);
+		bar.value = Mathf.MoveTowards(bar.value, m_target, speed * Time.deltaTime);
 	}
 }
