@@ -86,4 +86,9 @@ public static class GameObjectComponentEx
 	{
 		return go.CheckAddComponent<GameCenterController>();
 	}
+
+	public static WmlController GetWmlController(this GameObject go)
+	{
+		return go.CheckAddComponent<WmlController>();
+	}
 }

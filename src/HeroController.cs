@@ -33,4 +33,34 @@ public class HeroController : XActorBehaviour, IEnumerable<JsonTree>
 			+ hero.GetFloat("def") * f.GetFloat("combat_power_def")
 			+ hero.GetFloat("hp") * f.GetFloat("combat_power_hp"));
 	}
+
+	// ---- teams ----
+
+	/// <summary>
+	/// The heroes of a player's team (a tree keyed by hero uid), from the player's "hero" tree,
+	/// each with its "object" config row as prototype. A missing team gives no heroes.
+	/// </summary>
+	public static List<JsonTree> GetTeamHeros(JsonTree player, JsonTree team)
+	{
+		List<JsonTree> heros = new List<JsonTree>();
+		if (team == null) return heros;
+		foreach (KeyValuePair<string, object> kv in team)
+		{
+			JsonTree hero = player.GetSubJsonTree("hero." + kv.Key);
+			if (hero == null) continue;
+			if (hero.prototype == null) hero.prototype = ConfigManager.GetConfig("object", hero.GetString("id"));
+			heros.Add(hero);
+		}
+		return heros;
+	}
+
+	public static int GetTeamCombatPower(List<JsonTree> heros)
+	{
+		int power = 0;
+		foreach (JsonTree hero in heros)
+		{
+			power += GetCombatPower(hero);
+		}
+		return power;
+	}
 }

@@ -560,4 +560,19 @@ public class JsonTree : IEnumerable<KeyValuePair<string, object>>
 			sb.Append(JsonSerializer.Serialize(val.ToString()));
 		}
 	}
+
+	// ---- the world-map league ----
+
+	/// <summary>
+	/// The sum of the counts of an object of counts by id, e.g. {"f1":2,"f2":3} gives 5.
+	/// </summary>
+	public int GetIDCountObjCount()
+	{
+		int count = 0;
+		foreach (var kv in m_dict)
+		{
+			count += Convert.ToInt32(kv.Value, CultureInfo.InvariantCulture);
+		}
+		return count;
+	}
 }

@@ -53,6 +53,7 @@ public class LoginState : GameState
 		actor.AddComponent<MainActorController>();
 		actor.AddComponent<PlayerLocalStorageController>();
 		actor.AddComponent<PropertyCDController>();
+		actor.AddComponent<WmlController>();
 		yield return null;
 		GlobalManager.instance.eventService.FireEvent("main_player_create");
 		GlobalManager.instance.GotoState("City", false, null);
