@@ -193,6 +193,59 @@ public class WmlController : XActorBehaviour
 		if (IsCanTakeWmlPower(record)) Request("wml/takeWmlPower", JsonTree.Create("record_uid", record.GetString("uid")), cb);
 	}
 
+	// ---- combat ----
+
+	GameObject m_attacker;
+	GameObject m_opponent;
+	string m_targetID;
+	string m_teamUID;
+
+	/// <summary>
+	/// Fights the team of the player teamUID (the target or one of its league) with the heroes
+	/// of team, as the arena does: "wml/startCombat" answers with the opponent ("b_player",
+	/// its "heros" to fight) and the battle's "seed"; at the battle's end "wml/endCombat" tells
+	/// the result, and the game goes back to the city.
+	/// </summary>
+	public void StartCombat(JsonTree team, string targetID, string teamUID)
+	{
+		m_targetID = targetID;
+		m_teamUID = teamUID;
+		JsonTree req = JsonTree.Create("team", team, "target_id", targetID, "uid", teamUID);
+		GlobalManager.requestMgr.Request("wml/startCombat", req, delegate(string url, JsonTree rq, string error, JsonTree res)
+		{
+			JsonTree heros = new JsonTree();
+			foreach (KeyValuePair<string, object> kv in team)
+			{
+				JsonTree hero = props.GetSubJsonTree("hero." + kv.Key);
+				if (hero != null) heros.SetSubJsonTree(kv.Key, hero.Clone());
+			}
+			if (m_attacker) Destroy(m_attacker);
+			if (m_opponent) Destroy(m_opponent);
+			m_attacker = ObjectBuilder.CreateEmptyActor(ACTOR_LIFE.DONT_DELETE, JsonTree.Create("name", props.GetString("name"), "heros", heros));
+			m_opponent = ObjectBuilder.CreateEmptyActor(ACTOR_LIFE.DONT_DELETE, res.GetSubJsonTree("b_player") ?? new JsonTree());
+			GlobalManager.instance.StartBattle("wml", JsonTree.Create(
+				"a_player", m_attacker,
+				"b_player", m_opponent,
+				"seed", res.GetObject("seed"),
+				"max_battle_time", ConfigManager.misc.GetInt("wml_max_battle_time"),
+				"on_over", new XEventHandler(OnCombatOver)));
+		});
+	}
+
+	void OnCombatOver(XEvent ev)
+	{
+		string result = ev.ps.GetObject("winner") as GameObject == m_attacker ? "success" : "fail";
+		JsonTree req = JsonTree.Create("result", result, "seed", GlobalManager.instance.currentBattleState.combatSeed,
+			"target_id", m_targetID, "uid", m_teamUID, "seq", CombatVerifyMgr.instance.GetCombatSequence());
+		GlobalManager.requestMgr.Request("wml/endCombat", req, delegate(string url, JsonTree rq, string error, JsonTree res)
+		{
+			Destroy(m_attacker);
+			Destroy(m_opponent);
+			CityMgr.instance.EnterCity();
+			UIMgr.instance.ShowMessage(error != "ok" ? error : "s_wml_combat_" + result);
+		}, true, true);
+	}
+
 	void Request(string url, JsonTree req, EventDelegate.Callback cb)
 	{
 		GlobalManager.requestMgr.Request(url, req, delegate(string u, JsonTree rq, string error, JsonTree res)
