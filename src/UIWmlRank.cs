@@ -191,11 +191,11 @@ public class UIWmlRank : XUI
 			GlobalManager.requestMgr.Request("wml/getRankList", JsonTree.Create(
 				"rank_name", m_rankName
 			), (url, req, error, ret)=>{
-				if(m_rankList.ContainsKey(m_rankName))
+				if(m_rankList.ContainsKey(req.GetString("rank_name")))
 				{
-					m_rankList[m_rankName] = ret.GetSubJsonTreeList("rank");
+					m_rankList[req.GetString("rank_name")] = ret.GetSubJsonTreeList("rank");
 				}else{
-					m_rankList.Add(m_rankName, ret.GetSubJsonTreeList("rank"));
+					m_rankList.Add(req.GetString("rank_name"), ret.GetSubJsonTreeList("rank"));
 				}
 				// The reply can arrive after the screen closed; redraw only while it is shown.
 				if(IsActive())
