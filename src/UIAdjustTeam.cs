@@ -76,7 +76,8 @@ public class UIAdjustTeam : XUI
 			string uid = kv.Key;
 			JsonTree hero = (JsonTree)kv.Value;
 			GameObject row = list[i++].gameObject;
-			row.GetWidget<UILabel>("name").text = Localization.Get(hero.GetString("name") ?? hero.GetString("id"));
+			if (hero.prototype == null) hero.prototype = ConfigManager.GetConfig("object", hero.GetString("id"));
+			row.GetWidget<UILabel>("name").text = Localization.Get(hero.GetString("name"));
 			row.GetWidget<UILabel>("power").text = HeroController.GetCombatPower(hero).ToString();
 			row.FindSubObject("selected").SetActive(s_team.ContainsKey(uid));
 			row.FindSubObject("dead").SetActive(IsDead(uid));

@@ -3,7 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// A team's heroes at a glance (SimpleHeroListUI): a row per hero with its name, and its level
-/// and power where asked. The last hiddenCount heroes show only as hidden.
+/// and power where asked. The last hiddenCount heroes show only as hidden. Nothing is drawn, so
+/// refWidget, the widget it would be placed by, is not used.
 /// </summary>
 public class UISimpleHeroList : XUI
 {
