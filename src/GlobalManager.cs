@@ -32,6 +32,7 @@ public class GlobalManager : XSmartBehaviour
 	{
 		s_instance = this;
 		eventService = gameObject.AddComponent<EventController>();
+		StartCameras();
 	}
 
 	protected override void OnStart()
@@ -236,5 +237,32 @@ public class GlobalManager : XSmartBehaviour
 		AddState(new LoginState());
 		AddState(new CityState());
 		GotoState("UserPlatformLogin", false, null);
+	}
+
+	// ---- the tutorial guide and the server's clock in the player's zone ----
+
+	public GuideMgr guideMgr = new GuideMgr();
+
+	public static DateTime serverLocalTime
+	{
+		get { return TimeMgr.instance.ServerHoursToLocalHours(serverUTCTime); }
+	}
+
+	// ---- cameras ----
+
+	public static Camera uiCamera;
+
+	/// <summary>
+	/// The UI's camera: orthographic, one unit a pixel, seeing only the UI layer. (The scene's,
+	/// mainCamera, comes with the city.)
+	/// </summary>
+	void StartCameras()
+	{
+		GameObject ui = new GameObject("UICamera");
+		ui.layer = LayerMask.NameToLayer("UI");
+		uiCamera = ui.AddComponent<Camera>();
+		uiCamera.orthographic = true;
+		uiCamera.orthographicSize = Screen.height / 2f;
+		uiCamera.cullingMask = 1 << ui.layer;
 	}
 }

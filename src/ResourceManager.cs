@@ -11,4 +11,12 @@ public class ResourceManager
 	{
 		return Resources.Load<Material>(path);
 	}
+
+	/// <summary>
+	/// The texture at the path (a blank placeholder named after it when there is no picture).
+	/// </summary>
+	public static Texture LoadTexture(string path)
+	{
+		return Resources.Load<Texture>(path);
+	}
 }

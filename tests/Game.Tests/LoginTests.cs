@@ -89,7 +89,7 @@ public class LoginTests : IDisposable
 		Login(d => Reply(d, "/actor/sync", "{\"props\":{\"level\":10,\"vip_level\":2,\"new_act_count\":0}}"));
 		GuideController guide = GlobalManager.main_actor.GetGuideController();
 		Assert.True(guide.IsNeedHandle("new_act"));
-		Assert.False(guide.IsNeedHandle("actor"));
+		Assert.False(guide.IsNeedHandle("actor.friend"));
 		List<string> shown = new List<string>();
 		foreach (string ui in new[] { "LevelUpUI", "VIPLevelUpUI" })
 		{
@@ -103,7 +103,7 @@ public class LoginTests : IDisposable
 		Assert.Contains("VIPLevelUpUI 1>2", shown);
 		Assert.True(Shown("LevelUpUI") && Shown("VIPLevelUpUI"));
 		Assert.Equal("SetLevel 10", TalkingDataGA.calls[TalkingDataGA.calls.Count - 1]);
-		Assert.True(guide.IsNeedHandle("actor"));
+		Assert.True(guide.IsNeedHandle("actor.friend"));
 		Assert.False(guide.IsNeedHandle("new_act"));
 		Assert.Equal("Lv 10", Text("MainUI/portrait_area/level"));
 		Assert.Equal("2", Text("MainUI/VipArea/vip_level"));
