@@ -147,4 +147,9 @@ public static class GameObjectComponentEx
 	{
 		return go.CheckAddComponent<LotteryController>();
 	}
+
+	public static WmlController GetWmlController(this GameObject go)
+	{
+		return go.CheckAddComponent<WmlController>();
+	}
 }

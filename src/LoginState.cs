@@ -81,6 +81,7 @@ public class LoginState : GameState
 		actor.AddComponent<NotificationController>();
 		actor.AddComponent<GameCenterController>();
 		actor.AddComponent<PayController>();
+		actor.AddComponent<WmlController>();
 		yield return null;
 		GlobalManager.instance.eventService.FireEvent("main_player_create");
 		GlobalManager.instance.GotoState("City", false, null);
