@@ -49,6 +49,9 @@ public class ObjectBuilder
 		go.transform.position = pos;
 		go.transform.rotation = orientation;
 		go.AddComponent<SphereCollider>().radius = unitRadius;
+		GameObject model = new GameObject("model");
+		model.transform.parent = go.transform;
+		model.AddComponent<SkinnedMeshRenderer>().material = ResourceManager.LoadMaterial(config.GetString("res_path"));
 
 		PropController props = go.GetPropController();
 		props.props = prop;

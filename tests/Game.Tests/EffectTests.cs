@@ -1,0 +1,142 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class EffectTests
+{
+	/// <summary>
+	/// A playback battle of a warrior, priest and archer against two warriors and an archer, all
+	/// level 5. Asleep (the default), the units stand still and only the test's effects and hits
+	/// act on them.
+	/// </summary>
+	static BattleState Start(bool asleep = true, Action<JsonTree> edit = null)
+	{
+		JsonTree report = JsonTree.Parse("{\"seed\": 7, \"a_player\": {\"name\": \"a\", \"heros\": {\"a1\": {\"id\": \"warrior\"}, \"a2\": {\"id\": \"priest\"}, \"a3\": {\"id\": \"archer\"}}},"
+			+ " \"b_player\": {\"name\": \"b\", \"heros\": {\"b1\": {\"id\": \"warrior\"}, \"b2\": {\"id\": \"warrior\"}, \"b3\": {\"id\": \"archer\"}}}}");
+		foreach (string side in new[] { "a_player", "b_player" })
+		{
+			foreach (var hero in report.GetSubJsonTree(side + ".heros"))
+			{
+				((JsonTree)hero.Value).SetInt("level", 5);
+				if (asleep) ((JsonTree)hero.Value).SetFloat("sleep_alert_radius", 0.1f);
+			}
+		}
+		if (edit != null) edit(report);
+		TestGame.Boot();
+		PlaybackMgr.instance.StartPlayback("playback", report);
+		EngineHost.Frame();
+		return GlobalManager.instance.currentBattleState;
+	}
+
+	static GameObject Unit(string name)
+	{
+		BattleState battle = GlobalManager.instance.currentBattleState;
+		return battle.aPlayerFormation.Concat(battle.bPlayerFormation).First(u => u != null && u.name.EndsWith("#" + name));
+	}
+
+	/// <summary>
+	/// Adds the effect as a skill of from's would: with from's stats and its first skill.
+	/// </summary>
+	static string Add(GameObject from, GameObject to, string effectID, bool mustBeHit = true)
+	{
+		CombatController cc = from.GetCombatController();
+		PropController pc = from.GetPropController();
+		JsonTree skill = cc.GetSkillProp(pc.GetSubJsonTree("skill").First().Key);
+		return EffectBuilder.AddXObjectEffect(from, to, effectID, skill, cc.camp, pc.GetString("id"), pc.GetString("uid"),
+			cc.GetNakedCp(), cc.GetEcp(), cc.GetEcpPercent(), pc.GetInt("level"), mustBeHit);
+	}
+
+	static DamageCalContext Hit(GameObject from, GameObject to, int value, DAMAGE_TYPE type = DAMAGE_TYPE.PHYSICAL_ATTACK)
+	{
+		DamageContext hit = new DamageContext();
+		hit.attacker = from;
+		hit.damageType = type;
+		hit.directDmgValue = value;
+		return CombatController.DoDamage(to, hit, 1);
+	}
+
+	/// <summary>
+	/// Runs frames until done, after those an added effect takes to start.
+	/// </summary>
+	static void Until(Func<bool> done, int maxFrames = 300)
+	{
+		EngineHost.Frames(4);
+		for (int i = 0; i < maxFrames && !done(); i++) EngineHost.Frame();
+	}
+
+	static int HP(GameObject unit)
+	{
+		return unit.GetCombatController().GetHP();
+	}
+
+	static float Stat(GameObject unit, string key)
+	{
+		return unit.GetCombatController().GetCombatProps().GetFloat(key);
+	}
+
+	static int Count(GameObject unit, string effectID)
+	{
+		return unit.GetEffectController().GetEffectCount(effectID);
+	}
+
+	[Fact]
+	public void NumericEffectsChangeStatsAndSkillsForTheirTime()
+	{
+		Start();
+		GameObject a1 = Unit("a1"), b1 = Unit("b1"), b2 = Unit("b2");
+		Hit(a1, b1, 100);
+		foreach (string id in new[] { "atk_up", "armor_down", "hp_up", "atk_forever" }) Add(a1, b1, id);
+		Add(a1, b2, "steal_atk");
+		Add(a1, a1, "add_slash_power");
+		Add(a1, a1, "slow_slash");
+		EngineHost.Frames(4);
+		Assert.Equal(42 + 20 + 5, Stat(b1, "attack"));
+		Assert.Equal(12, Stat(b1, "physical_defense"));
+		Assert.Equal(370, HP(b1));
+		Assert.Equal(37, Stat(b2, "attack"));
+		Assert.Equal(47, Stat(a1, "attack"));
+		JsonTree slash = a1.GetCombatController().GetSkillProp("slash");
+		Assert.Equal(30, slash.GetFloat("e_cp.attack"));
+		Assert.Equal(5, slash.GetFloat("cd"));
+		EngineHost.Frames(20);
+		Assert.Equal(42 - 8.4f, Stat(b2, "attack"), 3);
+		Until(() => Count(b1, "atk_up") == 0);
+		EngineHost.Frames(20);
+		Assert.Equal(42 + 5, Stat(b1, "attack"));
+		Assert.Equal(24, Stat(b1, "physical_defense"));
+		Assert.Equal(370, HP(b1));
+		Assert.Equal(42, Stat(b2, "attack"));
+		Assert.Equal(42, Stat(a1, "attack"));
+		Assert.Equal(0, slash.GetFloat("e_cp.attack"));
+		Assert.Equal(1.2f, slash.GetFloat("cd"));
+
+		SkillObject skill = a1.GetCombatController().GetSkillObject("slash");
+		string uid = skill.AddEffect(a1, "slash", 5, "slash_power");
+		Assert.Equal(0.5f, slash.GetFloat("e_cp_p.attack"));
+		skill.RemoveEffect(uid);
+		Assert.Equal(0, slash.GetFloat("e_cp_p.attack"));
+
+		TestGame.log.Clear();
+		Add(a1, b1, "no_heal");
+		Add(a1, b1, "poison");
+		EngineHost.Frames(4);
+		HealContext heal = new HealContext();
+		heal.attackerNcp = a1.GetCombatController().GetNakedCp();
+		Assert.Equal(0, CombatController.DoHeal(b1, heal, 1).cureValue);
+		Until(() => Count(b1, "poison") == 0);
+		Assert.Equal(2, TestGame.log.Count(l => l.StartsWith("warrior#a1 hits warrior#b1")));
+		Until(() => Count(b1, "no_heal") == 0);
+		Add(a1, b1, "regen");
+		Until(() => Count(b1, "regen") == 0);
+		Assert.Equal(2, TestGame.log.Count(l => l.StartsWith("warrior#a1 heals warrior#b1")));
+
+		Hit(a1, b2, 300);
+		Add(a1, b1, "execute");
+		Add(a1, b2, "execute");
+		EngineHost.Frames(6);
+		Assert.False(b1.IsDead());
+		Assert.True(b2.IsDead());
+	}
+}
