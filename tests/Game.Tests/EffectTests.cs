@@ -139,4 +139,40 @@ public class EffectTests
 		Assert.False(b1.IsDead());
 		Assert.True(b2.IsDead());
 	}
+
+	[Fact]
+	public void DamageModifiersChangeTheHitsTheUnitTakes()
+	{
+		Start();
+		GameObject a1 = Unit("a1"), a2 = Unit("a2"), a3 = Unit("a3"), b1 = Unit("b1"), b2 = Unit("b2"), b3 = Unit("b3");
+		Add(b1, a1, "double_hurt");
+		Add(b1, a1, "mana_surge");
+		Add(b3, a2, "mirror");
+		Add(b2, a3, "thorns");
+		Add(b1, b1, "dunji");
+		EngineHost.Frames(4);
+
+		Assert.Equal(20, Hit(b1, a1, 10).value);
+		Assert.Contains("flow_mutil_physical_dmg X2", a1.GetAvatarController().flowTexts);
+		Hit(b3, a2, 40);
+		Assert.Equal(300, HP(a2));
+		Assert.Equal(240, HP(b3));
+		Add(b3, b3, "drain_shield");
+		EngineHost.Frames(4);
+		Hit(a1, b3, 30);
+		Assert.Equal(240 + 15, HP(b3));
+		Hit(b2, a3, 10);
+		Assert.Contains(TestGame.log, l => l.StartsWith("archer#a3 ") && l.Contains(" warrior#b2"));
+
+		Assert.Equal(15, Hit(a1, b1, 30).value);
+		Until(() => Count(b1, "dunji") == 0);
+		Assert.Equal(new[] { "fx_rebound", "fx_strike" }, b1.GetAvatarController().fxIDs);
+		Assert.Contains(TestGame.log, l => l.StartsWith("warrior#b1 hits warrior#a1 for 64"));
+		Assert.Contains("warrior#a1 is Dizzy for 1 s", TestGame.log);
+		Assert.Equal(2, TestGame.log.Count(l => l.StartsWith("warrior#a1 hits") && l.Contains(" warrior#b1 ")));
+
+		Add(b2, b2, "zenghen");
+		Until(() => Count(b2, "zenghen") == 0);
+		Assert.Equal(1, Count(b2, "atk_up"));
+	}
 }
