@@ -66,6 +66,27 @@ public class EffectTests
 		for (int i = 0; i < maxFrames && !done(); i++) EngineHost.Frame();
 	}
 
+	/// <summary>
+	/// The hits (or misses) from's name deals to's name in the log.
+	/// </summary>
+	static int Hits(GameObject from, GameObject to)
+	{
+		return TestGame.log.Count(l => l.StartsWith(from.name + " ") && (l.Contains(" hits ") || l.Contains(" misses ")) && l.Contains(" " + to.name));
+	}
+
+	/// <summary>
+	/// Moves unit in front of target, as a skill attaching "blink" to it does.
+	/// </summary>
+	static void Blink(GameObject unit, GameObject target)
+	{
+		AttackContext ctx = new AttackContext();
+		ctx.skillProp = unit.GetCombatController().GetSkillProp("slash");
+		ctx.camp = unit.GetCombatController().camp;
+		ctx.targets = new List<GameObject> { target };
+		EffectBuilder.AddXObjectEffect(unit, unit, ctx, "blink");
+		EngineHost.Frames(4);
+	}
+
 	static int HP(GameObject unit)
 	{
 		return unit.GetCombatController().GetHP();
@@ -174,5 +195,33 @@ public class EffectTests
 		Add(b2, b2, "zenghen");
 		Until(() => Count(b2, "zenghen") == 0);
 		Assert.Equal(1, Count(b2, "atk_up"));
+	}
+
+	[Fact]
+	public void AreaEffectsStrikeTheUnitsAroundTheirUnit()
+	{
+		Start();
+		GameObject a1 = Unit("a1"), b1 = Unit("b1"), b2 = Unit("b2"), b3 = Unit("b3");
+		Blink(a1, b1);
+		Hit(b1, a1, 100);
+		TestGame.log.Clear();
+		Add(a1, a1, "fire_ring");
+		EngineHost.Frames(30);
+		Assert.Equal(new[] { 1, 1, 0 }, new[] { b1, b2, b3 }.Select(u => Hits(a1, u)));
+		Assert.Single(TestGame.log, l => l.StartsWith("warrior#a1 heals warrior#a1"));
+		Assert.Equal(2, GlobalManager.instance.FindXObjectsByLineMode("1", TARGET_CAMP.CORPSE, a1.GetPosition(), 1, 1).Count);
+		a1.GetEffectController().RemoveAllEffect();
+
+		TestGame.log.Clear();
+		Add(a1, a1, "pulse");
+		Until(() => Count(a1, "pulse") == 0);
+		Assert.Equal(new[] { 3, 3, 0 }, new[] { b1, b2, b3 }.Select(u => Hits(a1, u)));
+
+		TestGame.log.Clear();
+		Add(a1, a1, "ghost_fire");
+		EngineHost.Frames(4);
+		Assert.Equal(new[] { 1, 1, 0 }, new[] { b1, b2, b3 }.Select(u => Count(u, "armor_down")));
+		Until(() => Count(a1, "ghost_fire") == 0);
+		Assert.Equal(new[] { 2, 2, 0 }, new[] { b1, b2, b3 }.Select(u => Hits(a1, u)));
 	}
 }
