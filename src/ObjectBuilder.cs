@@ -69,9 +69,15 @@ public class ObjectBuilder
 		return go;
 	}
 
+	/// <summary>
+	/// Calls cb with the unit once it is ready (the next frame, when its components have
+	/// started), or at once with null when it cannot be built.
+	/// </summary>
 	public void CreateXObjectAndCallback(GameObject master, JsonTree prop, Vector3 pos, Quaternion orientation, XOBJECT_CREATE_CB cb)
 	{
-		cb(CreateXObject(prop, pos, orientation));
+		GameObject go = CreateXObject(prop, pos, orientation);
+		if (go == null) cb(null);
+		else go.GetBehaviorController().NextFrame(e => cb(go));
 	}
 
 	public void DestroyXObject(GameObject go)

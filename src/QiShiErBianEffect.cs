@@ -42,7 +42,7 @@ public class QiShiErBianEffect : XObjectEffect {
             return;
         }
 
-        if (GlobalManager.combatRandom.Range(0f, 1f) < m_summonSuccessRate) {
+        if (GlobalManager.combatRandom.Range(0f, 1f) >= m_summonSuccessRate) {
             return;
         }
 

@@ -39,11 +39,11 @@ public class EffectTests
 	/// <summary>
 	/// Adds the effect as a skill of from's would: with from's stats and its first skill.
 	/// </summary>
-	static string Add(GameObject from, GameObject to, string effectID, bool mustBeHit = true)
+	static string Add(GameObject from, GameObject to, string effectID, bool mustBeHit = true, string skillID = null)
 	{
 		CombatController cc = from.GetCombatController();
 		PropController pc = from.GetPropController();
-		JsonTree skill = cc.GetSkillProp(pc.GetSubJsonTree("skill").First().Key);
+		JsonTree skill = cc.GetSkillProp(skillID ?? pc.GetSubJsonTree("skill").First().Key);
 		return EffectBuilder.AddXObjectEffect(from, to, effectID, skill, cc.camp, pc.GetString("id"), pc.GetString("uid"),
 			cc.GetNakedCp(), cc.GetEcp(), cc.GetEcpPercent(), pc.GetInt("level"), mustBeHit);
 	}
@@ -54,6 +54,7 @@ public class EffectTests
 		hit.attacker = from;
 		hit.damageType = type;
 		hit.directDmgValue = value;
+		hit.attackerLevel = 5;
 		return CombatController.DoDamage(to, hit, 1);
 	}
 
@@ -223,5 +224,48 @@ public class EffectTests
 		Assert.Equal(new[] { 1, 1, 0 }, new[] { b1, b2, b3 }.Select(u => Count(u, "armor_down")));
 		Until(() => Count(a1, "ghost_fire") == 0);
 		Assert.Equal(new[] { 2, 2, 0 }, new[] { b1, b2, b3 }.Select(u => Hits(a1, u)));
+	}
+
+	[Fact]
+	public void ControlEffectsSetTheUnitsFlagsSkillsAndPlace()
+	{
+		Start(edit: r => r.SetSubJsonTree("b_player.heros.b1.skill", JsonTree.Parse("{\"slash\": {}, \"seventy_two\": {}}")));
+		GameObject a1 = Unit("a1"), a2 = Unit("a2"), b1 = Unit("b1");
+		BehaviorController bc = a1.GetBehaviorController();
+		foreach (string id in new[] { "bati", "wudi", "no_miss", "no_move" }) Add(a1, a1, id);
+		EngineHost.Frames(4);
+		Assert.True(bc.isBati && bc.isWudi && bc.noMiss && bc.isNoMove);
+		Until(() => a1.GetEffectController().GetEffectCount() == 0);
+		Assert.False(bc.isBati || bc.isWudi || bc.noMiss || bc.isNoMove);
+
+		Blink(a1, b1);
+		int x, z, bx, bz;
+		GridManager.instance.GetGridXZ(a1, out x, out z);
+		GridManager.instance.GetGridXZ(b1, out bx, out bz);
+		Assert.Equal(new[] { bx, bz - 1 }, new[] { x, z });
+
+		Assert.NotNull(a1.GetCombatController().UseSkill(b1, "slash"));
+		Assert.Equal("SkillExecute", bc.currentStateName);
+		Add(b1, a1, "silence");
+		EngineHost.Frames(4);
+		Assert.Equal("LeanBack", bc.currentStateName);
+		EngineHost.Frames(15);
+		Assert.Null(a1.GetCombatController().UseSkill(b1, "slash"));
+		Until(() => Count(a1, "silence") == 0);
+		EngineHost.Frames(10);
+		Assert.NotNull(a1.GetCombatController().UseSkill(b1, "slash"));
+
+		b1.GetCombatController().GetEcp().SetFloat("miss", 100000);
+		Add(b1, b1, "seventy_two", true, "seventy_two");
+		Add(a2, a2, "no_miss");
+		EngineHost.Frames(4);
+		Hit(a2, b1, -1);
+		Assert.Equal(0, TestGame.log.Count(l => l.Contains(" misses ")));
+		for (int i = 0; i < 4; i++) Hit(a1, b1, -1);
+		EngineHost.Frame();
+		Assert.Equal(4, TestGame.log.Count(l => l.StartsWith("warrior#a1 misses warrior#b1")));
+		List<GameObject> imps = GlobalManager.instance.currentBattleState.bPlayerFormation.Where(u => u.name.StartsWith("imp#")).ToList();
+		Assert.Equal(2, imps.Count);
+		Assert.All(imps, imp => Assert.Equal("Alert", imp.GetBehaviorController().currentStateName));
 	}
 }
