@@ -25,7 +25,7 @@ public class BehavoirEffect : XObjectEffect
 
 	/// <summary>
 	/// Enters the behavior state named by effect_type only if the controller has it. Otherwise it
-	/// stops before base.Start, so that Stop does nothing.
+	/// stops at once, so that the controller drops it.
 	/// </summary>
 	public override bool Start()
 	{
@@ -48,7 +48,7 @@ public class BehavoirEffect : XObjectEffect
 
 	public override void Stop()
 	{
-		if( state != STATE.STARTED)
+		if( state == STATE.STOPPED)
 			return;
 
 		base.Stop();

@@ -43,9 +43,14 @@ public class EffectTests
 	{
 		CombatController cc = from.GetCombatController();
 		PropController pc = from.GetPropController();
-		JsonTree skill = cc.GetSkillProp(skillID ?? pc.GetSubJsonTree("skill").First().Key);
+		JsonTree skill = cc.GetSkillProp(skillID ?? FirstSkill(from));
 		return EffectBuilder.AddXObjectEffect(from, to, effectID, skill, cc.camp, pc.GetString("id"), pc.GetString("uid"),
 			cc.GetNakedCp(), cc.GetEcp(), cc.GetEcpPercent(), pc.GetInt("level"), mustBeHit);
+	}
+
+	static string FirstSkill(GameObject unit)
+	{
+		return unit.GetPropController().GetSubJsonTree("skill").First().Key;
 	}
 
 	static DamageCalContext Hit(GameObject from, GameObject to, int value, DAMAGE_TYPE type = DAMAGE_TYPE.PHYSICAL_ATTACK)
@@ -81,7 +86,7 @@ public class EffectTests
 	static void Blink(GameObject unit, GameObject target)
 	{
 		AttackContext ctx = new AttackContext();
-		ctx.skillProp = unit.GetCombatController().GetSkillProp("slash");
+		ctx.skillProp = unit.GetCombatController().GetSkillProp(FirstSkill(unit));
 		ctx.camp = unit.GetCombatController().camp;
 		ctx.targets = new List<GameObject> { target };
 		EffectBuilder.AddXObjectEffect(unit, unit, ctx, "blink");
@@ -267,5 +272,47 @@ public class EffectTests
 		List<GameObject> imps = GlobalManager.instance.currentBattleState.bPlayerFormation.Where(u => u.name.StartsWith("imp#")).ToList();
 		Assert.Equal(2, imps.Count);
 		Assert.All(imps, imp => Assert.Equal("Alert", imp.GetBehaviorController().currentStateName));
+	}
+
+	[Fact]
+	public void LandMineAndSummonSkillsWorkOverTime()
+	{
+		Start(edit: r => {
+			r.SetSubJsonTree("a_player.heros.a1.skill", JsonTree.Parse("{\"mine\": {}}"));
+			r.SetSubJsonTree("a_player.heros.a2.skill", JsonTree.Parse("{\"summon_totem\": {}}"));
+			r.SetSubJsonTree("a_player.heros.a3.skill", JsonTree.Parse("{\"summon_imp\": {\"level\": 3}}"));
+		});
+		GameObject a1 = Unit("a1"), a2 = Unit("a2"), a3 = Unit("a3"), b1 = Unit("b1"), b2 = Unit("b2"), b3 = Unit("b3");
+		Assert.NotNull(a3.GetCombatController().UseSkill(b1, "summon_imp"));
+		Assert.NotNull(a2.GetCombatController().UseSkill(b1, "summon_totem"));
+		EngineHost.Frames(12);
+		List<GameObject> summons = GlobalManager.instance.currentBattleState.aPlayerFormation.Skip(3).ToList();
+		Assert.Equal(new[] { "imp", "imp", "totem" }, summons.Select(u => u.GetPropController().GetString("id")));
+		GameObject imp = summons[0], totem = summons[2];
+		Assert.Equal(18, Stat(imp, "attack"));
+		Assert.Equal(130, HP(imp));
+		Assert.Equal(3, imp.GetCombatController().GetSkillProp("shot").GetInt("level"));
+		Assert.Equal(a3, imp.GetComponent<SummonMonsterController>().summoner);
+		Assert.NotEqual("Idle", imp.GetBehaviorController().currentStateName);
+		Assert.Equal(a2, totem.GetComponent<TotemController>().summoner);
+		Assert.Equal("Idle", totem.GetBehaviorController().currentStateName);
+		Add(b1, totem, "hit_back");
+		EngineHost.Frames(8);
+		Assert.Equal(0, Count(totem, "hit_back"));
+
+		Blink(a2, b1);
+		Hit(b1, a2, 100);
+		TestGame.log.Clear();
+		Assert.NotNull(a1.GetCombatController().UseSkill(b1, "mine"));
+		EngineHost.Frames(20);
+		Assert.Equal(new[] { 2, 2, 0 }, new[] { b1, b2, b3 }.Select(u => Hits(a1, u)));
+		Assert.Equal(2, TestGame.log.Count(l => l.StartsWith("warrior#a1 heals priest#a2")));
+		Assert.Equal(new[] { 1, 1, 1 }, new[] { b1, b2, a2 }.Select(u => Count(u, "mine_weak")));
+		Blink(b2, a3);
+		EngineHost.Frames(15);
+		Assert.Equal(new[] { 1, 0, 1 }, new[] { b1, b2, a2 }.Select(u => Count(u, "mine_weak")));
+		Until(() => GameObject.Find("mine_landmine") == null);
+		EngineHost.Frames(4);
+		Assert.Equal(new[] { 0, 0, 0 }, new[] { b1, b2, a2 }.Select(u => Count(u, "mine_weak")));
 	}
 }
