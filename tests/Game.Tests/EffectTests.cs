@@ -315,4 +315,52 @@ public class EffectTests
 		EngineHost.Frames(4);
 		Assert.Equal(new[] { 0, 0, 0 }, new[] { b1, b2, a2 }.Select(u => Count(u, "mine_weak")));
 	}
+
+	[Fact]
+	public void CompositeAndVisualEffectsAttachEffectsAndChangeTheLook()
+	{
+		Start();
+		GameObject a1 = Unit("a1"), a3 = Unit("a3"), b1 = Unit("b1"), b2 = Unit("b2"), b3 = Unit("b3");
+		Add(a1, b1, "composite");
+		Add(a1, b1, "weihe");
+		Add(a1, b2, "xiangzhan");
+		Add(a1, b3, "mark");
+		EngineHost.Frames(8);
+		Add(a1, b3, "xiangzhan");
+		Hit(a1, b2, 10);
+		Add(a1, b2, "weihe");
+		EngineHost.Frames(8);
+		Assert.Equal(new[] { 1, 1, 0, 0 }, new[] { "atk_up", "no_miss", "composite", "armor_down" }.Select(id => Count(b1, id)));
+		Assert.Equal(new[] { 1, 1 }, new[] { b2, b3 }.Select(u => Count(u, "armor_down")));
+
+		Blink(a1, b1);
+		Hit(a3, b1, 420);
+		Hit(a3, b2, 420);
+		Until(() => GlobalManager.instance.FindXObjectsByLineMode("1", TARGET_CAMP.CORPSE, a1.GetPosition(), 1, 3).Count == 2);
+		Add(a1, a1, "take_soul");
+		Until(() => Count(a1, "soul") == 2);
+		Assert.Equal(42 + 20, Stat(a1, "attack"));
+		Assert.Empty(GlobalManager.instance.FindXObjectsByLineMode("1", TARGET_CAMP.CORPSE, a1.GetPosition(), 1, 3));
+		a1.GetCombatController().UseSkill(b3, "slash");
+		Until(() => Count(a1, "soul") == 0);
+		Assert.Equal(0, Count(a1, "take_soul"));
+
+		Add(b3, a1, "chain");
+		Until(() => a1.GetBehaviorController().isNoMove);
+		Assert.Equal(1, Count(a1, "chain"));
+		Blink(a1, a3);
+		Until(() => Count(a1, "chain") == 0, 10);
+		Assert.False(a1.GetBehaviorController().isNoMove);
+
+		Renderer model = a1.GetComponentInChildren<SkinnedMeshRenderer>();
+		Add(a1, a1, "stone_skin");
+		Add(a1, a1, "giant");
+		EngineHost.Frames(10);
+		Assert.Equal("stone", model.material.name);
+		Assert.Equal(1.5f, a1.transform.localScale.x);
+		Until(() => Count(a1, "giant") == 0);
+		EngineHost.Frames(10);
+		Assert.Equal("hero_warrior", model.material.name);
+		Assert.Equal(1, a1.transform.localScale.x);
+	}
 }
