@@ -109,9 +109,9 @@ public class XEffect : XPauseable
 
 	public override void Pause()
 	{
-		// The effect pauses only when the freeze controller says to, for this sender and skill. A
-		// stopped effect never pauses.
-		if (!IsShouldBePause()) return;
+		// The effect pauses only when the freeze controller says to, for this sender and skill. Only
+		// a started effect pauses.
+		if (state != STATE.STARTED || !IsShouldBePause()) return;
 		
 		base.Pause();
 		

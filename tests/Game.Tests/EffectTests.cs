@@ -363,4 +363,89 @@ public class EffectTests
 		Assert.Equal("hero_warrior", model.material.name);
 		Assert.Equal(1, a1.transform.localScale.x);
 	}
+
+	static int Landed(int tries, Func<string> add)
+	{
+		return Enumerable.Range(0, tries).Count(i => add() != string.Empty);
+	}
+
+	[Fact]
+	public void AnEffectLandsByItsLevelAgainstTheTargetsLevel()
+	{
+		Start(edit: r => {
+			r.SetInt("b_player.heros.b1.level", 50);
+			r.SetSubJsonTree("a_player.heros.a1.skill", JsonTree.Parse("{\"slash\": {\"level\": 0}}"));
+		});
+		GameObject a1 = Unit("a1"), a2 = Unit("a2"), b1 = Unit("b1"), b2 = Unit("b2");
+		Assert.InRange(Landed(40, () => Add(a2, b1, "mark", false)), 1, 10);
+		Assert.Equal(40, Landed(40, () => Add(a2, b1, "mark", true)));
+		Assert.Equal(40, Landed(40, () => Add(a2, b2, "mark", false)));
+		Assert.Equal(0, Landed(40, () => Add(a1, b2, "mark", false)));
+		Assert.Equal(40, Landed(40, () => Add(a1, a1, "mark", false)));
+	}
+
+	[Fact]
+	public void SuperArmourRejectsWhatItBlocksAndInvulnerabilityAllButBuffs()
+	{
+		Start();
+		GameObject a1 = Unit("a1"), a2 = Unit("a2"), b1 = Unit("b1");
+		Add(a1, a1, "bati");
+		Add(a2, a2, "wudi");
+		EngineHost.Frames(4);
+		Assert.Equal(new[] { false, false, true, true, true }, new[] { "dizzy", "armor_down", "poison", "atk_up", "composite" }.Select(id => Add(b1, a1, id) != string.Empty));
+		Assert.Contains("flow_bati", a1.GetAvatarController().flowTexts);
+		Assert.Equal(new[] { false, false, false, true, true }, new[] { "dizzy", "armor_down", "poison", "atk_up", "composite" }.Select(id => Add(b1, a2, id) != string.Empty));
+		Assert.Contains("flow_wudi", a2.GetAvatarController().flowTexts);
+		Assert.Equal(0, Hit(b1, a2, 50).value);
+		Assert.Equal(300, HP(a2));
+	}
+
+	[Fact]
+	public void AnEffectEndsAfterItsKeepTimeAndRestoresWhatItChangedWhenStopped()
+	{
+		Start();
+		GameObject a1 = Unit("a1"), b1 = Unit("b1"), b2 = Unit("b2");
+		Add(a1, b1, "atk_up");
+		Add(a1, b1, "soul");
+		EngineHost.Frames(4);
+		float start = Time.time;
+		Until(() => Count(b1, "atk_up") == 0);
+		Assert.InRange(Time.time - start, 1.0f, 1.3f);
+		EngineHost.Frames(60);
+		Assert.Equal(1, Count(b1, "soul"));
+
+		Renderer model = a1.GetComponentInChildren<SkinnedMeshRenderer>();
+		JsonTree slash = a1.GetCombatController().GetSkillProp("slash");
+		List<string> uids = new List<string> { Add(a1, b2, "steal_atk"), Add(a1, a1, "slow_slash"), Add(a1, a1, "stone_skin"), Add(a1, b1, "armor_down") };
+		EngineHost.Frames(4);
+		Assert.Equal(new[] { 47f, 37f, 5f, 12f }, new[] { Stat(a1, "attack"), Stat(b2, "attack"), slash.GetFloat("cd"), Stat(b1, "physical_defense") });
+		Assert.Equal("stone", model.material.name);
+		a1.GetEffectController().RemoveEffect(uids[1]);
+		a1.GetEffectController().RemoveEffect(uids[2]);
+		b1.GetEffectController().RemoveEffect(uids[3]);
+		b2.GetEffectController().RemoveEffect(uids[0]);
+		Assert.Equal(new[] { 42f, 42f, 1.2f, 24f }, new[] { Stat(a1, "attack"), Stat(b2, "attack"), slash.GetFloat("cd"), Stat(b1, "physical_defense") });
+		Assert.Equal("hero_warrior", model.material.name);
+		EngineHost.Frames(4);
+		Assert.Equal(0, a1.GetEffectController().GetEffectCount() + b2.GetEffectController().GetEffectCount());
+	}
+
+	[Fact]
+	public void ShieldsTakeFromHitsUntilTheirPoolIsSpent()
+	{
+		Start();
+		GameObject a1 = Unit("a1"), b1 = Unit("b1"), b2 = Unit("b2"), b3 = Unit("b3");
+		Hit(a1, b3, 100);
+		Add(b1, b1, "guard");
+		Add(b2, b2, "ward");
+		Add(b3, b3, "drain_shield");
+		EngineHost.Frames(4);
+		Assert.Equal(20, Hit(a1, b1, 20, DAMAGE_TYPE.MAGICAL_ATTACK).value);
+		Assert.Equal(new[] { 0f, 10f, 20f }, new[] { 20, 20, 20 }.Select(v => Hit(a1, b1, v).value));
+		Assert.Equal(new[] { 15f, 15f, 30f }, new[] { 30, 30, 30 }.Select(v => Hit(a1, b2, v).value));
+		Assert.Equal(new[] { 0f, 20f, 30f }, new[] { 30, 30, 30 }.Select(v => Hit(a1, b3, v).value));
+		Assert.Equal(160 + 15 + 5 - 20 - 30, HP(b3));
+		EngineHost.Frames(8);
+		Assert.Equal(0, Count(b1, "guard") + Count(b2, "ward") + Count(b3, "drain_shield"));
+	}
 }
