@@ -89,10 +89,10 @@ public class DunJiEffect : DamagePercentDecreaseEffect
 	private void DoDamage()
 	{
 		// The strike is centred on refTarget's position. Without a refTarget nothing is hit.
+		if (target.IsNullOrDead()) return;
 		GameObject pursuitTarget = target.GetBehaviorController().refTarget;
 
 		if (pursuitTarget == null) return;
-		if (target.IsNullOrDead()) return;
 
 		List<int> range = m_prop.GetIntList("radius");
 
