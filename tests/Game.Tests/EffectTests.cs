@@ -8,10 +8,10 @@ public class EffectTests
 {
 	/// <summary>
 	/// A playback battle of a warrior, priest and archer against two warriors and an archer, all
-	/// level 5. Asleep (the default), the units stand still and only the test's effects and hits
-	/// act on them.
+	/// level 5 and asleep: they stand still until something wakes them, so at first only the
+	/// test's effects and hits act on them.
 	/// </summary>
-	static BattleState Start(bool asleep = true, Action<JsonTree> edit = null)
+	static BattleState Start(Action<JsonTree> edit = null)
 	{
 		JsonTree report = JsonTree.Parse("{\"seed\": 7, \"a_player\": {\"name\": \"a\", \"heros\": {\"a1\": {\"id\": \"warrior\"}, \"a2\": {\"id\": \"priest\"}, \"a3\": {\"id\": \"archer\"}}},"
 			+ " \"b_player\": {\"name\": \"b\", \"heros\": {\"b1\": {\"id\": \"warrior\"}, \"b2\": {\"id\": \"warrior\"}, \"b3\": {\"id\": \"archer\"}}}}");
@@ -20,7 +20,7 @@ public class EffectTests
 			foreach (var hero in report.GetSubJsonTree(side + ".heros"))
 			{
 				((JsonTree)hero.Value).SetInt("level", 5);
-				if (asleep) ((JsonTree)hero.Value).SetFloat("sleep_alert_radius", 0.1f);
+				((JsonTree)hero.Value).SetFloat("sleep_alert_radius", 0.1f);
 			}
 		}
 		if (edit != null) edit(report);
@@ -234,7 +234,7 @@ public class EffectTests
 	[Fact]
 	public void ControlEffectsSetTheUnitsFlagsSkillsAndPlace()
 	{
-		Start(edit: r => r.SetSubJsonTree("b_player.heros.b1.skill", JsonTree.Parse("{\"slash\": {}, \"seventy_two\": {}}")));
+		Start(r => r.SetSubJsonTree("b_player.heros.b1.skill", JsonTree.Parse("{\"slash\": {}, \"seventy_two\": {}}")));
 		GameObject a1 = Unit("a1"), a2 = Unit("a2"), b1 = Unit("b1");
 		BehaviorController bc = a1.GetBehaviorController();
 		foreach (string id in new[] { "bati", "wudi", "no_miss", "no_move" }) Add(a1, a1, id);
@@ -277,7 +277,7 @@ public class EffectTests
 	[Fact]
 	public void LandMineAndSummonSkillsWorkOverTime()
 	{
-		Start(edit: r => {
+		Start(r => {
 			r.SetSubJsonTree("a_player.heros.a1.skill", JsonTree.Parse("{\"mine\": {}}"));
 			r.SetSubJsonTree("a_player.heros.a2.skill", JsonTree.Parse("{\"summon_totem\": {}}"));
 			r.SetSubJsonTree("a_player.heros.a3.skill", JsonTree.Parse("{\"summon_imp\": {\"level\": 3}}"));
@@ -372,7 +372,7 @@ public class EffectTests
 	[Fact]
 	public void AnEffectLandsByItsLevelAgainstTheTargetsLevel()
 	{
-		Start(edit: r => {
+		Start(r => {
 			r.SetInt("b_player.heros.b1.level", 50);
 			r.SetSubJsonTree("a_player.heros.a1.skill", JsonTree.Parse("{\"slash\": {\"level\": 0}}"));
 		});
