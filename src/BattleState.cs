@@ -5,10 +5,11 @@ using UnityEngine;
 
 /// <summary>
 /// A battle (GlobalManager.StartBattle): the heroes ("heros") of player a (camp "1") and player b
-/// (camp "2") stand on the grid by formation, and once all are ready each goes from Alert
-/// through its behaviour states, thinking every frame. When one side has no unit standing (or
-/// "max_battle_time" has passed, which b wins), the winners play Happy and end in CombatOver;
-/// then the battle calls its "on_over" with the winner and removes its units. The battle's
+/// (camp "2", or else the monsters of "spawn_group_name") stand on the grid by formation, and
+/// once all are ready each goes from Alert through its behaviour states, thinking every frame.
+/// When one side has no unit standing (or "max_battle_time" has passed, which b wins), the
+/// winners play Happy and end in CombatOver; then the battle calls its "on_over" with the winner,
+/// a's "result", the "level_info" and a's "dead_count", and removes its units. The battle's
 /// "seed" drives every random number of the fight.
 /// </summary>
 public class BattleState : MonoBehaviour
@@ -43,8 +44,9 @@ public class BattleState : MonoBehaviour
 		CombatVerifyMgr.instance.Clear();
 
 		m_aPlayer = ps.GetObject("a_player") as GameObject;
-		m_bPlayer = ps.GetObject("b_player") as GameObject;
+		m_bPlayer = ps.GetObject("b_player") as GameObject ?? SpawnMgr.CreateSpawnActor(ps.GetString("spawn_group_name"));
 		aPlayerFormation = Deploy(m_aPlayer, "1");
+		m_aHeroCount = aPlayerFormation.Count();
 		bPlayerFormation = Deploy(m_bPlayer, "2");
 		GlobalManager.instance.eventService.SetEventListener("request_relive", this, OnRequestRelive);
 		Debug.Log("battle " + battleType + " (seed " + combatSeed + "): " + Names(aPlayerFormation) + " against " + Names(bPlayerFormation));
@@ -55,7 +57,7 @@ public class BattleState : MonoBehaviour
 		FormationController formation = player.GetFormationController();
 		formation.Clear();
 		List<JsonTree> heros = new List<JsonTree>();
-		foreach (var kv in player.GetPropController().GetSubJsonTree("heros") ?? new JsonTree())
+		foreach (var kv in FightingHeros(player))
 		{
 			JsonTree hero = ((JsonTree)kv.Value).Clone();
 			if (hero.GetString("uid") == null) hero.SetString("uid", kv.Key);
@@ -165,6 +167,8 @@ public class BattleState : MonoBehaviour
 	void Finish()
 	{
 		m_finished = true;
+		int deadCount = aPlayerFormation.Take(m_aHeroCount).Count(u => u == null || u.IsDead());
+		if (m_ps.GetObject("b_player") == null) Destroy(m_bPlayer);
 		GlobalManager.instance.eventService.RemoveEventListener(this);
 		foreach (GameObject unit in units.Concat(m_corpses)) Destroy(unit);
 		aPlayerFormation.Clear();
@@ -172,7 +176,8 @@ public class BattleState : MonoBehaviour
 		m_corpses.Clear();
 		Destroy(gameObject);
 		XEventHandler onOver = m_ps.GetObject("on_over") as XEventHandler;
-		if (onOver != null) onOver(XEvent.Create("battle_over", "winner", m_winner, "battle_type", battleType));
+		if (onOver != null) onOver(XEvent.Create("battle_over", "winner", m_winner, "battle_type", battleType,
+			"result", m_winner == m_aPlayer ? "success" : "fail", "level_info", m_ps.GetSubJsonTree("level_info"), "dead_count", deadCount));
 	}
 
 	public GameObject GetAPlayer()
@@ -281,5 +286,30 @@ public class BattleState : MonoBehaviour
 			if (maxCount > 0 && found.Count >= maxCount) break;
 		}
 		return found;
+	}
+
+	// ---- account battles: arena, cave and mainline (issue 13) ----
+
+	int m_aHeroCount;
+
+	/// <summary>
+	/// The heroes a player fights with: its "heros", or else those of its "hero" in the team it
+	/// keeps for this battle: an arena opponent's defence team, the main actor's arena or mainline
+	/// team, or its team for the cave of the level.
+	/// </summary>
+	JsonTree FightingHeros(GameObject player)
+	{
+		PropController props = player.GetPropController();
+		JsonTree heros = props.GetSubJsonTree("heros");
+		if (heros != null) return heros;
+		string team = player != GlobalManager.main_actor ? "arena.defense_team"
+			: battleType == "cave" ? "cave.team." + m_ps.GetString("level_info.cave_id") : battleType + ".team";
+		heros = new JsonTree();
+		foreach (var kv in props.GetSubJsonTree(team) ?? new JsonTree())
+		{
+			JsonTree hero = props.GetSubJsonTree("hero." + kv.Key);
+			if (hero != null) heros.SetSubJsonTree(kv.Key, hero);
+		}
+		return heros;
 	}
 }

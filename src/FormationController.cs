@@ -20,13 +20,13 @@ public class FormationController : XObjectBehaviour, IEnumerable<GameObject>
 	}
 
 	/// <summary>
-	/// Front row first (the heroes' "formation_row"), keeping the order within a row.
+	/// Front row first (the heroes' line-up type), keeping the order within a row.
 	/// </summary>
 	public static void SortHeros(List<JsonTree> heros)
 	{
 		List<JsonTree> sorted = new List<JsonTree>(heros);
 		heros.Clear();
-		heros.AddRange(System.Linq.Enumerable.OrderBy(sorted, h => h.GetInt("formation_row")));
+		heros.AddRange(System.Linq.Enumerable.OrderBy(sorted, h => HeroController.GetHeroLineUpType(h)));
 	}
 
 	public IEnumerator<GameObject> GetEnumerator()

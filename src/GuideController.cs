@@ -59,4 +59,12 @@ public class GuideController : XActorBehaviour
 	{
 		gameObject.GetEventController().FireEvent("guide.main_ui_show");
 	}
+
+	/// <summary>
+	/// Tells the guide's listeners that a mainline level was won, where a guide step may go on.
+	/// </summary>
+	public void OnMainlineLevelWin()
+	{
+		gameObject.GetEventController().FireEvent("guide.mainline_level_win");
+	}
 }

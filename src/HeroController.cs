@@ -162,4 +162,15 @@ public class HeroController : XActorBehaviour, IEnumerable<JsonTree>
 		}
 		return power;
 	}
+
+	// ---- line-up (issue 13) ----
+
+	/// <summary>
+	/// Where the hero stands in a team: its "formation_row", or that of its "object" config row.
+	/// </summary>
+	public static HERO_LINEUP_TYPE GetHeroLineUpType(JsonTree hero)
+	{
+		JsonTree config = ConfigManager.GetConfig("object", hero.GetString("id"));
+		return (HERO_LINEUP_TYPE)hero.GetInt("formation_row", config != null ? config.GetInt("formation_row") : 0);
+	}
 }

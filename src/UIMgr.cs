@@ -322,4 +322,11 @@ public class UIMgr : MonoBehaviour
 	{
 		Debug.Log("sound " + soundID);
 	}
+
+	// ---- mainline (issue 13) ----
+
+	public IEnumerator ShowUIAsync(string uiName, JsonTree ps)
+	{
+		return ShowUIAsync(uiName, ps, true);
+	}
 }

@@ -1,0 +1,57 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// The result screen of a won cave or mainline level: the rewards, a line each (resources, then
+/// the items of "item_list"), and the names of the team's heroes; "ok" goes back to the city.
+/// </summary>
+public class UILevelCombatSuccess : XUI
+{
+	public static void ShowCombatLevelSuccessUI(string levelType, JsonTree rewards, JsonTree team)
+	{
+		UIMgr.instance.ShowUI("LevelCombatSuccessUI", JsonTree.Create("level_type", levelType, "rewards", rewards ?? new JsonTree(), "team", team ?? new JsonTree()));
+	}
+
+	protected override void OnStart()
+	{
+		xButton("ok").SetListener(delegate
+		{
+			CloseUI();
+			CityMgr.instance.EnterCity();
+		});
+	}
+
+	protected override void OnShow(XEvent e)
+	{
+		base.OnShow(e);
+		JsonTree rewards = e.ps.GetSubJsonTree("rewards");
+		List<string> lines = new List<string>();
+		foreach (KeyValuePair<string, object> kv in rewards)
+		{
+			if (kv.Key != "item_list") lines.Add(Localization.Get("s_res_" + kv.Key) + " +" + kv.Value);
+		}
+		foreach (ID_Count ic in JsonTree.ToID_CountArray(rewards.GetStringList("item_list")))
+		{
+			JsonTree item = ConfigManager.GetConfig("item", ic.id);
+			lines.Add(Localization.Get(item != null ? item.GetString("name") : ic.id) + " x" + ic.count);
+		}
+		Fill("rewards", lines);
+
+		lines.Clear();
+		HeroController heroCtrl = GlobalManager.main_actor.GetHeroController();
+		foreach (KeyValuePair<string, object> kv in e.ps.GetSubJsonTree("team"))
+		{
+			JsonTree hero = heroCtrl.GetHeroByUID(kv.Key);
+			JsonTree config = hero != null ? ConfigManager.GetConfig("object", hero.GetString("id")) : null;
+			if (config != null) lines.Add(Localization.Get(config.GetString("name")));
+		}
+		Fill("team", lines);
+	}
+
+	void Fill(string listName, List<string> lines)
+	{
+		XList list = xWidget<XList>(listName);
+		list.Resize(lines.Count);
+		for (int i = 0; i < lines.Count; i++)
+			list[i].GetComponent<UILabel>().text = lines[i];
+	}
+}
