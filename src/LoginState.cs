@@ -82,6 +82,10 @@ public class LoginState : GameState
 		actor.AddComponent<GameCenterController>();
 		actor.AddComponent<PayController>();
 		actor.AddComponent<WmlController>();
+		// arena, cave and mainline
+		actor.AddComponent<ArenaController>();
+		actor.AddComponent<CaveController>();
+		actor.AddComponent<MainlineController>();
 		yield return null;
 		GlobalManager.instance.eventService.FireEvent("main_player_create");
 		GlobalManager.instance.GotoState("City", false, null);

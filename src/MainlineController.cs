@@ -667,7 +667,7 @@ public class MainlineController : XActorBehaviour, IEnumerable, IEnumerable<Json
         // The team check comes first, so nothing is asked of the player while the team is empty.
         if (this.team.Count < 1)
         {
-            UIMgr.instance.ShowMessage("s_not_enough_team_hero");
+            UIMgr.instance.ShowMessage("s_no_enough_team_hero");
             return;
         }
 
