@@ -76,16 +76,16 @@ public class LoginState : GameState
 		actor.AddComponent<EquipController>();
 		actor.AddComponent<MemoryController>();
 		actor.AddComponent<ReviewController>();
+		// arena, cave and mainline (before the achievements, which read the nobility)
+		actor.AddComponent<ArenaController>();
+		actor.AddComponent<CaveController>();
+		actor.AddComponent<MainlineController>();
 		// notifications and achievements
 		actor.AddComponent<TaskController>();
 		actor.AddComponent<NotificationController>();
 		actor.AddComponent<GameCenterController>();
 		actor.AddComponent<PayController>();
 		actor.AddComponent<WmlController>();
-		// arena, cave and mainline
-		actor.AddComponent<ArenaController>();
-		actor.AddComponent<CaveController>();
-		actor.AddComponent<MainlineController>();
 		yield return null;
 		GlobalManager.instance.eventService.FireEvent("main_player_create");
 		GlobalManager.instance.GotoState("City", false, null);
