@@ -76,6 +76,10 @@ public class LoginState : GameState
 		actor.AddComponent<EquipController>();
 		actor.AddComponent<MemoryController>();
 		actor.AddComponent<ReviewController>();
+		// arena, cave and mainline (before the achievements, which read the nobility)
+		actor.AddComponent<ArenaController>();
+		actor.AddComponent<CaveController>();
+		actor.AddComponent<MainlineController>();
 		// notifications and achievements
 		actor.AddComponent<TaskController>();
 		actor.AddComponent<NotificationController>();
