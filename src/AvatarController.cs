@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// How the unit looks. Nothing is drawn: the fx on the unit and the texts that float up from it
-/// are kept as records, with the blood bar, visibility, fading and scale.
+/// are kept as records, with the scale.
 /// </summary>
 public class AvatarController : XObjectBehaviour
 {
@@ -18,9 +18,6 @@ public class AvatarController : XObjectBehaviour
 	float m_scaleSpeed;
 
 	public List<string> flowTexts = new List<string>();
-	public bool bloodBarShown;
-	public bool visible = true;
-	public bool fading;
 
 	/// <summary>
 	/// The ids of the fx on the unit now.
@@ -88,22 +85,18 @@ public class AvatarController : XObjectBehaviour
 
 	public void ShowCombatBloodBar()
 	{
-		bloodBarShown = true;
 	}
 
 	public void HiddenCombatBloodBar()
 	{
-		bloodBarShown = false;
 	}
 
 	public void SetVisible(bool visible)
 	{
-		this.visible = visible;
 	}
 
 	public void FadeOut(int duration)
 	{
-		fading = true;
 	}
 
 	/// <summary>

@@ -81,8 +81,13 @@ public class GridManager
 	{
 		int back = Mathf.Max(1, formationRow) - 1;
 		int z = camp == "1" ? frontRowA - back : frontRowB + back;
-		int x = columns / 2 + ((index + 1) / 2) * (index % 2 == 1 ? -1 : 1);
+		int x = Around(columns / 2, index);
 		return GetGridCenter(z * columns + Mathf.Clamp(x, 0, columns - 1));
+	}
+
+	static int Around(int x, int i)
+	{
+		return x + ((i + 1) / 2) * (i % 2 == 1 ? -1 : 1);
 	}
 
 	public void SetStandPos(GameObject go)
@@ -137,7 +142,7 @@ public class GridManager
 		int z = sz + (tz > sz ? 1 : -1);
 		for (int i = 0; i < columns * 2; i++)
 		{
-			int x = sx + ((i + 1) / 2) * (i % 2 == 1 ? -1 : 1);
+			int x = Around(sx, i);
 			if (x < 0 || x >= columns) continue;
 			if (IsFree(z * columns + x, self))
 			{
