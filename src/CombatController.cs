@@ -159,15 +159,11 @@ public class CombatController : XObjectBehaviour
 	/// </summary>
 	public string SelectBvrSkill(float distance, out JsonTree skillProp)
 	{
-		foreach (SkillObject skill in skills)
+		return FirstUsable(prop =>
 		{
-			List<int> range = skill.prop.GetIntList("bvr_skill_distance");
-			if (range.Count < 2 || distance < range[0] || distance > range[1] || !IsUsable(skill)) continue;
-			skillProp = skill.prop;
-			return skill.prop.GetString("skill_id");
-		}
-		skillProp = null;
-		return null;
+			List<int> range = prop.GetIntList("bvr_skill_distance");
+			return range.Count >= 2 && distance >= range[0] && distance <= range[1];
+		}, out skillProp);
 	}
 
 	/// <summary>
@@ -177,14 +173,14 @@ public class CombatController : XObjectBehaviour
 	public string SelectSkill(GameObject target, out JsonTree skillProp)
 	{
 		int distance = GridManager.instance.GetGridZDistance(gameObject.GetPosition(), target.GetPosition());
-		foreach (SkillObject skill in skills)
-		{
-			if (skill.prop.GetIntList("bvr_skill_distance").Count >= 2 || skill.prop.GetInt("skill_range") < distance || !IsUsable(skill)) continue;
-			skillProp = skill.prop;
-			return skill.prop.GetString("skill_id");
-		}
-		skillProp = null;
-		return null;
+		return FirstUsable(prop => prop.GetIntList("bvr_skill_distance").Count < 2 && prop.GetInt("skill_range") >= distance, out skillProp);
+	}
+
+	string FirstUsable(System.Predicate<JsonTree> fits, out JsonTree skillProp)
+	{
+		SkillObject skill = skills.Find(s => fits(s.prop) && IsUsable(s));
+		skillProp = skill != null ? skill.prop : null;
+		return skill != null ? skill.prop.GetString("skill_id") : null;
 	}
 
 	/// <summary>
