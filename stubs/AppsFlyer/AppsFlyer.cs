@@ -1,4 +1,4 @@
-// Stand-in for AppsFlyer (AppsFlyer Unity plugin 4.x): keeps the settings and records each call in `calls`.
+// Stand-in for AppsFlyer (AppsFlyer Unity plugin 4.x): records each call in `calls`.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -9,33 +9,24 @@ public static class AppsFlyer
 	/// </summary>
 	public static List<string> calls = new List<string>();
 
-	public static string appsFlyerKey;
-	public static string appID;
-	public static string customerUserID;
-	public static bool isDebug;
-
 	public static void setAppsFlyerKey(string key)
 	{
 		Record("setAppsFlyerKey", key);
-		appsFlyerKey = key;
 	}
 
 	public static void setAppID(string appleAppId)
 	{
 		Record("setAppID", appleAppId);
-		appID = appleAppId;
 	}
 
 	public static void setCustomerUserID(string id)
 	{
 		Record("setCustomerUserID", id);
-		customerUserID = id;
 	}
 
 	public static void setIsDebug(bool shouldEnable)
 	{
 		Record("setIsDebug", shouldEnable);
-		isDebug = shouldEnable;
 	}
 
 	public static void trackAppLaunch()

@@ -16,15 +16,6 @@ public static class Localization
 	static int mIndex = -1;
 	static bool mLoaded;
 
-	public static string[] knownLanguages
-	{
-		get
-		{
-			Load(false);
-			return mLanguages;
-		}
-	}
-
 	/// <summary>
 	/// The selected language (the first known one until one is set); setting it selects that column.
 	/// </summary>

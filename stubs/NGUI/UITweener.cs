@@ -23,43 +23,15 @@ public abstract class UITweener : MonoBehaviour
 	float mDirection = 1f;
 	float mDelayLeft = -1f;
 
-	public float tweenFactor
-	{
-		get { return mFactor; }
-		set { mFactor = Mathf.Clamp01(value); }
-	}
-
 	public void SetOnFinished(EventDelegate.Callback del)
 	{
 		EventDelegate.Set(onFinished, del);
-	}
-
-	public void AddOnFinished(EventDelegate.Callback del)
-	{
-		EventDelegate.Add(onFinished, del);
-	}
-
-	public void PlayForward()
-	{
-		Play(true);
-	}
-
-	public void PlayReverse()
-	{
-		Play(false);
 	}
 
 	public void Play(bool forward)
 	{
 		mDirection = forward ? 1f : -1f;
 		enabled = true;
-	}
-
-	public void ResetToBeginning()
-	{
-		mDelayLeft = -1f;
-		mFactor = mDirection < 0f ? 1f : 0f;
-		Sample(mFactor, false);
 	}
 
 	public void Sample(float factor, bool isFinished)

@@ -19,11 +19,6 @@ public static class NativeToolkit
 		s_callback = callback;
 	}
 
-	public static bool isShowing
-	{
-		get { return s_callback != null; }
-	}
-
 	/// <summary>
 	/// The player presses the button with this text; the dialog closes and reports the button as
 	/// "2" (positive), "1" (neutral) or "0" (negative). False when no such button shows.

@@ -1,23 +1,11 @@
 // Stand-in for UnityEngine.Application (Unity engine): platform and language from EngineHost; Quit and OpenURL are recorded there.
-using System;
-using System.IO;
-
 namespace UnityEngine {
 	public static class Application {
 		public static RuntimePlatform platform { get { return EngineHost.platform; } }
 		public static SystemLanguage systemLanguage { get { return EngineHost.systemLanguage; } }
 		public static int targetFrameRate { get; set; } = -1;
 		public static bool isPlaying { get { return true; } }
-		public static bool isEditor { get { return false; } }
 		public static string version { get { return "1.0"; } }
-
-		public static string persistentDataPath {
-			get {
-				string path = Path.Combine(AppContext.BaseDirectory, "persistent");
-				Directory.CreateDirectory(path);
-				return path;
-			}
-		}
 
 		public static void Quit() { EngineHost.quitRequested = true; }
 

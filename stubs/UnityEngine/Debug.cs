@@ -28,7 +28,6 @@ namespace UnityEngine {
 			}
 			return s;
 		}
-		public static void LogFormat(string format, params object[] args) { Write("log", string.Format(format, args)); }
 
 		public static void Assert(bool condition) { Assert(condition, "Assertion failed"); }
 

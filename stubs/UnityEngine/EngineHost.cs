@@ -31,9 +31,6 @@ namespace UnityEngine {
 
 		internal static void RaiseLog(string type, string message) { logMessageReceived?.Invoke(type, message); }
 
-		// The live root GameObjects, in order.
-		public static GameObject[] roots { get { return s_roots.ToArray(); } }
-
 		// The keyboard the game opened last (TouchScreenKeyboard.Open), for the host to type into and close.
 		public static TouchScreenKeyboard keyboard { get { return TouchScreenKeyboard.s_current; } }
 
@@ -42,12 +39,6 @@ namespace UnityEngine {
 
 		// A key down during the next frame only.
 		public static void PressKey(KeyCode key) { Input.s_pendingKeys.Add(key); }
-
-		// The mouse position and left button, kept until changed.
-		public static void SetMouse(Vector3 position, bool leftButton) {
-			Input.mousePosition = position;
-			Input.s_mouseHeld = leftButton;
-		}
 
 		// URLs starting with prefix go to target instead (over settings.json's "host_map"), until Reset.
 		public static void MapHost(string prefix, string target) { WWW.MapHost(prefix, target); }

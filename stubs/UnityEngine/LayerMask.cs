@@ -20,8 +20,6 @@ namespace UnityEngine {
 		public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
 		public static implicit operator LayerMask(int intVal) { LayerMask m = new LayerMask(); m.m_Mask = intVal; return m; }
 
-		public static string LayerToName(int layer) { return layer >= 0 && layer < 32 ? s_names[layer] ?? "" : ""; }
-
 		public static int NameToLayer(string layerName) {
 			if (string.IsNullOrEmpty(layerName)) {
 				return -1;
@@ -37,17 +35,6 @@ namespace UnityEngine {
 				}
 			}
 			return -1;
-		}
-
-		public static int GetMask(params string[] layerNames) {
-			int mask = 0;
-			foreach (string n in layerNames) {
-				int l = NameToLayer(n);
-				if (l >= 0) {
-					mask |= 1 << l;
-				}
-			}
-			return mask;
 		}
 	}
 }

@@ -170,9 +170,5 @@ namespace UnityEngine {
 		public void CancelInvoke() { EngineHost.s_invocations.RemoveAll(i => i.m_owner == this); }
 
 		public void CancelInvoke(string methodName) { EngineHost.s_invocations.RemoveAll(i => i.m_owner == this && i.m_method == methodName); }
-
-		public bool IsInvoking() { return EngineHost.s_invocations.Exists(i => i.m_owner == this); }
-
-		public bool IsInvoking(string methodName) { return EngineHost.s_invocations.Exists(i => i.m_owner == this && i.m_method == methodName); }
 	}
 }

@@ -16,8 +16,6 @@ namespace UnityEngine {
 			set { Component c = this as Component; if (c != null && (object)c.m_gameObject != null) { c.m_gameObject.m_name = value; } else { m_name = value; } }
 		}
 
-		public int GetInstanceID() { return m_id; }
-
 		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
 		public override bool Equals(object o) { return (o == null || o is Object) && this == (Object)o; }
@@ -48,10 +46,6 @@ namespace UnityEngine {
 				EngineHost.s_destroyQueue.Add(obj);
 			}
 		}
-
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets = false) { DestroyNow(obj); }
-
-		public static void DontDestroyOnLoad(Object target) { }
 
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
 

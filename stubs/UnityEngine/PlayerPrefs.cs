@@ -53,7 +53,6 @@ namespace UnityEngine {
 		public static int GetInt(string key, int defaultValue = 0) { Load(); int v; return s_ints.TryGetValue(key, out v) ? v : defaultValue; }
 		public static float GetFloat(string key, float defaultValue = 0f) { Load(); float v; return s_floats.TryGetValue(key, out v) ? v : defaultValue; }
 		public static string GetString(string key, string defaultValue = "") { Load(); string v; return s_strings.TryGetValue(key, out v) ? v : defaultValue; }
-		public static bool HasKey(string key) { Load(); return s_ints.ContainsKey(key) || s_floats.ContainsKey(key) || s_strings.ContainsKey(key); }
 
 		public static void SetInt(string key, int value) { Load(); Remove(key); s_ints[key] = value; Write(); }
 		public static void SetFloat(string key, float value) { Load(); Remove(key); s_floats[key] = value; Write(); }

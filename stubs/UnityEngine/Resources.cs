@@ -69,7 +69,5 @@ namespace UnityEngine {
 			s_templates[path] = go;
 			return go;
 		}
-
-		public static void UnloadUnusedAssets() { }
 	}
 }

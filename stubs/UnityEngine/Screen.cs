@@ -3,7 +3,6 @@ namespace UnityEngine {
 	public static class Screen {
 		public static int width { get { return EngineHost.screenWidth; } }
 		public static int height { get { return EngineHost.screenHeight; } }
-		public static float dpi { get { return 320f; } }
 		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
 	}
 }

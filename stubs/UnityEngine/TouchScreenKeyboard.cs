@@ -6,7 +6,6 @@ namespace UnityEngine {
 		public string text { get; set; }
 		public bool active { get; set; }
 		public bool done { get; set; }
-		public bool wasCanceled { get; set; }
 
 		public static bool hideInput { get; set; }
 		public static bool visible { get { return s_current != null && s_current.active; } }

@@ -44,8 +44,6 @@ namespace UnityEngine {
 			return Divide(Quaternion.Inverse(m_localRotation) * (p - m_localPosition), m_localScale);
 		}
 
-		public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
-
 		static Vector3 Divide(Vector3 a, Vector3 b) {
 			return new Vector3(b.x == 0f ? 0f : a.x / b.x, b.y == 0f ? 0f : a.y / b.y, b.z == 0f ? 0f : a.z / b.z);
 		}
@@ -116,19 +114,6 @@ namespace UnityEngine {
 
 		public int childCount { get { return m_children.Count; } }
 		public Transform GetChild(int index) { return m_children[index]; }
-		public int GetSiblingIndex() { return (object)m_parent != null ? m_parent.m_children.IndexOf(this) : EngineHost.s_roots.IndexOf(m_gameObject); }
-		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-
-		public void SetSiblingIndex(int index) {
-			if ((object)m_parent == null) {
-				if (EngineHost.s_roots.Remove(m_gameObject)) {
-					EngineHost.s_roots.Insert(Mathf.Clamp(index, 0, EngineHost.s_roots.Count), m_gameObject);
-				}
-				return;
-			}
-			m_parent.m_children.Remove(this);
-			m_parent.m_children.Insert(Mathf.Clamp(index, 0, m_parent.m_children.Count), this);
-		}
 
 		// A child by name, or a descendant by a path "a/b/c"; inactive ones are found too.
 		public Transform Find(string name) {

@@ -30,7 +30,6 @@ namespace UnityEngine {
 		public string url { get; private set; }
 		public string error { get; private set; }
 		public Dictionary<string, string> responseHeaders { get; private set; }
-		public bool isDone { get { return m_task.IsCompleted; } }
 		public byte[] bytes { get { return m_bytes; } }
 		public string text { get { return new UTF8Encoding(false).GetString(m_bytes).TrimStart('\uFEFF'); } }
 
