@@ -7,13 +7,9 @@ namespace Area730.Notifications
 		public string title;
 		public string body;
 		public string ticker;
-		public int defaults;
-		public bool alertOnlyOnce;
 		// Milliseconds from scheduling to the first post; interval is the repeat period (-1 when unset).
 		public long delay;
 		public bool repeating;
 		public long interval = -1;
-		public bool autoCancel;
-		public string largeIcon;
 	}
 }

@@ -20,13 +20,11 @@ namespace Area730.Notifications
 
 		public NotificationBuilder setDefaults(int flags)
 		{
-			m_notification.defaults = flags;
 			return this;
 		}
 
 		public NotificationBuilder setAlertOnlyOnce(bool alertOnlyOnce)
 		{
-			m_notification.alertOnlyOnce = alertOnlyOnce;
 			return this;
 		}
 
@@ -50,13 +48,11 @@ namespace Area730.Notifications
 
 		public NotificationBuilder setAutoCancel(bool autoCancel)
 		{
-			m_notification.autoCancel = autoCancel;
 			return this;
 		}
 
 		public NotificationBuilder setLargeIcon(string largeIcon)
 		{
-			m_notification.largeIcon = largeIcon;
 			return this;
 		}
 

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Application (Unity engine): platform and language from EngineHost; Quit and OpenURL are recorded there.
+// Stand-in for UnityEngine.Application (Unity engine): platform and language from EngineHost; Quit is recorded there.
 namespace UnityEngine {
 	public static class Application {
 		public static RuntimePlatform platform { get { return EngineHost.platform; } }
@@ -8,7 +8,5 @@ namespace UnityEngine {
 		public static string version { get { return "1.0"; } }
 
 		public static void Quit() { EngineHost.quitRequested = true; }
-
-		public static void OpenURL(string url) { EngineHost.openedUrls.Add(url); }
 	}
 }

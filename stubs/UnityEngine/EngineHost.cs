@@ -24,7 +24,6 @@ namespace UnityEngine {
 		public static string resourcesRoot = Path.Combine(AppContext.BaseDirectory, "Resources");
 		public static string playerPrefsPath = Path.Combine(AppContext.BaseDirectory, "PlayerPrefs.json");
 		public static bool quitRequested;
-		public static readonly List<string> openedUrls = new List<string>();
 
 		// (type, message), type being "log", "warning" or "error".
 		public static event Action<string, string> logMessageReceived;
@@ -158,7 +157,6 @@ namespace UnityEngine {
 			Application.targetFrameRate = -1;
 			Random.InitState(0);
 			quitRequested = false;
-			openedUrls.Clear();
 			TouchScreenKeyboard.s_current = null;
 			TouchScreenKeyboard.hideInput = false;
 			Resources.s_templates.Clear();

@@ -243,17 +243,16 @@ namespace UnityEngine {
 		}
 
 		// Calls the method on every script of this object (not when it is inactive).
-		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { Message(methodName, value, options, false); }
-		public void SendMessage(string methodName, SendMessageOptions options) { Message(methodName, null, options, false); }
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { Message(methodName, value, options, true); }
+		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { Message(methodName, value, options); }
+		public void SendMessage(string methodName, SendMessageOptions options) { Message(methodName, null, options); }
 
-		void Message(string methodName, object value, SendMessageOptions options, bool children) {
-			if (!Deliver(methodName, value, children) && options == SendMessageOptions.RequireReceiver) {
+		void Message(string methodName, object value, SendMessageOptions options) {
+			if (!Deliver(methodName, value) && options == SendMessageOptions.RequireReceiver) {
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 			}
 		}
 
-		internal bool Deliver(string methodName, object value, bool children) {
+		internal bool Deliver(string methodName, object value) {
 			bool found = false;
 			if (m_template || m_destroyed || !activeInHierarchy) {
 				return false;
@@ -262,11 +261,6 @@ namespace UnityEngine {
 				MonoBehaviour mb = c as MonoBehaviour;
 				if ((object)mb != null && !mb.m_destroyed) {
 					found |= mb.Send(methodName, value);
-				}
-			}
-			if (children) {
-				foreach (Transform t in m_transform.m_children.ToArray()) {
-					found |= t.m_gameObject.Deliver(methodName, value, true);
 				}
 			}
 			return found;

@@ -73,12 +73,12 @@ namespace UnityEngine {
 			s_pairs.Clear();
 			s_pairs.UnionWith(now);
 			foreach (KeyValuePair<Collider, Collider> p in entered) {
-				p.Key.m_gameObject.Deliver("OnTriggerEnter", p.Value, false);
-				p.Value.m_gameObject.Deliver("OnTriggerEnter", p.Key, false);
+				p.Key.m_gameObject.Deliver("OnTriggerEnter", p.Value);
+				p.Value.m_gameObject.Deliver("OnTriggerEnter", p.Key);
 			}
 			foreach (KeyValuePair<Collider, Collider> p in exited) {
-				p.Key.m_gameObject.Deliver("OnTriggerExit", p.Value, false);
-				p.Value.m_gameObject.Deliver("OnTriggerExit", p.Key, false);
+				p.Key.m_gameObject.Deliver("OnTriggerExit", p.Value);
+				p.Value.m_gameObject.Deliver("OnTriggerExit", p.Key);
 			}
 		}
 	}

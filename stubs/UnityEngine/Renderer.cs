@@ -2,7 +2,6 @@
 namespace UnityEngine {
 	public class Renderer : Component {
 		public bool enabled { get; set; } = true;
-		public Material sharedMaterial { get; set; }
-		public Material material { get { return sharedMaterial; } set { sharedMaterial = value; } }
+		public Material material { get; set; }
 	}
 }

@@ -6,25 +6,21 @@ namespace UnityEngine {
 
 		public static float time { get { return (float)s_time; } }
 		public static float deltaTime { get; private set; }
-		public static float unscaledDeltaTime { get; private set; }
 		public static float realtimeSinceStartup { get { return (float)s_realtime; } }
 		public static int frameCount { get; private set; }
-		public static float timeScale { get; set; } = 1f;
 		public static float fixedDeltaTime { get; set; } = 0.02f;
 
 		internal static void Advance(float step) {
 			frameCount++;
-			unscaledDeltaTime = step;
-			deltaTime = step * timeScale;
-			s_time += (double)step * timeScale;
+			deltaTime = step;
+			s_time += step;
 			s_realtime += step;
 		}
 
 		internal static void Reset() {
 			s_time = s_realtime = 0.0;
-			deltaTime = unscaledDeltaTime = 0f;
+			deltaTime = 0f;
 			frameCount = 0;
-			timeScale = 1f;
 			fixedDeltaTime = 0.02f;
 		}
 	}
