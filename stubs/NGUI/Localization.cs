@@ -43,12 +43,6 @@ public static class Localization
 		return Select(lang);
 	}
 
-	public static bool Exists(string key)
-	{
-		Load(false);
-		return key != null && mDictionary.ContainsKey(key);
-	}
-
 	/// <summary>
 	/// The key's text in the selected language; the key itself when it is not in the dictionary.
 	/// </summary>

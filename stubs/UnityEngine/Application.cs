@@ -4,8 +4,6 @@ namespace UnityEngine {
 		public static RuntimePlatform platform { get { return EngineHost.platform; } }
 		public static SystemLanguage systemLanguage { get { return EngineHost.systemLanguage; } }
 		public static int targetFrameRate { get; set; } = -1;
-		public static bool isPlaying { get { return true; } }
-		public static string version { get { return "1.0"; } }
 
 		public static void Quit() { EngineHost.quitRequested = true; }
 	}

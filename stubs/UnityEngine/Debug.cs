@@ -28,13 +28,5 @@ namespace UnityEngine {
 			}
 			return s;
 		}
-
-		public static void Assert(bool condition) { Assert(condition, "Assertion failed"); }
-
-		public static void Assert(bool condition, object message) {
-			if (!condition) {
-				Write("error", message);
-			}
-		}
 	}
 }

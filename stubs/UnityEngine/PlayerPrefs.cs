@@ -7,7 +7,6 @@ using System.Text.Json;
 namespace UnityEngine {
 	public static class PlayerPrefs {
 		static readonly Dictionary<string, int> s_ints = new Dictionary<string, int>();
-		static readonly Dictionary<string, float> s_floats = new Dictionary<string, float>();
 		static readonly Dictionary<string, string> s_strings = new Dictionary<string, string>();
 		static string s_loadedPath;
 
@@ -17,14 +16,12 @@ namespace UnityEngine {
 			}
 			s_loadedPath = EngineHost.playerPrefsPath;
 			s_ints.Clear();
-			s_floats.Clear();
 			s_strings.Clear();
 			if (!File.Exists(s_loadedPath)) {
 				return;
 			}
 			using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(s_loadedPath))) {
 				Read(doc.RootElement, "ints", s_ints, e => e.GetInt32());
-				Read(doc.RootElement, "floats", s_floats, e => e.GetSingle());
 				Read(doc.RootElement, "strings", s_strings, e => e.GetString());
 			}
 		}
@@ -41,28 +38,24 @@ namespace UnityEngine {
 		static void Write() {
 			string dir = Path.GetDirectoryName(Path.GetFullPath(s_loadedPath));
 			Directory.CreateDirectory(dir);
-			File.WriteAllText(s_loadedPath, JsonSerializer.Serialize(new { ints = s_ints, floats = s_floats, strings = s_strings }));
+			File.WriteAllText(s_loadedPath, JsonSerializer.Serialize(new { ints = s_ints, strings = s_strings }));
 		}
 
 		static void Remove(string key) {
 			s_ints.Remove(key);
-			s_floats.Remove(key);
 			s_strings.Remove(key);
 		}
 
 		public static int GetInt(string key, int defaultValue = 0) { Load(); int v; return s_ints.TryGetValue(key, out v) ? v : defaultValue; }
-		public static float GetFloat(string key, float defaultValue = 0f) { Load(); float v; return s_floats.TryGetValue(key, out v) ? v : defaultValue; }
 		public static string GetString(string key, string defaultValue = "") { Load(); string v; return s_strings.TryGetValue(key, out v) ? v : defaultValue; }
 
 		public static void SetInt(string key, int value) { Load(); Remove(key); s_ints[key] = value; Write(); }
-		public static void SetFloat(string key, float value) { Load(); Remove(key); s_floats[key] = value; Write(); }
 		public static void SetString(string key, string value) { Load(); Remove(key); s_strings[key] = value ?? ""; Write(); }
 		public static void DeleteKey(string key) { Load(); Remove(key); Write(); }
 
 		public static void DeleteAll() {
 			Load();
 			s_ints.Clear();
-			s_floats.Clear();
 			s_strings.Clear();
 			Write();
 		}
