@@ -28,14 +28,5 @@ namespace UnityEngine {
 			}
 			return s;
 		}
-		public static void LogFormat(string format, params object[] args) { Write("log", string.Format(format, args)); }
-
-		public static void Assert(bool condition) { Assert(condition, "Assertion failed"); }
-
-		public static void Assert(bool condition, object message) {
-			if (!condition) {
-				Write("error", message);
-			}
-		}
 	}
 }
