@@ -24,15 +24,8 @@ public class UIFlowTip : XUI
 			if (rewards.GetInt(res) != 0)
 				lines.Add(Localization.Get("s_res_" + res) + " +" + rewards.GetInt(res));
 		}
-		foreach (ID_Count ic in JsonTree.ToID_CountArray(rewards.GetStringList("item_list")))
-		{
-			JsonTree item = ConfigManager.GetConfig("item", ic.id);
-			lines.Add(Localization.Get(item != null ? item.GetString("name") : ic.id) + " x" + ic.count);
-		}
-		XList list = xWidget<XList>("lines");
-		list.Resize(lines.Count);
-		for (int i = 0; i < lines.Count; i++)
-			list[i].GetComponent<UILabel>().text = lines[i];
+		AddItemLines(lines, rewards);
+		xWidget<XList>("lines").SetTexts(lines);
 
 		EventDelegate.Callback onFinish = e.ps.GetObject("on_finish") as EventDelegate.Callback;
 		topFrame.transform.position = (Vector3)e.ps.GetObject("pos");
@@ -42,6 +35,18 @@ public class UIFlowTip : XUI
 			if (onFinish != null)
 				onFinish();
 		});
+	}
+
+	/// <summary>
+	/// A line an item of the rewards' "item_list": its name and count.
+	/// </summary>
+	public static void AddItemLines(List<string> lines, JsonTree rewards)
+	{
+		foreach (ID_Count ic in JsonTree.ToID_CountArray(rewards.GetStringList("item_list")))
+		{
+			JsonTree item = ConfigManager.GetConfig("item", ic.id);
+			lines.Add(Localization.Get(item != null ? item.GetString("name") : ic.id) + " x" + ic.count);
+		}
 	}
 
 	public static void FlowGetResourceTip(string resType, Vector3 worldPos, int count)

@@ -29,12 +29,8 @@ public class UILevelCombatSuccess : XUI
 		{
 			if (kv.Key != "item_list") lines.Add(Localization.Get("s_res_" + kv.Key) + " +" + kv.Value);
 		}
-		foreach (ID_Count ic in JsonTree.ToID_CountArray(rewards.GetStringList("item_list")))
-		{
-			JsonTree item = ConfigManager.GetConfig("item", ic.id);
-			lines.Add(Localization.Get(item != null ? item.GetString("name") : ic.id) + " x" + ic.count);
-		}
-		Fill("rewards", lines);
+		UIFlowTip.AddItemLines(lines, rewards);
+		xWidget<XList>("rewards").SetTexts(lines);
 
 		lines.Clear();
 		HeroController heroCtrl = GlobalManager.main_actor.GetHeroController();
@@ -44,14 +40,6 @@ public class UILevelCombatSuccess : XUI
 			JsonTree config = hero != null ? ConfigManager.GetConfig("object", hero.GetString("id")) : null;
 			if (config != null) lines.Add(Localization.Get(config.GetString("name")));
 		}
-		Fill("team", lines);
-	}
-
-	void Fill(string listName, List<string> lines)
-	{
-		XList list = xWidget<XList>(listName);
-		list.Resize(lines.Count);
-		for (int i = 0; i < lines.Count; i++)
-			list[i].GetComponent<UILabel>().text = lines[i];
+		xWidget<XList>("team").SetTexts(lines);
 	}
 }

@@ -45,6 +45,16 @@ public class XList : MonoBehaviour
 		m_count = count;
 	}
 
+	/// <summary>
+	/// An item a text, shown on the item's label.
+	/// </summary>
+	public void SetTexts(List<string> texts)
+	{
+		Resize(texts.Count);
+		for (int i = 0; i < texts.Count; i++)
+			this[i].GetComponent<UILabel>().text = texts[i];
+	}
+
 	// ---- scrolling (issue 6) ----
 
 	public enum AUTO_SCROLL_MODE
