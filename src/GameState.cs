@@ -14,10 +14,6 @@ public class GameState
 	{
 	}
 
-	public virtual void Leave()
-	{
-	}
-
 	/// <summary>
 	/// Shows the screen the state came back to after a screen of its own closed.
 	/// </summary>

@@ -66,9 +66,7 @@ public class GlobalManager : XSmartBehaviour
 			AddState(next);
 		}
 		Debug.Log("goto state " + stateName);
-		GameState last = currentState;
-		last.Leave();
-		eventService.FireEvent("leave_" + last.name + "_state");
+		eventService.FireEvent("leave_" + currentState.name + "_state");
 		currentState = next;
 		next.Enter(ps ?? new JsonTree(), isBackground);
 		eventService.FireEvent("enter_" + next.name + "_state", ps);
