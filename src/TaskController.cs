@@ -13,7 +13,7 @@ public class TaskController : XActorBehaviour
 	{
 		JsonTree task = gameObject.GetPropController().GetSubJsonTree("task." + taskID);
 		if (task == null) return false;
-		DateTime today = GlobalManager.serverUTCTime.ToLocalTime().Date;
+		DateTime today = GlobalManager.serverLocalTime.Date;
 		return task.GetTime("take_time").ToLocalTime().Date < today;
 	}
 }
