@@ -120,6 +120,9 @@ namespace UnityEngine {
 
 		// Awake (and OnEnable) run at once when the object is active in the hierarchy.
 		public Component AddComponent(Type componentType) {
+			if (m_destroyed) {
+				throw new InvalidOperationException("The object of type 'GameObject' has been destroyed but you are still trying to access it.");
+			}
 			if (componentType == typeof(Transform)) {
 				return m_transform;
 			}
