@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
+using static TestGame;
 
 /// <summary>
 /// The arena, the cave and the mainline (the account features that end in a battle), from the
@@ -63,11 +64,6 @@ public class ArenaTests : IDisposable
 	static bool Said(string message)
 	{
 		return TestGame.log.Remove("message: " + message);
-	}
-
-	static string Text(string path)
-	{
-		return GameHost.FindUIObject(path).GetComponent<UILabel>().text;
 	}
 
 	static void Click(string path)

@@ -2,17 +2,13 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static TestGame;
 
 public class GuideTests
 {
 	static GameObject Find(string path)
 	{
 		return GameHost.FindUIObject(path);
-	}
-
-	static string Text(string path)
-	{
-		return Find(path).GetComponent<UILabel>().text;
 	}
 
 	static void Near(Vector3 expected, Vector3 actual)

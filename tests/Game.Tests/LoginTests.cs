@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
+using static TestGame;
 
 /// <summary>
 /// The login, the main actor and MainUI, with the server stand-in on a loopback port.
@@ -23,19 +24,9 @@ public class LoginTests : IDisposable
 		TestGame.Login(m_server, freshPrefs);
 	}
 
-	static string Text(string path)
-	{
-		return GameHost.FindUIObject(path).GetComponent<UILabel>().text;
-	}
-
 	static bool Shown(string ui)
 	{
 		return UIMgr.instance.IsUIActive(ui);
-	}
-
-	static void Reply(JsonObject data, string path, string reply)
-	{
-		data["replies"][path] = JsonNode.Parse(reply);
 	}
 
 	static PropController Props

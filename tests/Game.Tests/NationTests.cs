@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
+using static TestGame;
 
 /// <summary>
 /// Choosing a continent and a nation, the nation's screen and the loading screen.
@@ -46,11 +47,6 @@ public class NationTests : IDisposable
 	static GameObject Find(string path)
 	{
 		return GameHost.FindUIObject(path);
-	}
-
-	static string Text(string path)
-	{
-		return Find(path).GetComponent<UILabel>().text;
 	}
 
 	static bool Active(string path)

@@ -2,6 +2,7 @@ using System;
 using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
+using static TestGame;
 
 /// <summary>
 /// The mail, lottery, handbook, item sale, redeem and get-hero screens, opened and tapped as the
@@ -36,11 +37,6 @@ public class ScreensTests : IDisposable
 	static GameObject Find(string path)
 	{
 		return GameHost.FindUIObject(path);
-	}
-
-	static string Text(string path)
-	{
-		return Find(path).GetComponent<UILabel>().text;
 	}
 
 	static string Sprite(string path)

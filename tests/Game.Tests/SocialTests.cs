@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
+using static TestGame;
 
 /// <summary>
 /// Chat, friends, sign-in, equipment, hero memory and review on the logged-in main actor, with the
@@ -27,11 +28,6 @@ public class SocialTests : IDisposable
 			edit(d);
 		});
 		TestGame.Login(m_server);
-	}
-
-	static void Reply(JsonObject data, string path, string reply)
-	{
-		data["replies"][path] = JsonNode.Parse(reply);
 	}
 
 	static void Set(JsonObject data, string key, string json)

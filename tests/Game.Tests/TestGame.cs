@@ -58,4 +58,16 @@ public static class TestGame
 		PlatformSignIn.hold = false;
 		EngineHost.Frames(10);
 	}
+
+	// ---- reading the screens, and the server's replies ----
+
+	public static string Text(string path)
+	{
+		return GameHost.FindUIObject(path).GetComponent<UILabel>().text;
+	}
+
+	public static void Reply(JsonObject data, string path, string reply)
+	{
+		data["replies"][path] = JsonNode.Parse(reply);
+	}
 }

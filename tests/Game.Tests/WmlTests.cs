@@ -3,6 +3,7 @@ using System.Linq;
 using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
+using static TestGame;
 
 /// <summary>
 /// The world-map league screens (rank, records, target detail, rules) and the rules of
@@ -33,11 +34,6 @@ public class WmlTests : IDisposable
 			for (int i = 0; i < replies.Length; i += 2) d["replies"][replies[i]] = JsonNode.Parse(replies[i + 1]);
 		});
 		TestGame.Login(m_server);
-	}
-
-	static string Text(string path)
-	{
-		return GameHost.FindUIObject(path).GetComponent<UILabel>().text;
 	}
 
 	static string Sprite(string path)
