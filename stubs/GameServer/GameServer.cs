@@ -1,4 +1,5 @@
 // Stand-in for the game server: answers the client's requests on 127.0.0.1 from a data file and keeps no game rules.
+// Its payment paths answer unpaid; only AnswerPaid, which a test calls itself, makes them answer paid.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -13,16 +14,20 @@ using System.Threading.Tasks;
 /// reply is {"error":"ok","res":{...},"props":{...},"sync":{...}}, taken from "replies" ({} when
 /// the path is not listed), with "error" "ok" and "res.server_time" (UTC now) filled in when the
 /// listed reply lacks them. The login path also gets "res.player" and "res.global_data". A listed
-/// string is the whole reply, as plain text (e.g. to a GET).
+/// string is the whole reply, as plain text (e.g. to a GET). The payment paths (/pay/...) answer
+/// unpaid whatever the data file lists: the verification GET with the text Unpaid, the others with
+/// Unpaid as their error; after AnswerPaid the verification answers "success" and the others as listed.
 /// </summary>
 public class GameServer
 {
 	public const string LoginPath = "/user/login";
+	public const string Unpaid = "Payment not completed.";
 
 	public readonly List<string> log = new List<string>();
 	public readonly string address;
 
 	JsonObject m_data;
+	volatile bool m_paid;
 	HttpListener m_listener = new HttpListener();
 
 	public GameServer(string dataJson, int port)
@@ -41,6 +46,14 @@ public class GameServer
 	public void Stop()
 	{
 		m_listener.Close();
+	}
+
+	/// <summary>
+	/// For tests only: the player has paid, so the payment paths answer paid.
+	/// </summary>
+	public void AnswerPaid()
+	{
+		m_paid = true;
 	}
 
 	async Task Serve()
@@ -74,6 +87,11 @@ public class GameServer
 		Console.WriteLine(line);
 
 		JsonNode listed = m_data["replies"]?[path];
+		if (path.StartsWith("/pay/"))
+		{
+			if (path == "/pay/verify") listed = m_paid ? "success" : Unpaid;
+			else if (!m_paid) listed = new JsonObject { ["error"] = Unpaid };
+		}
 		if (listed is JsonValue) return listed.GetValue<string>();
 		JsonObject reply = (listed?.DeepClone() as JsonObject) ?? new JsonObject();
 		if (reply["error"] == null) reply["error"] = "ok";

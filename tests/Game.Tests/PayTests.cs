@@ -19,15 +19,15 @@ public class PayTests : IDisposable
 		if (m_server != null) m_server.Stop();
 	}
 
-	void Login(string player = null, string verify = "success", bool freshPrefs = true)
+	void Login(string player = null, bool paid = false, bool freshPrefs = true)
 	{
 		if (m_server != null) m_server.Stop();
 		m_server = TestGame.StartServer(d =>
 		{
 			foreach (KeyValuePair<string, JsonNode> kv in JsonNode.Parse(player ?? "{}").AsObject()) d["player"][kv.Key] = kv.Value.DeepClone();
-			d["replies"]["/pay/verify"] = verify;
 			d["replies"]["/pay/queryOrderResult"] = JsonNode.Parse(Paid);
 		});
+		if (paid) m_server.AnswerPaid();
 		TestGame.Login(m_server, freshPrefs);
 	}
 
@@ -118,7 +118,7 @@ public class PayTests : IDisposable
 		{
 			int calls = PlatformBilling.calls.Count;
 			GameHost.Run("click RechargeShopUI/inventory/1");
-			Assert.Equal("Recharge is not open yet.", GameHost.FindUIObject("MessageTipUI/text").GetComponent<UILabel>().text);
+			Assert.Equal("Recharge is not open yet.", TestGame.Text("MessageTipUI/text"));
 			Assert.Equal(calls, PlatformBilling.calls.Count);
 		}
 		finally
@@ -130,7 +130,7 @@ public class PayTests : IDisposable
 	[Fact]
 	public void APaidOrderIsVerifiedPolledAndCredited()
 	{
-		Login("{\"recharge_diamond\":300}");
+		Login("{\"recharge_diamond\":300}", true);
 		OpenShop();
 		List<string> paid = new List<string>();
 		GlobalManager.instance.eventService.SetEventListener("pay_server_ok", this, e => paid.Add(e.ps.GetString("c_order_id")));
@@ -143,7 +143,7 @@ public class PayTests : IDisposable
 		EngineHost.Frames(100);
 
 		Assert.Equal(new List<string> { order }, paid);
-		Assert.Equal(1, m_server.log.FindAll(l => l.StartsWith("/pay/verify ")).Count);
+		Assert.Single(m_server.log, l => l.StartsWith("/pay/verify "));
 		Assert.Contains("/pay/queryOrderResult {}", m_server.log);
 		Assert.Contains(TalkingDataGA.calls, c => c.StartsWith("OnChargeRequest " + order + " r1 0.99") && c.EndsWith(" USD 60 "));
 		Assert.Contains("OnChargeSuccess " + order, TalkingDataGA.calls);
@@ -157,12 +157,12 @@ public class PayTests : IDisposable
 	[Fact]
 	public void AVerificationOtherThanSuccessFailsTheOrder()
 	{
-		Login(null, "receipt rejected");
+		Login();
 		OpenShop();
 		PlatformBilling.AnswerPaid(1);
 		GameHost.Run("click RechargeShopUI/inventory/1");
 		EngineHost.Frames(100);
-		Assert.Equal("receipt rejected", GameHost.FindUIObject("MessageBoxUI/text").GetComponent<UILabel>().text);
+		Assert.Equal(GameServer.Unpaid, TestGame.Text("MessageBoxUI/text"));
 		Assert.DoesNotContain("/pay/queryOrderResult {}", m_server.log);
 		Assert.Equal(300, GlobalManager.main_actor.GetPropController().GetInt("diamond"));
 	}
@@ -170,7 +170,7 @@ public class PayTests : IDisposable
 	[Fact]
 	public void APendingOrderSurvivesARestartUntilItsDaysRunOut()
 	{
-		Login();
+		Login(null, true);
 		OpenShop();
 		PlatformBilling.AnswerPaid(1);
 		GameHost.Run("click RechargeShopUI/inventory/1");
@@ -198,7 +198,7 @@ public class PayTests : IDisposable
 		PlayerPrefs.SetString("1001_order_0", pending.ToString());
 		PlayerPrefs.SetInt("1001_order_count", 1);
 		PlayerPrefs.Save();
-		Login(null, "success", false);
+		Login(null, true, false);
 		EngineHost.Frames(100);
 	}
 
