@@ -13,7 +13,6 @@ public static class GGScreens
 {
 	public const string pricePlan = "[{\"amount\":100,\"currency\":\"GGCOIN\",\"game_money_amount\":1000,\"game_currency\":\"Gold\"},"
 		+ "{\"amount\":500,\"currency\":\"GGCOIN\",\"game_money_amount\":5500,\"game_currency\":\"Gold\"}]";
-	static readonly string[] paymentHosts = { "http://payment.example/", "http://paymentapi.example/", "http://api.example/", "http://203.0.113.10/" };
 
 	public static GGBilling billing;
 	static GameObject prefabs;
@@ -105,15 +104,23 @@ public static class GGScreens
 	}
 
 	/// <summary>
-	/// Starts the billing stand-in on a free loopback port and points the payment hosts at it.
+	/// Starts the billing stand-in on the loopback port (a free one for 0) and returns its address.
 	/// </summary>
-	public static GGBilling StartBilling()
+	public static string StartBilling(int port)
 	{
 		if (billing != null) billing.Stop();
 		billing = new GGBilling(pricePlan);
-		string target = "http://127.0.0.1:" + billing.Start() + "/";
-		foreach (string host in paymentHosts) EngineHost.MapHost(host, target);
-		return billing;
+		return "http://127.0.0.1:" + billing.Start(port) + "/";
+	}
+
+	/// <summary>
+	/// The port of the address that "host_map" in settings.json points the payment hosts at.
+	/// </summary>
+	static int BillingPort()
+	{
+		int port = 0;
+		foreach (KeyValuePair<string, object> host in GlobalManager.instance.settings.GetSubJsonTree("host_map")) port = new Uri((string)host.Value).Port;
+		return port;
 	}
 
 	/// <summary>
@@ -167,7 +174,7 @@ public static class GGScreens
 			EngineHost.Frames(30);
 			return Show();
 		case "pay":
-			StartBilling();
+			StartBilling(BillingPort());
 			Pay().Open(1);
 			EngineHost.Frames(30);
 			return Show();

@@ -24,10 +24,11 @@ public class GGTests
 	static GGBilling OpenPay()
 	{
 		TestGame.Boot();
-		GGBilling billing = GGScreens.StartBilling();
+		string target = GGScreens.StartBilling(0);
+		foreach (var host in GlobalManager.instance.settings.GetSubJsonTree("host_map")) EngineHost.MapHost(host.Key, target);
 		GGScreens.Pay().Open(1);
 		EngineHost.Frames(30);
-		return billing;
+		return GGScreens.billing;
 	}
 
 	static void Tap(string path)
@@ -50,7 +51,7 @@ public class GGTests
 	[Fact]
 	public void LoginViewButtonsReachGGWithTheTypedNameAndPassword()
 	{
-		ViewController view = OpenLogin();
+		OpenLogin();
 		Tap("landscape/row1/edit_name");
 		GGScreens.Type("alice smith");
 		Tap("landscape/row1/edit_pwd");
