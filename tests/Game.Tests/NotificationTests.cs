@@ -96,7 +96,9 @@ public class NotificationTests : IDisposable
 		Func<DateTime, int, double> seconds = (t, days) =>
 			(t.Date.AddHours(t.Hour).AddMinutes(t.Minute).AddDays(days) - now).TotalSeconds;
 		Assert.InRange(AndroidNotifications.scheduled[2].delay / 1000.0, seconds(later, 0) - 2, seconds(later, 0));
-		Assert.InRange(AndroidNotifications.scheduled[1].delay / 1000.0, seconds(later, 1) - 2, seconds(later, 1));
+		// From 23:00 on, an hour later is tomorrow already: the task row's post is then in an hour too.
+		int day = later.Date == now.Date ? 1 : 0;
+		Assert.InRange(AndroidNotifications.scheduled[1].delay / 1000.0, seconds(later, day) - 2, seconds(later, day));
 		Assert.InRange(AndroidNotifications.scheduled[3].delay / 1000.0, seconds(earlier, 1) - 2, seconds(earlier, 1));
 	}
 
