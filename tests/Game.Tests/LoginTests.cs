@@ -179,7 +179,7 @@ public class LoginTests : IDisposable
 		Assert.Equal("", GlobalManager.main_actor.GetPlayerLocalStorageController().GetString("tab"));
 	}
 
-	[Fact]
+	[Fact, InvariantCulture]
 	public void AnalyticsRecordTheAccountAndAppsFlyerStartsOnlyWhenConfigured()
 	{
 		TalkingDataGA.calls.Clear();

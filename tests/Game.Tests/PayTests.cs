@@ -127,7 +127,7 @@ public class PayTests : IDisposable
 		}
 	}
 
-	[Fact]
+	[Fact, InvariantCulture]
 	public void APaidOrderIsVerifiedPolledAndCredited()
 	{
 		Login("{\"recharge_diamond\":300}");

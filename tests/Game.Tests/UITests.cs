@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using UnityEngine;
 using Xunit;
 
@@ -95,11 +94,10 @@ public class UITests
 		Assert.Equal("1亿", LocalizationMgr.FormatNumber(100000000));
 	}
 
-	[Fact]
+	[Fact, InvariantCulture]
 	public void PropValuesFollowTheirDisplayFormat()
 	{
 		TestGame.Boot();
-		CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 		Assert.Equal("13", LocalizationMgr.FormatPropValue("hp", 12.6f));
 		Assert.Equal("12.60", LocalizationMgr.FormatPropValue("hp", 12.6f, true));
 		Assert.Equal("25.00 %", LocalizationMgr.FormatPropValue("critical_attack", 0.25f));
