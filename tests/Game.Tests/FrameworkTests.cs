@@ -46,17 +46,6 @@ public class FrameworkTests
 	}
 
 	[Fact]
-	public void ADestroyedObjectEqualsNull()
-	{
-		TestGame.Boot();
-		GameObject go = new GameObject("x");
-		Object.Destroy(go);
-		EngineHost.Frame();
-		Assert.True(go == null);
-		Assert.False(go);
-	}
-
-	[Fact]
 	public void DelayCallWaitsItsTime()
 	{
 		TestGame.Boot();

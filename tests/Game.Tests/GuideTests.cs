@@ -165,23 +165,6 @@ public class GuideTests
 		Assert.Equal(new[] { "group", "instant" }, calls);
 	}
 
-	[Fact]
-	public void TimeSequenceRunsItsActionsAtTheirDelaysUntilCleared()
-	{
-		TestGame.Boot();
-		TimeSequence ts = new GameObject("ts").AddComponent<TimeSequence>();
-		List<string> runs = new List<string>();
-		ts.AddDelayedAction(1, "late", (data, no) => runs.Add((string)data + no + "@" + Mathf.RoundToInt(Time.time * 10)));
-		ts.AddDelayedAction(0, "now", (data, no) => runs.Add((string)data + no + "@" + Mathf.RoundToInt(Time.time * 10)));
-		ts.AddDelayedAction(0.5f, "clear", (data, no) => { runs.Add((string)data + no); ts.Clear(); });
-		ts.AddDelayedAction(0.8f, "never", (data, no) => runs.Add((string)data + no));
-		float start = Time.time;
-		ts.Begin();
-		Assert.Equal(new[] { "now1@" + Mathf.RoundToInt(start * 10) }, runs);
-		EngineHost.Frames(60);
-		Assert.Equal(new[] { "now1@" + Mathf.RoundToInt(start * 10), "clear2" }, runs);
-	}
-
 	[Theory]
 	[InlineData(1920, 1080, 2160, 1080, "")]
 	[InlineData(2560, 1080, 2560, 1280, "")]

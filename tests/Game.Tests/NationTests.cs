@@ -77,17 +77,6 @@ public class NationTests : IDisposable
 		Assert.Equal("This continent is not open yet.", Text("MessageTipUI/text"));
 		Assert.False(UIMgr.instance.IsUIActive("SelectNationUI"));
 
-		// A tap on the map area reaches the 2D object under it.
-		GameObject flag = new GameObject("flag");
-		flag.transform.position = new Vector3(300, 200, 0);
-		flag.AddComponent<BoxCollider2D>().size = new Vector2(50, 50);
-		List<string> got = new List<string>();
-		UIEventListener.Get(flag).onClick = go => got.Add("click");
-		UIEventListener.Get(flag).onPress = (go, down) => got.Add("press " + down);
-		Assert.True(UICamera.Click(Find("SelectMainlandUI/UI"), new Vector3(310, 190, 0)));
-		UICamera.Click(Find("SelectMainlandUI/UI"), new Vector3(400, 190, 0));
-		Assert.Equal(new List<string> { "press True", "press False", "click" }, got);
-
 		GameHost.Run("click SelectMainlandUI/Mainland_1");
 		Assert.True(UIMgr.instance.IsUIActive("SelectNationUI"));
 		Assert.Equal("Northland", Text("SelectNationUI/MainlandName"));

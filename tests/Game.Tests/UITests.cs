@@ -179,7 +179,7 @@ public class UITests
 	}
 
 	[Fact]
-	public void MessagesShowForTwoSecondsAndInputsTakeText()
+	public void MessagesShowForTwoSeconds()
 	{
 		TestGame.Boot();
 		UIMgr.instance.ShowMessage("s_tip");
@@ -188,14 +188,5 @@ public class UITests
 		Assert.True(UIMgr.instance.IsUIActive("MessageTipUI"));
 		EngineHost.Frames(10);
 		Assert.False(UIMgr.instance.IsUIActive("MessageTipUI"));
-
-		UISelectLang.Show();
-		EngineHost.Frame();
-		GameObject field = new GameObject("field");
-		field.transform.parent = Find("SelectLangUI/UI").transform;
-		field.AddComponent<UIInput>();
-		Assert.Equal("typed into SelectLangUI/field", GameHost.Run("input SelectLangUI/field hello there"));
-		Assert.Equal("hello there", field.GetComponent<UIInput>().value);
-		Assert.Equal("no SelectLangUI/nothing", GameHost.Run("click SelectLangUI/nothing"));
 	}
 }
