@@ -4,12 +4,16 @@ using Xunit;
 public class BootTests
 {
 	[Fact]
-	public void StartRunsFramesAndQuits()
+	public void StartLogsInToTheCityAndQuits()
 	{
-		TestGame.Boot();
-		Assert.Equal("ran 5 frames", GameHost.Run("frames 5"));
-		Assert.Contains(TestGame.log, l => l.StartsWith("fixed delta time"));
-		Assert.Null(GameHost.Run("quit"));
+		GameServer server = TestGame.StartServer();
+		TestGame.Login(server);
+		server.Stop();
+		Assert.NotNull(GlobalManager.main_actor);
+		Assert.Equal("City", GlobalManager.instance.currentState.name);
+		Assert.True(UIMgr.instance.IsUIActive("MainUI"));
+		GameHost.Run("quit");
+		Assert.True(GlobalManager.isQuitting);
 	}
 
 	[Fact]

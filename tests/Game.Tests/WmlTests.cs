@@ -198,10 +198,13 @@ public class WmlTests : IDisposable
 	}
 
 	[Fact]
-	public void TheRulePageShows()
+	public void TheRulePageShowsOverADarkShadeAndCloses()
 	{
 		Login("{}");
-		Assert.Equal("opened WmlRuleUI", GameHost.Run("open WmlRuleUI"));
+		GameHost.Run("open WmlRuleUI");
+		Assert.Equal(0.5f, GameHost.FindUIObject("WmlRuleUI/ModalShade").GetComponent<UISprite>().color.a);
+		GameHost.Run("click WmlRuleUI/Close");
+		Assert.False(UIMgr.instance.IsUIActive("WmlRuleUI"));
 	}
 
 	[Fact]
