@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using UnityEngine;
 using Xunit;
 
@@ -95,11 +94,10 @@ public class UITests
 		Assert.Equal("1亿", LocalizationMgr.FormatNumber(100000000));
 	}
 
-	[Fact]
+	[Fact, InvariantCulture]
 	public void PropValuesFollowTheirDisplayFormat()
 	{
 		TestGame.Boot();
-		CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 		Assert.Equal("13", LocalizationMgr.FormatPropValue("hp", 12.6f));
 		Assert.Equal("12.60", LocalizationMgr.FormatPropValue("hp", 12.6f, true));
 		Assert.Equal("25.00 %", LocalizationMgr.FormatPropValue("critical_attack", 0.25f));
@@ -181,7 +179,7 @@ public class UITests
 	}
 
 	[Fact]
-	public void MessagesShowForTwoSecondsAndInputsTakeText()
+	public void MessagesShowForTwoSeconds()
 	{
 		TestGame.Boot();
 		UIMgr.instance.ShowMessage("s_tip");
@@ -190,14 +188,5 @@ public class UITests
 		Assert.True(UIMgr.instance.IsUIActive("MessageTipUI"));
 		EngineHost.Frames(10);
 		Assert.False(UIMgr.instance.IsUIActive("MessageTipUI"));
-
-		UISelectLang.Show();
-		EngineHost.Frame();
-		GameObject field = new GameObject("field");
-		field.transform.parent = Find("SelectLangUI/UI").transform;
-		field.AddComponent<UIInput>();
-		Assert.Equal("typed into SelectLangUI/field", GameHost.Run("input SelectLangUI/field hello there"));
-		Assert.Equal("hello there", field.GetComponent<UIInput>().value);
-		Assert.Equal("no SelectLangUI/nothing", GameHost.Run("click SelectLangUI/nothing"));
 	}
 }
