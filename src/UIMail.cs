@@ -110,7 +110,7 @@ public class UIMail : XUI
             string max_skill_point = m_mail.GetString("max_skill_points");
             // Reward rows are appended in a fixed order: skill points, diamond, money, tw, honor,
             // items. A zero or empty value adds no row.
-            if (max_skill_point != string.Empty) {
+            if (!string.IsNullOrEmpty(max_skill_point)) {
                 row = reward_layout.AddHorizontal().SetCSSTag("mail/line");
                 row.AddHorizontal().AddTextKey("s_max_skill_points");
                 row.AddHorizontal().AddText(max_skill_point);

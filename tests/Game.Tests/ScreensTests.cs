@@ -100,6 +100,7 @@ public class ScreensTests : IDisposable
 		Assert.Equal("Welcome", Text("MailBoxUI/mail_list/0/title"));
 		Click("MailBoxUI/mail_list/0");
 		Assert.False(Find("MailUI/take").GetComponent<UIButton>().isEnabled);
+		Assert.Equal(1, Find("MailUI/reward_layout").transform.childCount);
 
 		Login(d => Reply(d, "/mail/list", "{'res':{'mails':[{'uid':'m3','title':'s_mail_title_welcome','text':'s_mail_title_welcome'}]}}"));
 		Click("MainUI/mail_box");
