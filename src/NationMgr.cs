@@ -39,6 +39,7 @@ public class NationMgr
                     }
                 }
 
+                nation.prototype = ConfigManager.GetConfig("nation", nation.GetString("nation_id"));
                 returnList.Add(nation);
             }
         }

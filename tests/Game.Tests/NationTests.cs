@@ -24,7 +24,7 @@ public class NationTests : IDisposable
 	/// </summary>
 	static string Nation(string id, string mainland, double days, string more = "")
 	{
-		return "\"" + id + "\":{\"nation_id\":\"" + id + "\",\"mainland_id\":\"" + mainland + "\",\"name\":\"s_nation_" + id
+		return "\"" + id + "\":{\"nation_id\":\"" + id + "\",\"mainland_id\":\"" + mainland
 			+ "\"" + (more.Contains("is_open") ? "" : ",\"is_open\":true") + ",\"open_time\":\"" + Day(-days) + "\"" + more + "}";
 	}
 
