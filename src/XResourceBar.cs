@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// The bar of the player's resources: a label per resource (money, diamond, energy and stamina,
-/// the last two against their caps) that follows its changes.
+/// the last two against their caps) that follows its changes and the level's.
 /// </summary>
 public class XResourceBar : MonoBehaviour
 {
@@ -20,5 +20,6 @@ public class XResourceBar : MonoBehaviour
 			if (res == "stamina") label.text += "/" + actorCtrl.maxStamina;
 			propCtrl.SetPropertyChangeEventListener(res, this, e => UpdateUI());
 		}
+		propCtrl.SetPropertyChangeEventListener("level", this, e => UpdateUI());
 	}
 }

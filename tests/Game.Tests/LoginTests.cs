@@ -97,6 +97,7 @@ public class LoginTests : IDisposable
 		Assert.True(guide.IsNeedHandle("actor.friend"));
 		Assert.False(guide.IsNeedHandle("new_act"));
 		Assert.Equal("Lv 10", Text("MainUI/portrait_area/level"));
+		Assert.Equal("30/80", Text("MainUI/ResourceBar/stamina"));
 		Assert.Equal("2", Text("MainUI/VipArea/vip_level"));
 
 		GameHost.Run("click MainUI/Friend");
