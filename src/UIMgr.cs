@@ -234,10 +234,14 @@ public class UIMgr : MonoBehaviour
 	}
 
 	/// <summary>
-	/// After a language change: every label set by key shows its text in the new language.
+	/// After a language change: every screen closes, to be shown again by the new login, and every
+	/// label set by key shows its text in the new language.
 	/// </summary>
 	public void ResetAllUI()
 	{
+		UIOpenRecordMgr.instance.ClearUIRecord();
+		foreach (GameObject ui in new List<GameObject>(m_uis.Values))
+			if (ui != null) ui.SetActive(false);
 		NGUIEx.RefreshTextKeys(gameObject);
 	}
 

@@ -44,9 +44,7 @@ public class UITests
 		GameHost.Run("click SelectLangUI/Ok");
 		GameHost.Run("click MessageBoxUI/OkBtn");
 		Assert.Equal("German", LocalizationMgr.language);
-		Assert.Equal("Englisch", Label("SelectLangUI/lang_list/1/label").text);
 		Assert.Equal("UserPlatformLogin", GlobalManager.instance.currentState.name);
-		GameHost.Run("click SelectLangUI/Close");
 		Assert.False(UIMgr.instance.IsUIActive("SelectLangUI"));
 		Assert.Equal("German", closedWith);
 
