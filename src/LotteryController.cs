@@ -21,7 +21,8 @@ public class LotteryController : XActorBehaviour
 
 	/// <summary>
 	/// Draws once or ten times ("/lottery/draw"); the reply's props carry the prices paid and the
-	/// player's new draw state, its "rewards" float up, a hero won shows on GetHeroUI.
+	/// player's new draw state, its "rewards" float up, a hero won shows on GetHeroUI; "do_lottery"
+	/// tells the analytics.
 	/// </summary>
 	public void StartLottery(string lotteryType, bool isTenDraw)
 	{
@@ -30,6 +31,7 @@ public class LotteryController : XActorBehaviour
 			JsonTree rewards = res.GetSubJsonTree("rewards") ?? new JsonTree();
 			UIFlowTip.FlowGetRewards(UnityEngine.Vector3.zero, rewards);
 			UIGetHero.ShowGetHeroRewards(rewards);
+			GlobalManager.instance.eventService.FireEvent("do_lottery", JsonTree.Create("id", lotteryType, "type", isTenDraw ? "ten" : "once"));
 		});
 	}
 }

@@ -144,6 +144,7 @@ public class ScreensTests : IDisposable
 
 		Click("LotteryUI/lottery_money/buy_ten");
 		Assert.Contains("/lottery/draw {\"lottery_id\":\"1\",\"ten\":true}", m_server.log);
+		Assert.Contains("OnEvent do_lottery id=1,type=ten", TalkingDataGA.calls);
 		Assert.Equal("Gold +500", Text("FlowTipUI/lines/0"));
 		Assert.True(Shown("GetHeroUI"));
 	}
