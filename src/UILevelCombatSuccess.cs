@@ -1,8 +1,9 @@
 using System.Collections.Generic;
 
 /// <summary>
-/// The result screen of a won cave or mainline level: the rewards, a line each (resources, then
-/// the items of "item_list"), and the names of the team's heroes; "ok" goes back to the city.
+/// The result screen of a won cave or mainline level and of an arena fight (ArenaRewardUI, shown
+/// with the server's reply): the rewards, a line each (resources, then the items of "item_list"),
+/// and the names of the team's heroes; "ok" goes back to the city.
 /// </summary>
 public class UILevelCombatSuccess : XUI
 {
@@ -23,7 +24,7 @@ public class UILevelCombatSuccess : XUI
 	protected override void OnShow(XEvent e)
 	{
 		base.OnShow(e);
-		JsonTree rewards = e.ps.GetSubJsonTree("rewards");
+		JsonTree rewards = e.ps.GetSubJsonTree("rewards") ?? new JsonTree();
 		List<string> lines = new List<string>();
 		foreach (KeyValuePair<string, object> kv in rewards)
 		{
@@ -34,7 +35,7 @@ public class UILevelCombatSuccess : XUI
 
 		lines.Clear();
 		HeroController heroCtrl = GlobalManager.main_actor.GetHeroController();
-		foreach (KeyValuePair<string, object> kv in e.ps.GetSubJsonTree("team"))
+		foreach (KeyValuePair<string, object> kv in e.ps.GetSubJsonTree("team") ?? new JsonTree())
 		{
 			JsonTree hero = heroCtrl.GetHeroByUID(kv.Key);
 			JsonTree config = hero != null ? ConfigManager.GetConfig("object", hero.GetString("id")) : null;

@@ -90,7 +90,7 @@ public class ArenaTests : IDisposable
 		Login("{'arena':{'nobility':1,'challenge_times':1,'team':{'h2':{},'h1':{},'h3':{}}}}",
 			"/arena/updateTeam", "{'props':{'arena':{'team':{'h3':null}}}}",
 			"/arena/matchOpponents", "{'props':{'arena':{'match':{'opponents':{'o1':" + Opponent + "}}}}}",
-			"/arena/endCombat", "{'res':{'stars':2},'props':{'arena':{'nobility':2,'challenge_times':0}}}");
+			"/arena/endCombat", "{'res':{'rewards':{'honor':9}},'props':{'arena':{'nobility':2,'challenge_times':0}}}");
 		ArenaController arena = Actor.GetArenaController();
 		Func<string, JsonTree> hero = Actor.GetHeroController().GetHeroByUID;
 		Assert.Equal(new[] { "h1", "h3", "h2" }, arena.GetTeamHeros().Select(h => h.GetString("uid")));
@@ -117,9 +117,11 @@ public class ArenaTests : IDisposable
 		Assert.Single(Sent("/arena/startCombat"), Q("/arena/startCombat {'opponent_uid':'u7'}"));
 		Battle("arena", "warrior#h1, archer#h2 against archer#b1");
 		Assert.Matches(Q("^/arena/endCombat {'result':'success','seed':[0-9]+,'opponent_uid':'u7','seq':"), Fight("/arena/endCombat"));
-		Assert.True(UIMgr.instance.IsUIActive("ArenaRewardUI"));
+		Assert.Equal("Honor +9", Text("ArenaRewardUI/rewards/0"));
 		EngineHost.Frames(40);
 		Assert.True(UIMgr.instance.IsUIActive("NobilityLevelupUI"));
+		Click("ArenaRewardUI/ok");
+		Assert.Equal("City", GlobalManager.instance.currentState.name);
 	}
 
 	[Fact]
