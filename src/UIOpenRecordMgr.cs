@@ -124,7 +124,7 @@ public class UIOpenRecordMgr
 
     /// <summary>
     /// Acts only when the given panel is the newest full-screen record. Its newest overlay leaves
-    /// the stack and is shown with JsonTree.Empty, not its stored cfg.
+    /// the stack and is shown with its stored cfg.
     /// </summary>
     public void ShowSubUI(GameObject fullScreenUI)
     {
@@ -145,7 +145,7 @@ public class UIOpenRecordMgr
             UIOpenRecord subUI =  lastFullScreenUI.PopUIOpenRecord();
             if (subUI!=null)
             {
-                UIMgr.instance.ShowUI(subUI.uiName, JsonTree.Empty, true);
+                UIMgr.instance.ShowUI(subUI.uiName, subUI.cfg, true);
             }
         }
 

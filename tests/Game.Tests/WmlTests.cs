@@ -168,8 +168,6 @@ public class WmlTests : IDisposable
 		Assert.True(Active("WmlTargetDetailUI/teamList/1/defeat") && !Active("WmlTargetDetailUI/teamList/0/defeat"));
 		Assert.StartsWith("can't", GameHost.Run("click WmlTargetDetailUI/teamList/1/combat"));
 		Assert.Equal("Beat Bo first to get the fragments.", Text("WmlTargetDetailUI/tip"));
-		Click("WmlTargetDetailUI/Header/fragments");
-		Assert.Equal(new[] { "Ember shard", "X 3", "X 3" }, new[] { "0/name", "0/count", "1/count" }.Select(w => Text("WmlFragmentsUI/list/" + w)));
 
 		Click("WmlTargetDetailUI/teamList/0/combat");
 		Assert.True(Active("AdjustTeamUI/heroList/0/selected"));
@@ -185,15 +183,17 @@ public class WmlTests : IDisposable
 		Assert.Contains(m_server.log, l => l.StartsWith("/wml/endCombat {\"result\":\"success\",\"seed\":7,\"target_id\":\"t1\",\"uid\":\"u7\""));
 		Assert.Equal("City", GlobalManager.instance.currentState.name);
 		Assert.Equal("You won the fight.", Text("MessageTipUI/text"));
+		Click("WmlTargetDetailUI/Header/fragments");
+		Assert.Equal(new[] { "Ember shard", "X 3", "X 3" }, new[] { "0/name", "0/count", "1/count" }.Select(w => Text("WmlFragmentsUI/list/" + w)));
 
 		foreach (string[] act in new[] { new[] { "quit", "/wml/abandonTarget" }, new[] { "league", "/wml/inLeague" } })
 		{
-			UIWmlTargetDetail.Show(JsonTree.Parse(Target));
-			EngineHost.Frame();
 			Click("WmlTargetDetailUI/" + act[0]);
 			EngineHost.Frames(2);
 			Assert.Contains(act[1] + " {\"target_id\":\"t1\"}", m_server.log);
 			Assert.False(UIMgr.instance.IsUIActive("WmlTargetDetailUI"));
+			UIWmlTargetDetail.Show(JsonTree.Parse(Target));
+			EngineHost.Frame();
 		}
 	}
 
