@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// The city: its camera (GlobalManager.mainCamera) and MainUI, which it returns to when a screen
-/// of the city closes.
+/// The city: its camera (GlobalManager.mainCamera, tagged so that it is Camera.main) and MainUI,
+/// which it returns to when a screen of the city closes.
 /// </summary>
 public class CityState : GameState
 {
@@ -15,6 +15,7 @@ public class CityState : GameState
 		if (GlobalManager.mainCamera == null)
 		{
 			GlobalManager.mainCamera = new GameObject("MainCamera").AddComponent<Camera>();
+			GlobalManager.mainCamera.tag = "MainCamera";
 			GlobalManager.mainCamera.gameObject.AddComponent<CameraController>();
 		}
 		UIMgr.instance.ShowUI("MainUI");

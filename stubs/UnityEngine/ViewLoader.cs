@@ -1,6 +1,7 @@
 // Stand-in engine internals (Unity engine): builds a template GameObject tree from a view JSON (what a prefab holds).
 // { "name": "X", "active": true, "layer": 5, "tag": "T", "position": [x,y,z], "rotation": [x,y,z], "scale": [x,y,z],
 //   "components": [ "TypeName", { "type": "TypeName", "field": value, ... } ], "children": [ ... ] }
+// An object without "layer" is on its parent's layer.
 // A value "@a/b" names the object at that path inside the view ("@" the root) for a GameObject or component field.
 using System;
 using System.Collections;
@@ -38,6 +39,8 @@ namespace UnityEngine {
 			}
 			if (json.TryGetProperty("layer", out e)) {
 				go.layer = e.ValueKind == JsonValueKind.String ? LayerMask.NameToLayer(e.GetString()) : e.GetInt32();
+			} else if ((object)parent != null) {
+				go.layer = parent.gameObject.layer;
 			}
 			if (json.TryGetProperty("tag", out e)) {
 				go.tag = e.GetString();

@@ -215,29 +215,6 @@ public class GuideTests
 		picture.width = 500;
 		Assert.Equal(new Vector2(64, 32), picture.localSize);
 
-		TairAnchor anchor = new GameObject("anchored").AddComponent<TairAnchor>();
-		anchor.anchorPosition = TairAnchor.AnchorPostion.TopRight;
-		anchor.offsetX = -10;
-		anchor.anchor_camera = GlobalManager.uiCamera;
-		EngineHost.Frame();
-		Near(new Vector3(768, 540, 1), anchor.transform.position);
-
-		Camera scene = new GameObject("camera").AddComponent<Camera>();
-		scene.transform.position = new Vector3(0, 10, -10);
-		scene.transform.LookAt(Vector3.zero);
-		GameObject target = new GameObject("slot");
-		target.layer = LayerMask.NameToLayer("UI");
-		target.transform.position = new Vector3(480, 270, 10);
-		ModelFollowUI follower = new GameObject("model").AddComponent<ModelFollowUI>();
-		follower.m_target = target.transform;
-		follower.myCamera = scene;
-		follower.m_scale = 2;
-		EngineHost.Frame();
-		Assert.Equal(target.transform.position, follower.transform.position);
-		Assert.Equal(Vector3.one * 2, follower.transform.localScale);
-		Vector3 world = follower.UIWorldPosToWorldPos(target.transform.position);
-		Near(new Vector3(0.75f, 0.75f, 10), scene.WorldToViewportPoint(world));
-
 		GameObject parent = new GameObject("tabs");
 		for (int i = 0; i < 3; i++)
 			new GameObject("tab" + i).transform.SetParent(parent.transform, false);

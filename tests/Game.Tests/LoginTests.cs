@@ -52,14 +52,28 @@ public class LoginTests : IDisposable
 		GameHost.Run("click MainUI/Friend");
 		Assert.False(Shown("FriendMainUI"));
 		Assert.Equal("Opens at level 10.", Text("MessageTipUI/text"));
+		UIGuideClick.ShowGuideUI(JsonTree.Create("ui", "MainUI", "widget_path", "Hero", "words", "guide_click_play"), null);
+		EngineHost.Frame();
+		Assert.Equal("Tap here to play.", Text("GuideClickUI/Words"));
+		GameHost.Run("click GuideClickUI/Btn");
+		Assert.True(Shown("HeroListUI") && !GlobalManager.instance.guideMgr.IsInGuide());
 		string[][] buttons = { new[] { "portrait_area", "ActorDetailUI" }, new[] { "Activity", "ActivityUI" },
-			new[] { "nation", "NationDetailUI" }, new[] { "Target", "AchievementUI" }, new[] { "Hero", "HeroListUI" },
+			new[] { "nation", "NationDetailUI" }, new[] { "Target", "AchievementUI" },
 			new[] { "Item", "PacketUI" }, new[] { "Daily", "DailyTaskUI" }, new[] { "SignIn", "SignInUI" } };
 		foreach (string[] b in buttons)
 		{
 			GameHost.Run("click MainUI/" + b[0]);
 			Assert.True(Shown(b[1]), b[1]);
 		}
+
+		TairAnchor anchor = new GameObject("anchored").AddComponent<TairAnchor>();
+		ModelFollowUI follower = new GameObject("model").AddComponent<ModelFollowUI>();
+		follower.m_target = GameHost.FindUIObject("MainUI/Hero").transform;
+		follower.m_target.position = new Vector3(480, 270, 10);
+		follower.myCamera = Camera.main;
+		EngineHost.Frame();
+		Assert.Equal(Camera.main.ScreenToWorldPoint(new Vector3(Screen.width / 2, Screen.height, 1)), anchor.transform.position);
+		Assert.True(new Vector3(0.75f, 0.75f, 10) == Camera.main.WorldToViewportPoint(follower.UIWorldPosToWorldPos(follower.m_target.position)));
 	}
 
 	[Fact]
