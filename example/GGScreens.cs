@@ -8,6 +8,7 @@ using Object = UnityEngine.Object;
 /// <summary>
 /// The GG platform screens (login view, GG-coin pay popup), built as their Unity prefabs joined them (no views of them
 /// came with the game), with the billing stand-in the pay popup talks to, and the host's touch, typing and back key.
+/// The views stand far to the sides of the game's UI and city (at the origin), whose colliders would take their taps.
 /// </summary>
 public static class GGScreens
 {
@@ -43,6 +44,7 @@ public static class GGScreens
 	{
 		GG gg = Platform();
 		GameObject go = new GameObject("GGLogin");
+		go.transform.position = new Vector3(-10000, 0, 0);
 		ViewController view = go.AddComponent<ViewController>();
 		view.cam = Part(go, "camera", new Vector3(0, 0, -10)).AddComponent<Camera>();
 		view.show_sso = view.show_fb = view.show_guest = true;
@@ -70,7 +72,7 @@ public static class GGScreens
 	{
 		Platform();
 		GameObject go = new GameObject("GGPay");
-		go.transform.position = new Vector3(100, 0, 0);
+		go.transform.position = new Vector3(10000, 0, 0);
 		go.AddComponent<Camera>().depth = 1;
 		GGPay pay = go.AddComponent<GGPay>();
 		pay.loader = Part(go, "loader", new Vector3(0, 0, 9)).AddComponent<Loader>();
@@ -117,33 +119,33 @@ public static class GGScreens
 	}
 
 	/// <summary>
-	/// A finger taps the object where the camera that shows it puts it on the screen: down one frame, up the next.
-	/// False when no camera shows it.
+	/// A finger taps the object where the camera of its view puts it on the screen: down one frame, up the next.
+	/// False when that camera does not show it.
 	/// </summary>
 	public static bool Tap(GameObject target)
 	{
-		foreach (Camera c in Camera.allCameras)
-		{
-			Vector3 p = c.WorldToScreenPoint(target.transform.position);
-			if ((c.cullingMask & (1 << target.layer)) == 0 || p.z <= 0 || p.x < 0 || p.y < 0 || p.x > Screen.width || p.y > Screen.height) continue;
-			EngineHost.SetTouches(new Touch(0, p, TouchPhase.Began));
-			EngineHost.Frame();
-			EngineHost.SetTouches(new Touch(0, p, TouchPhase.Ended));
-			EngineHost.Frame();
-			return true;
-		}
-		return false;
+		Camera c = target.transform.root.GetComponentInChildren<Camera>();
+		if (c == null) return false;
+		Vector3 p = c.WorldToScreenPoint(target.transform.position);
+		if ((c.cullingMask & (1 << target.layer)) == 0 || p.z <= 0 || p.x < 0 || p.y < 0 || p.x > Screen.width || p.y > Screen.height) return false;
+		EngineHost.SetTouches(new Touch(p, TouchPhase.Began));
+		EngineHost.Frame();
+		EngineHost.SetTouches(new Touch(p, TouchPhase.Ended));
+		EngineHost.Frame();
+		return true;
 	}
 
 	/// <summary>
-	/// The player types text on the open on-screen keyboard and closes it.
+	/// The player types text on the open on-screen keyboard and closes it; false when no keyboard is open.
 	/// </summary>
-	public static void Type(string text)
+	public static bool Type(string text)
 	{
+		if (!TouchScreenKeyboard.visible) return false;
 		EngineHost.keyboard.text = text;
 		EngineHost.keyboard.done = true;
 		EngineHost.keyboard.active = false;
 		EngineHost.Frame();
+		return true;
 	}
 
 	public static void Back()
@@ -178,8 +180,7 @@ public static class GGScreens
 			EngineHost.Frames(5);
 			return "tapped " + arg;
 		case "type":
-			Type(arg);
-			return "typed " + arg;
+			return Type(arg) ? "typed " + arg : "no keyboard is open: tap a name or password field first";
 		case "back":
 			Back();
 			return "back";

@@ -8,13 +8,21 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-public class GGTests
+public class GGTests : IDisposable
 {
 	const string Gateway = "http://auth.portal.example/Authenticate_V3/";
+	GameServer m_server;
 
-	static ViewController OpenLogin()
+	public void Dispose()
 	{
-		TestGame.Boot();
+		if (m_server != null) m_server.Stop();
+	}
+
+	// Over the city, as after the game's own login.
+	ViewController OpenLogin()
+	{
+		m_server = TestGame.StartServer();
+		TestGame.Login(m_server);
 		ViewController view = GGScreens.Login();
 		GG.instance.Open();
 		EngineHost.Frames(30);
@@ -50,7 +58,7 @@ public class GGTests
 	[Fact]
 	public void LoginViewButtonsReachGGWithTheTypedNameAndPassword()
 	{
-		ViewController view = OpenLogin();
+		OpenLogin();
 		Tap("landscape/row1/edit_name");
 		GGScreens.Type("alice smith");
 		Tap("landscape/row1/edit_pwd");
@@ -107,7 +115,7 @@ public class GGTests
 		Tap("landscape/row1/edit_name");
 		Assert.True(TouchScreenKeyboard.visible);
 		GGScreens.Back();
-		Assert.False(TouchScreenKeyboard.visible);
+		Assert.False(GGScreens.Type("x"));
 		Assert.Equal(new[] { "Open" }, GG.instance.asked);
 		GGScreens.Back();
 		Assert.Equal(new[] { "Open", "Exit" }, GG.instance.asked);
