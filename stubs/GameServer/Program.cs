@@ -1,3 +1,4 @@
+// Stand-in for the game server: its console program, which serves a data file on a loopback port until stopped.
 using System;
 using System.IO;
 using System.Threading;

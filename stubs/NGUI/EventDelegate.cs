@@ -7,7 +7,6 @@ public class EventDelegate
 	public delegate void Callback();
 
 	Callback mCallback;
-	public bool oneShot;
 
 	public EventDelegate() { }
 
@@ -24,7 +23,7 @@ public class EventDelegate
 	}
 
 	/// <summary>
-	/// Runs a snapshot of the list, so callbacks may change the list; one-shot entries are removed after they run.
+	/// Runs a snapshot of the list, so callbacks may change the list.
 	/// </summary>
 	public static void Execute(List<EventDelegate> list)
 	{
@@ -33,7 +32,6 @@ public class EventDelegate
 		{
 			if (ed == null) continue;
 			ed.Execute();
-			if (ed.oneShot) list.Remove(ed);
 		}
 	}
 

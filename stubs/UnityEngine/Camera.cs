@@ -19,7 +19,7 @@ namespace UnityEngine {
 			get {
 				foreach (GameObject go in EngineHost.LiveObjects(false)) {
 					Camera c = go.GetComponent<Camera>();
-					if (c != null && c.enabled && go.CompareTag("MainCamera")) {
+					if (c != null && c.enabled && go.tag == "MainCamera") {
 						return c;
 					}
 				}

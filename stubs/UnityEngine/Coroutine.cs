@@ -10,7 +10,6 @@ namespace UnityEngine {
 		internal string m_methodName;
 		readonly Stack<IEnumerator> m_stack = new Stack<IEnumerator>();
 		object m_wait;
-		bool m_endOfFrame;
 		int m_readyFrame;
 		double m_readyTime;
 		bool m_running;
@@ -84,23 +83,21 @@ namespace UnityEngine {
 			}
 		}
 
-		// null and anything else: next frame; WaitForSeconds: next frame and once Time.time >= now + seconds;
-		// WaitForEndOfFrame: end of this frame (of the next one when yielded outside a frame or at its end).
+		// null and anything else: next frame; WaitForSeconds: next frame and once Time.time >= now + seconds.
 		void Wait(object y) {
 			m_wait = y;
-			m_endOfFrame = y is WaitForEndOfFrame;
-			m_readyFrame = Time.frameCount + (m_endOfFrame && EngineHost.s_inFrame && !EngineHost.s_inEndPass ? 0 : 1);
+			m_readyFrame = Time.frameCount + 1;
 			m_readyTime = y is WaitForSeconds ? Time.s_time + ((WaitForSeconds)y).m_seconds : 0.0;
 		}
 
-		bool IsReady(bool endPass) {
-			return !m_done && !m_running && !(m_wait is Coroutine) && m_endOfFrame == endPass && Time.frameCount >= m_readyFrame && Time.s_time >= m_readyTime;
+		bool IsReady() {
+			return !m_done && !m_running && !(m_wait is Coroutine) && Time.frameCount >= m_readyFrame && Time.s_time >= m_readyTime;
 		}
 
 		// A yielded WWW blocks here until its request is done.
-		internal static void RunPass(bool endPass) {
+		internal static void RunPass() {
 			foreach (Coroutine c in EngineHost.s_coroutines.ToArray()) {
-				if (c.IsReady(endPass)) {
+				if (c.IsReady()) {
 					if (c.m_wait is WWW) {
 						((WWW)c.m_wait).WaitDone();
 					}

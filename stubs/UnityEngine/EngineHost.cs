@@ -12,8 +12,6 @@ namespace UnityEngine {
 		internal static readonly List<Invocation> s_invocations = new List<Invocation>();
 		internal static readonly List<Object> s_destroyQueue = new List<Object>();
 		internal static readonly List<KeyValuePair<Object, double>> s_timedDestroys = new List<KeyValuePair<Object, double>>();
-		internal static bool s_inFrame;
-		internal static bool s_inEndPass;
 
 		// Simulated seconds per frame, so runs repeat exactly.
 		public static float frameStep = 1f / 30f;
@@ -42,30 +40,21 @@ namespace UnityEngine {
 		// URLs starting with prefix go to target instead (over settings.json's "host_map"), until Reset.
 		public static void MapHost(string prefix, string target) { WWW.MapHost(prefix, target); }
 
-		// One frame: Time, Start, FixedUpdate, triggers, Update, coroutines, Invoke timers, LateUpdate,
-		// end-of-frame coroutines, then the deferred destroys.
+		// One frame: Time, Start, FixedUpdate, triggers, Update, coroutines, InvokeRepeating timers, LateUpdate,
+		// then the deferred destroys.
 		public static void Frame() {
-			s_inFrame = true;
-			try {
-				Time.Advance(frameStep);
-				Input.BeginFrame();
-				RunStarts();
-				Broadcast("FixedUpdate");
-				Physics.UpdateTriggers();
-				Input.SendMouseEvents();
-				Broadcast("Update");
-				Coroutine.RunPass(false);
-				Invocation.RunPass();
-				Broadcast("LateUpdate");
-				s_inEndPass = true;
-				Coroutine.RunPass(true);
-				s_inEndPass = false;
-				Object.ProcessDestroys();
-				Input.EndFrame();
-			} finally {
-				s_inFrame = false;
-				s_inEndPass = false;
-			}
+			Time.Advance(frameStep);
+			Input.BeginFrame();
+			RunStarts();
+			Broadcast("FixedUpdate");
+			Physics.UpdateTriggers();
+			Input.SendMouseEvents();
+			Broadcast("Update");
+			Coroutine.RunPass();
+			Invocation.RunPass();
+			Broadcast("LateUpdate");
+			Object.ProcessDestroys();
+			Input.EndFrame();
 		}
 
 		public static void Frames(int n) {

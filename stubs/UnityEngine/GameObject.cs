@@ -42,8 +42,6 @@ namespace UnityEngine {
 			}
 		}
 
-		public bool CompareTag(string tag) { return this.tag == tag; }
-
 		public void SetActive(bool value) {
 			if (m_activeSelf == value) {
 				return;

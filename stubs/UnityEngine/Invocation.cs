@@ -1,4 +1,4 @@
-// Stand-in engine internals (Unity engine): one pending MonoBehaviour.Invoke / InvokeRepeating timer.
+// Stand-in engine internals (Unity engine): one pending MonoBehaviour.InvokeRepeating timer.
 namespace UnityEngine {
 	internal sealed class Invocation {
 		internal readonly MonoBehaviour m_owner;
@@ -13,17 +13,13 @@ namespace UnityEngine {
 			m_time = Time.s_time + delay;
 		}
 
-		// Fires each timer whose time has come (a repeating one moves on by its rate), even on a disabled script.
+		// Fires each timer whose time has come and moves it on by its rate, even on a disabled script.
 		internal static void RunPass() {
 			foreach (Invocation inv in EngineHost.s_invocations.ToArray()) {
 				if (Time.s_time < inv.m_time || !EngineHost.s_invocations.Contains(inv)) {
 					continue;
 				}
-				if (inv.m_repeat > 0f) {
-					inv.m_time += inv.m_repeat;
-				} else {
-					EngineHost.s_invocations.Remove(inv);
-				}
+				inv.m_time += inv.m_repeat;
 				if (!inv.m_owner.Send(inv.m_method, null, 0)) {
 					Debug.LogError("Trying to Invoke method: " + inv.m_owner.GetType().Name + "." + inv.m_method + " couldn't be called.");
 				}

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.MonoBehaviour (Unity engine): script messages found by reflection, coroutines, Invoke.
+// Stand-in for UnityEngine.MonoBehaviour (Unity engine): script messages found by reflection, coroutines, InvokeRepeating.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -163,12 +163,8 @@ namespace UnityEngine {
 			}
 		}
 
-		public void Invoke(string methodName, float time) { EngineHost.s_invocations.Add(new Invocation(this, methodName, time, 0f)); }
-
 		public void InvokeRepeating(string methodName, float time, float repeatRate) { EngineHost.s_invocations.Add(new Invocation(this, methodName, time, repeatRate)); }
 
 		public void CancelInvoke() { EngineHost.s_invocations.RemoveAll(i => i.m_owner == this); }
-
-		public void CancelInvoke(string methodName) { EngineHost.s_invocations.RemoveAll(i => i.m_owner == this && i.m_method == methodName); }
 	}
 }

@@ -23,13 +23,11 @@ namespace UnityEngine {
 
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers) {
 			this.url = url;
-			responseHeaders = new Dictionary<string, string>();
 			m_task = Send(MapUrl(url), postData, headers);
 		}
 
 		public string url { get; private set; }
 		public string error { get; private set; }
-		public Dictionary<string, string> responseHeaders { get; private set; }
 		public byte[] bytes { get { return m_bytes; } }
 		public string text { get { return new UTF8Encoding(false).GetString(m_bytes).TrimStart('\uFEFF'); } }
 
@@ -83,13 +81,6 @@ namespace UnityEngine {
 				}
 				using (HttpResponseMessage res = await s_client.SendAsync(req).ConfigureAwait(false)) {
 					m_bytes = await res.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
-					responseHeaders["STATUS"] = "HTTP/" + res.Version + " " + (int)res.StatusCode + " " + res.ReasonPhrase;
-					foreach (KeyValuePair<string, IEnumerable<string>> h in res.Headers) {
-						responseHeaders[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
-					}
-					foreach (KeyValuePair<string, IEnumerable<string>> h in res.Content.Headers) {
-						responseHeaders[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
-					}
 					if (!res.IsSuccessStatusCode) {
 						error = (int)res.StatusCode + " " + res.ReasonPhrase;
 					}
