@@ -1,6 +1,7 @@
-// Stand-in for AppsFlyer (AppsFlyer Unity plugin 4.x): records each call in `calls`.
+// Stand-in for AppsFlyer (AppsFlyer Unity plugin 4.x): records each call in `calls` and logs it.
 using System.Collections.Generic;
 using System.Linq;
+using UnityEngine;
 
 public static class AppsFlyer
 {
@@ -47,5 +48,6 @@ public static class AppsFlyer
 	static void Record(string method, params object[] args)
 	{
 		calls.Add(string.Join(" ", new object[] { method }.Concat(args)));
+		Debug.Log("AppsFlyer: " + calls[calls.Count - 1]);
 	}
 }

@@ -1,8 +1,9 @@
 // Stand-in for GooglePlayManager (Stan's Assets Android Native plugin): the signed-in account's achievements on the
-// service (serviceSteps: steps by id, filled by the host) and what the game asked of them. A request changes the
-// service at once and its result comes on the next frame; without a connection it fails.
+// service (serviceSteps: steps by id, filled by the host) and what the game asked of them (increments, also logged). A
+// request changes the service at once and its result comes on the next frame; without a connection it fails.
 using System;
 using System.Collections.Generic;
+using UnityEngine;
 
 public class GooglePlayManager : SA_Singleton<GooglePlayManager>
 {
@@ -45,6 +46,7 @@ public class GooglePlayManager : SA_Singleton<GooglePlayManager>
 	public void IncrementAchievementById(string achievementId, int numsteps)
 	{
 		increments.Add(new KeyValuePair<string, int>(achievementId, numsteps));
+		Debug.Log("GooglePlayManager: increment " + achievementId + " by " + numsteps);
 		bool ok = connected && serviceSteps.ContainsKey(achievementId);
 		if (ok) serviceSteps[achievementId] += numsteps;
 		Later(delegate

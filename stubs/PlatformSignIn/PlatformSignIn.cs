@@ -1,9 +1,10 @@
-// Stand-in for the publisher platform's sign-in SDK: signs a device in as a guest account, answering a frame later (or once a test lets it), and records each call.
+// Stand-in for the publisher platform's sign-in SDK: signs a device in as a guest account, answering a frame later (or once a test lets it), and records and logs each call.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Security.Cryptography;
 using System.Text;
+using UnityEngine;
 
 public static class PlatformSignIn
 {
@@ -21,7 +22,7 @@ public static class PlatformSignIn
 	/// </summary>
 	public static IEnumerator SignIn(string deviceID, Action<string, string, string> onDone)
 	{
-		calls.Add("SignIn " + deviceID);
+		Record("SignIn " + deviceID);
 		do yield return null; while (hold);
 		byte[] hash = SHA256.HashData(Encoding.UTF8.GetBytes(platformID + ":" + deviceID));
 		onDone("ok", platformID + "_" + deviceID, Convert.ToHexString(hash, 0, 16).ToLowerInvariant());
@@ -29,6 +30,12 @@ public static class PlatformSignIn
 
 	public static void SignOut()
 	{
-		calls.Add("SignOut");
+		Record("SignOut");
+	}
+
+	static void Record(string call)
+	{
+		calls.Add(call);
+		Debug.Log("PlatformSignIn: " + call);
 	}
 }

@@ -1,6 +1,7 @@
-// Stand-in for TalkingDataGA (TalkingData Game Analytics SDK): records each call in `calls` instead of reporting it.
+// Stand-in for TalkingDataGA (TalkingData Game Analytics SDK): records each call in `calls` and logs it instead of reporting it.
 using System.Collections.Generic;
 using System.Linq;
+using UnityEngine;
 
 public static class TalkingDataGA
 {
@@ -27,5 +28,6 @@ public static class TalkingDataGA
 	internal static void Record(string method, params object[] args)
 	{
 		calls.Add(string.Join(" ", new object[] { method }.Concat(args)));
+		Debug.Log("TalkingData: " + calls[calls.Count - 1]);
 	}
 }

@@ -86,7 +86,7 @@ public class CombatTests
 		Func<int, List<string>> run = seed => {
 			Start(Report(seed));
 			Until(() => TestGame.log.Contains("enter the city"), 6000);
-			return new List<string>(TestGame.log);
+			return TestGame.log.FindAll(l => !l.StartsWith("PlatformSignIn")); // a new device each boot
 		};
 		List<string> first = run(7);
 		Assert.Equal(first, run(7));
