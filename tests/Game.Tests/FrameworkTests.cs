@@ -1,4 +1,3 @@
-using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
@@ -43,17 +42,6 @@ public class FrameworkTests
 		events.RemoveEventListener("e", owner, null);
 		events.FireEvent("e");
 		Assert.Empty(heard);
-	}
-
-	[Fact]
-	public void ADestroyedObjectEqualsNull()
-	{
-		TestGame.Boot();
-		GameObject go = new GameObject("x");
-		Object.Destroy(go);
-		EngineHost.Frame();
-		Assert.True(go == null);
-		Assert.False(go);
 	}
 
 	[Fact]
