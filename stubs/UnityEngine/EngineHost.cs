@@ -15,8 +15,9 @@ namespace UnityEngine {
 		internal static bool s_inFrame;
 		internal static bool s_inEndPass;
 
-		// Simulated seconds per frame, so runs repeat exactly.
-		public static float frameStep = 1f / 30f;
+		// Simulated seconds per frame, so runs repeat exactly: a binary fraction, so that every
+		// Time.time and every timer on it is exact and a battle runs the same whenever it starts.
+		public static float frameStep = 1f / 32f;
 		public static int screenWidth = 1920;
 		public static int screenHeight = 1080;
 		public static RuntimePlatform platform = RuntimePlatform.Android;

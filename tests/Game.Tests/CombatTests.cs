@@ -61,7 +61,7 @@ public class CombatTests
 
 		List<int> rows = new List<int> { Row(warrior) };
 		Until(() => { if (Row(warrior) != rows.Last()) rows.Add(Row(warrior)); return State(warrior) == "SkillExecute"; });
-		Assert.Equal(new[] { 5, 6, 7 }, rows);
+		Assert.Equal(new[] { 5, 6 }, rows);
 		Assert.Contains("warrior#a1 uses leap", TestGame.log);
 
 		Until(() => TestGame.log.Any(l => l.StartsWith("battle over")));

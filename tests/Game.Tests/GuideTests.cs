@@ -104,22 +104,22 @@ public class GuideTests
 		Assert.True(vb.localScale.x > 2);
 		Assert.Equal("item_2001", Find("PlaygroundUI/vb/icon").GetComponent<UISprite>().spriteName);
 
-		EngineHost.Frames(15);
+		EngineHost.Frames(16);
 		Assert.Equal(Vector3.one, vb.localScale);
 		Assert.Equal("vb_glow", Find("PlaygroundUI/vb/glow").GetComponent<UISprite>().spriteName);
-		EngineHost.Frames(10);
+		EngineHost.Frames(11);
 		Assert.False(Find("PlaygroundUI/vb/glow").activeSelf);
 
 		GameHost.Run("click PlaygroundUI/XCheckbox");
 		Assert.True(Find("PlaygroundUI/XCheckbox/check").activeSelf);
-		EngineHost.Frames(40);
+		EngineHost.Frames(43);
 		Assert.Equal("2", Text("PlaygroundUI/XGrowProcessBar/level"));
 		Assert.Equal("102/150", Text("PlaygroundUI/XGrowProcessBar/value"));
 		Assert.Equal("1254", Text("PlaygroundUI/counter"));
 		Assert.Equal(Enumerable.Range(0, 4).Select(i => Find("PlaygroundUI/layout_1/" + i).transform.position),
 			Enumerable.Range(0, 4).Select(i => Find("PlaygroundUI/skill_list/" + i).transform.position));
 
-		EngineHost.Frames(150);
+		EngineHost.Frames(160);
 		Assert.Null(Find("PlaygroundUI/abcd/pointOfInterest"));
 		Assert.Equal(Enumerable.Range(0, 4).Select(i => Find("PlaygroundUI/layout_2/" + i).transform.position),
 			Enumerable.Range(0, 4).Select(i => Find("PlaygroundUI/skill_list/" + i).transform.position));

@@ -153,9 +153,9 @@ public class LoginTests : IDisposable
 		GlobalManager.main_actor.GetEventController().SetEventListener("property_cd.refresh", this, e => refreshes++);
 		Assert.Equal(1, syncs());
 		Assert.Equal(new DateTime(2020, 1, 1, 0, 4, 58), GlobalManager.serverUTCTime, TimeSpan.FromSeconds(1));
-		EngineHost.Frames(60);
+		EngineHost.Frames(64);
 		Assert.Equal(1, syncs());
-		EngineHost.Frames(60);
+		EngineHost.Frames(64);
 		Assert.Equal(2, syncs());
 		Assert.Equal(1, refreshes);
 	}

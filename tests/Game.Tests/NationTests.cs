@@ -198,13 +198,13 @@ public class NationTests : IDisposable
 		UIProgressBar bar = Find("SceneLoadingUI/loading_bar").GetComponent<UIProgressBar>();
 		Assert.Equal(0f, bar.value);
 		string tip = Text("SceneLoadingUI/name");
-		EngineHost.Frames(75);
+		EngineHost.Frames(80);
 		Assert.Equal(0.25f, bar.value);
 		Assert.Equal(tip, Text("SceneLoadingUI/name"));
-		EngineHost.Frames(80);
+		EngineHost.Frames(85);
 		Assert.NotEqual(tip, Text("SceneLoadingUI/name"));
 		Assert.Equal(0.5f, bar.value);
-		EngineHost.Frames(100);
+		EngineHost.Frames(107);
 		Assert.False(UIMgr.instance.IsUIActive("SceneLoadingUI"));
 		Assert.Equal(1f, LoadingMgr.instance.GetLoadProgress());
 	}

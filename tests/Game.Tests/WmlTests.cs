@@ -102,10 +102,10 @@ public class WmlTests : IDisposable
 		Assert.Equal(2, Sent("/wml/getRankList"));
 		Assert.Equal("Bo", Text("WmlRankUI/RankList/0/name"));
 
-		EngineHost.Frames(1700);
+		EngineHost.Frames(1813);
 		Click("WmlRankUI/category/yijie_fragments");
 		Assert.Equal(2, Sent("/wml/getRankList"));
-		EngineHost.Frames(120);
+		EngineHost.Frames(128);
 		Click("WmlRankUI/category/wm_tw");
 		Assert.Equal(3, Sent("/wml/getRankList"));
 	}
