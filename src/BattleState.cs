@@ -140,6 +140,7 @@ public class BattleState : MonoBehaviour
 		}
 		unit.GetBehaviorController().GotoState("Sleep");
 		GameObject alerter = new GameObject("alerter of " + unit.name);
+		alerter.transform.parent = transform;
 		alerter.transform.position = unit.GetPosition();
 		SphereCollider trigger = alerter.AddComponent<SphereCollider>();
 		trigger.isTrigger = true;
@@ -168,16 +169,30 @@ public class BattleState : MonoBehaviour
 	{
 		m_finished = true;
 		int deadCount = aPlayerFormation.Take(m_aHeroCount).Count(u => u == null || u.IsDead());
-		if (m_ps.GetObject("b_player") == null) Destroy(m_bPlayer);
-		GlobalManager.instance.eventService.RemoveEventListener(this);
-		foreach (GameObject unit in units.Concat(m_corpses)) Destroy(unit);
-		aPlayerFormation.Clear();
-		bPlayerFormation.Clear();
-		m_corpses.Clear();
-		Destroy(gameObject);
+		Clear();
 		XEventHandler onOver = m_ps.GetObject("on_over") as XEventHandler;
 		if (onOver != null) onOver(XEvent.Create("battle_over", "winner", m_winner, "battle_type", battleType,
 			"result", m_winner == m_aPlayer ? "success" : "fail", "level_info", m_ps.GetSubJsonTree("level_info"), "dead_count", deadCount));
+	}
+
+	/// <summary>
+	/// Ends the battle at once, without "on_over": its units, corpses, alerters and b's spawn
+	/// actor go with it.
+	/// </summary>
+	public void Clear()
+	{
+		if (m_ps.GetObject("b_player") == null) Destroy(m_bPlayer);
+		GlobalManager.instance.eventService.RemoveEventListener(this);
+		foreach (GameObject unit in units.Concat(m_corpses))
+		{
+			unit.SetActive(false);
+			Destroy(unit);
+		}
+		aPlayerFormation.Clear();
+		bPlayerFormation.Clear();
+		m_corpses.Clear();
+		gameObject.SetActive(false);
+		Destroy(gameObject);
 	}
 
 	public GameObject GetAPlayer()

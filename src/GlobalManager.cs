@@ -99,7 +99,7 @@ public class GlobalManager : XSmartBehaviour
 	/// </summary>
 	public void StartBattle(string battleType, JsonTree ps)
 	{
-		if (currentBattleState != null) Destroy(currentBattleState.gameObject);
+		if (currentBattleState != null) currentBattleState.Clear();
 		currentBattleState = new GameObject("Battle").AddComponent<BattleState>();
 		currentBattleState.Init(battleType, ps);
 		GotoState("Battle", false, ps);

@@ -84,11 +84,17 @@ public class CombatTests
 	public void TheSameReportGivesTheSameBattle()
 	{
 		Func<int, List<string>> run = seed => {
-			Start(Report(seed));
+			EngineHost.Frames(2);
+			TestGame.log.Clear();
+			PlaybackMgr.instance.StartPlayback("playback", Report(seed));
 			Until(() => TestGame.log.Contains("enter the city"), 6000);
-			return new List<string>(TestGame.log);
+			return TestGame.log.TakeWhile(l => l != "enter the city").ToList();
 		};
+		JsonTree sleeper = Report(8);
+		sleeper.SetFloat("b_player.heros.b2.sleep_alert_radius", 1);
+		Start(sleeper);
 		List<string> first = run(7);
+		Assert.Null(GameObject.Find("alerter of warrior#b2"));
 		Assert.Equal(first, run(7));
 		Assert.NotEqual(first, run(8));
 	}
