@@ -60,6 +60,8 @@ public class BattleState : MonoBehaviour
 		foreach (var kv in FightingHeros(player))
 		{
 			JsonTree hero = ((JsonTree)kv.Value).Clone();
+			// A hero's "hp" is its stat, as "atk" and "def" are, not the unit's hp: it enters with full hp.
+			hero.Remove("hp");
 			if (hero.GetString("uid") == null) hero.SetString("uid", kv.Key);
 			hero.SetString("camp", camp);
 			hero.prototype = ConfigManager.GetConfig("object", hero.GetString("id"));

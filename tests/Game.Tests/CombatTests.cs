@@ -9,7 +9,7 @@ public class CombatTests
 	static JsonTree Player(string name, params string[] heroIDs)
 	{
 		JsonTree heros = new JsonTree();
-		for (int i = 0; i < heroIDs.Length; i++) heros.SetSubJsonTree(name + (i + 1), JsonTree.Create("id", heroIDs[i], "level", 5));
+		for (int i = 0; i < heroIDs.Length; i++) heros.SetSubJsonTree(name + (i + 1), JsonTree.Create("id", heroIDs[i], "level", 5, "hp", 900));
 		return JsonTree.Create("name", name, "heros", heros);
 	}
 
@@ -56,6 +56,7 @@ public class CombatTests
 		BattleState battle = Start(Report(7));
 		Assert.Contains("fight!", TestGame.log);
 		GameObject warrior = Unit(battle.aPlayerFormation, "a1"), archer = Unit(battle.aPlayerFormation, "a3");
+		Assert.Equal(420, warrior.GetCombatController().GetHP());
 		Assert.Equal(new[] { 5, 4, 3 }, battle.aPlayerFormation.Select(Row));
 		Assert.Equal(new[] { 10, 10, 12 }, battle.bPlayerFormation.Select(Row));
 
