@@ -13,8 +13,9 @@ namespace UnityEngine {
 		internal static readonly List<Object> s_destroyQueue = new List<Object>();
 		internal static readonly List<KeyValuePair<Object, double>> s_timedDestroys = new List<KeyValuePair<Object, double>>();
 
-		// Simulated seconds per frame, so runs repeat exactly.
-		public static float frameStep = 1f / 30f;
+		// Simulated seconds per frame, so runs repeat exactly: a binary fraction, so that every
+		// Time.time and every timer on it is exact and a battle runs the same whenever it starts.
+		public static float frameStep = 1f / 32f;
 		public static int screenWidth = 1920;
 		public static int screenHeight = 1080;
 		public static RuntimePlatform platform = RuntimePlatform.Android;

@@ -9,7 +9,7 @@ public class CombatTests
 	static JsonTree Player(string name, params string[] heroIDs)
 	{
 		JsonTree heros = new JsonTree();
-		for (int i = 0; i < heroIDs.Length; i++) heros.SetSubJsonTree(name + (i + 1), JsonTree.Create("id", heroIDs[i], "level", 5));
+		for (int i = 0; i < heroIDs.Length; i++) heros.SetSubJsonTree(name + (i + 1), JsonTree.Create("id", heroIDs[i], "level", 5, "hp", 900));
 		return JsonTree.Create("name", name, "heros", heros);
 	}
 
@@ -56,12 +56,13 @@ public class CombatTests
 		BattleState battle = Start(Report(7));
 		Assert.Contains("fight!", TestGame.log);
 		GameObject warrior = Unit(battle.aPlayerFormation, "a1"), archer = Unit(battle.aPlayerFormation, "a3");
+		Assert.Equal(420, warrior.GetCombatController().GetHP());
 		Assert.Equal(new[] { 5, 4, 3 }, battle.aPlayerFormation.Select(Row));
 		Assert.Equal(new[] { 10, 10, 12 }, battle.bPlayerFormation.Select(Row));
 
 		List<int> rows = new List<int> { Row(warrior) };
 		Until(() => { if (Row(warrior) != rows.Last()) rows.Add(Row(warrior)); return State(warrior) == "SkillExecute"; });
-		Assert.Equal(new[] { 5, 6, 7 }, rows);
+		Assert.Equal(new[] { 5, 6 }, rows);
 		Assert.Contains("warrior#a1 uses leap", TestGame.log);
 
 		Until(() => TestGame.log.Any(l => l.StartsWith("battle over")));
@@ -84,11 +85,17 @@ public class CombatTests
 	public void TheSameReportGivesTheSameBattle()
 	{
 		Func<int, List<string>> run = seed => {
-			Start(Report(seed));
+			EngineHost.Frames(2);
+			TestGame.log.Clear();
+			PlaybackMgr.instance.StartPlayback("playback", Report(seed));
 			Until(() => TestGame.log.Contains("enter the city"), 6000);
-			return TestGame.log.FindAll(l => !l.StartsWith("PlatformSignIn")); // a new device each boot
+			return TestGame.log.TakeWhile(l => l != "enter the city").ToList();
 		};
+		JsonTree sleeper = Report(8);
+		sleeper.SetFloat("b_player.heros.b2.sleep_alert_radius", 1);
+		Start(sleeper);
 		List<string> first = run(7);
+		Assert.Null(GameObject.Find("alerter of warrior#b2"));
 		Assert.Equal(first, run(7));
 		Assert.NotEqual(first, run(8));
 	}
