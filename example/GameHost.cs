@@ -49,7 +49,7 @@ public static class GameHost
 			EngineHost.Quit();
 			return null;
 		default:
-			return "commands: frames N, open <screen>, click <path>, input <path> <text>, show, playback <report file>, quit";
+			return "commands: frames N, open <screen> [parameters as JSON], click <path>, input <path> <text>, show, playback <report file>, quit";
 		}
 	}
 
@@ -59,10 +59,10 @@ public static class GameHost
 	{
 		if (UIMgr.instance == null) return "nothing is shown";
 		if (parts[0] == "show") return ShowScreens();
-		if (parts.Length < 2) return "usage: " + parts[0] + (parts[0] == "open" ? " <screen>" : " <path>");
+		if (parts.Length < 2) return "usage: " + parts[0] + (parts[0] == "open" ? " <screen> [parameters as JSON]" : " <path>");
 		if (parts[0] == "open")
 		{
-			UIMgr.instance.ShowUI(parts[1]);
+			UIMgr.instance.ShowUI(parts[1], parts.Length > 2 ? JsonTree.Parse(parts[2]) : null);
 			EngineHost.Frame();
 			return UIMgr.instance.IsUIActive(parts[1]) ? "opened " + parts[1] : "no screen " + parts[1];
 		}

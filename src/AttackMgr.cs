@@ -3,8 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// Carries out a skill use. A "landmine" or "summon" skill ("execute_type") gets an attack
-/// object of its own that works over time; any other skill damages the enemies and heals the
-/// allies among its targets (by its "damage_type" and "depth") and attaches its
+/// object of its own in the battle that works over time; any other skill damages the enemies
+/// and heals the allies among its targets (by its "damage_type" and "depth") and attaches its
 /// "attach_effect_id" effects to them at once.
 /// </summary>
 public class AttackMgr
@@ -22,6 +22,7 @@ public class AttackMgr
 		if (type == "landmine" || type == "summon")
 		{
 			GameObject go = new GameObject(ctx.skillProp.GetString("skill_id") + "_" + type);
+			go.transform.parent = GlobalManager.instance.currentBattleState.transform;
 			go.transform.position = ctx.spots != null && ctx.spots.Count > 0 ? ctx.spots[0] : ctx.attacker.GetPosition();
 			AttackController attack = type == "landmine" ? (AttackController)go.AddComponent<LandMineAttackController>() : go.AddComponent<SummonAttackController>();
 			attack.attackCxt = ctx;

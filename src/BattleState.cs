@@ -8,8 +8,8 @@ using UnityEngine;
 /// (camp "2", or else the monsters of "spawn_group_name") stand on the grid by formation, and
 /// once all are ready each goes from Alert through its behaviour states, thinking every frame.
 /// When one side has no unit standing (or "max_battle_time" has passed, which b wins), the
-/// winners play Happy and end in CombatOver; then the battle calls its "on_over" with the winner,
-/// a's "result", the "level_info" and a's "dead_count", and removes its units. The battle's
+/// winners play Happy and end in CombatOver; then the battle is cleared (Clear) and calls its
+/// "on_over" with the winner, a's "result", the "level_info" and a's "dead_count". The battle's
 /// "seed" drives every random number of the fight.
 /// </summary>
 public class BattleState : MonoBehaviour
@@ -178,8 +178,8 @@ public class BattleState : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Ends the battle at once, without "on_over": its units, corpses, alerters and b's spawn
-	/// actor go with it.
+	/// Ends the battle at once, without "on_over": its units, corpses, alerters, attack objects and
+	/// b's spawn actor go with it.
 	/// </summary>
 	public void Clear()
 	{

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Marks a totem set up by a unit's skill: who set it.
+/// Marks a totem set up by a unit's skill: who set it. Init starts its behaviour.
 /// </summary>
 public class TotemController : XObjectBehaviour
 {
@@ -10,5 +10,6 @@ public class TotemController : XObjectBehaviour
 	public void Init(GameObject summoner, JsonTree skillProp)
 	{
 		this.summoner = summoner;
+		gameObject.GetBehaviorController().Alert();
 	}
 }

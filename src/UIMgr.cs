@@ -109,7 +109,7 @@ public class UIMgr : MonoBehaviour
 	public GameObject FindUI(string uiName)
 	{
 		GameObject ui;
-		return m_uis.TryGetValue(uiName, out ui) && ui != null ? ui : null;
+		return !string.IsNullOrEmpty(uiName) && m_uis.TryGetValue(uiName, out ui) && ui != null ? ui : null;
 	}
 
 	public bool IsUIActive(string uiName)

@@ -66,6 +66,7 @@ public class GooglePlayManager : SA_Singleton<GooglePlayManager>
 
 	public void ShowAchievementsUI()
 	{
+		Debug.Log("GooglePlayManager: show achievements" + (connected ? "" : " (not connected)"));
 		if (connected) achievementsUIShows++;
 	}
 

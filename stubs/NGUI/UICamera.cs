@@ -12,12 +12,7 @@ public class UICamera : MonoBehaviour
 	/// </summary>
 	public static bool Click(GameObject go)
 	{
-		return go != null && Click(go, go.transform.position);
-	}
-
-	public static bool Click(GameObject go, Vector3 worldPos)
-	{
-		if (!Press(go, true, worldPos)) return false;
+		if (!Press(go, true)) return false;
 		go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
 		go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 		return true;
@@ -25,13 +20,8 @@ public class UICamera : MonoBehaviour
 
 	public static bool Press(GameObject go, bool pressed)
 	{
-		return go != null && Press(go, pressed, go.transform.position);
-	}
-
-	public static bool Press(GameObject go, bool pressed, Vector3 worldPos)
-	{
 		if (!CanTouch(go)) return false;
-		lastWorldPosition = worldPos;
+		lastWorldPosition = go.transform.position;
 		go.SendMessage("OnPress", pressed, SendMessageOptions.DontRequireReceiver);
 		return true;
 	}

@@ -22,7 +22,6 @@ namespace UnityEngine {
 		public static SystemLanguage systemLanguage = SystemLanguage.English;
 		public static string resourcesRoot = Path.Combine(AppContext.BaseDirectory, "Resources");
 		public static string playerPrefsPath = Path.Combine(AppContext.BaseDirectory, "PlayerPrefs.json");
-		public static bool quitRequested;
 
 		// (type, message), type being "log", "warning" or "error".
 		public static event Action<string, string> logMessageReceived;
@@ -146,7 +145,6 @@ namespace UnityEngine {
 			systemLanguage = SystemLanguage.English;
 			Application.targetFrameRate = -1;
 			Random.InitState(0);
-			quitRequested = false;
 			TouchScreenKeyboard.s_current = null;
 			TouchScreenKeyboard.hideInput = false;
 			Resources.s_templates.Clear();

@@ -4,19 +4,6 @@ using Xunit;
 public class BootTests
 {
 	[Fact]
-	public void StartLogsInToTheCityAndQuits()
-	{
-		GameServer server = TestGame.StartServer();
-		TestGame.Login(server);
-		server.Stop();
-		Assert.NotNull(GlobalManager.main_actor);
-		Assert.Equal("City", GlobalManager.instance.currentState.name);
-		Assert.True(UIMgr.instance.IsUIActive("MainUI"));
-		GameHost.Run("quit");
-		Assert.True(GlobalManager.isQuitting);
-	}
-
-	[Fact]
 	public void SoundSettingFlipsAndSurvivesARestart()
 	{
 		TestGame.Boot();

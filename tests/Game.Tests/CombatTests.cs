@@ -100,6 +100,18 @@ public class CombatTests
 		Assert.NotEqual(first, run(8));
 	}
 
+	[Fact]
+	public void ABattleCutShortTakesItsLandMineWithIt()
+	{
+		JsonTree mined = Report(8);
+		mined.SetSubJsonTree("a_player.heros.a1.skill", JsonTree.Parse("{\"mine\": {}}"));
+		Start(mined);
+		Until(() => GameObject.Find("mine_landmine") != null);
+		PlaybackMgr.instance.StartPlayback("playback", Report(7));
+		EngineHost.Frame();
+		Assert.Null(GameObject.Find("mine_landmine"));
+	}
+
 	[Theory]
 	[InlineData("lean_back", "LeanBack")]
 	[InlineData("lean_back_dizzy", "LeanBackAndDizzy")]

@@ -180,7 +180,7 @@ public class EffectTests
 		EngineHost.Frames(4);
 
 		Assert.Equal(20, Hit(b1, a1, 10).value);
-		Assert.Contains("flow_mutil_physical_dmg X2", a1.GetAvatarController().flowTexts);
+		Assert.Contains("Physical damage X2", a1.GetAvatarController().flowTexts);
 		Hit(b3, a2, 40);
 		Assert.Equal(300, HP(a2));
 		Assert.Equal(240, HP(b3));
@@ -295,7 +295,6 @@ public class EffectTests
 		Assert.Equal(a3, imp.GetComponent<SummonMonsterController>().summoner);
 		Assert.NotEqual("Idle", imp.GetBehaviorController().currentStateName);
 		Assert.Equal(a2, totem.GetComponent<TotemController>().summoner);
-		Assert.Equal("Idle", totem.GetBehaviorController().currentStateName);
 		Add(b1, totem, "hit_back");
 		EngineHost.Frames(8);
 		Assert.Equal(0, Count(totem, "hit_back"));
@@ -314,6 +313,17 @@ public class EffectTests
 		Until(() => GameObject.Find("mine_landmine") == null);
 		EngineHost.Frames(4);
 		Assert.Equal(new[] { 0, 0, 0 }, new[] { b1, b2, a2 }.Select(u => Count(u, "mine_weak")));
+	}
+
+	[Fact]
+	public void ASummonedTotemUsesItsSkills()
+	{
+		Start(r => r.SetSubJsonTree("a_player.heros.a2.skill", JsonTree.Parse("{\"summon_totem\": {}}")));
+		Assert.NotNull(Unit("a2").GetCombatController().UseSkill(Unit("b1"), "summon_totem"));
+		Until(() => GlobalManager.instance.currentBattleState.aPlayerFormation.Count() == 4);
+		Blink(Unit("b1"), GlobalManager.instance.currentBattleState.aPlayerFormation.Last());
+		Until(() => TestGame.log.Any(l => l.StartsWith("totem#") && l.Contains(" uses heal")));
+		Assert.Contains(TestGame.log, l => l.StartsWith("totem#") && l.Contains(" uses heal"));
 	}
 
 	[Fact]
@@ -393,9 +403,9 @@ public class EffectTests
 		Add(a2, a2, "wudi");
 		EngineHost.Frames(4);
 		Assert.Equal(new[] { false, false, true, true, true }, new[] { "dizzy", "armor_down", "poison", "atk_up", "composite" }.Select(id => Add(b1, a1, id) != string.Empty));
-		Assert.Contains("flow_bati", a1.GetAvatarController().flowTexts);
+		Assert.Contains("Unstoppable", a1.GetAvatarController().flowTexts);
 		Assert.Equal(new[] { false, false, false, true, true }, new[] { "dizzy", "armor_down", "poison", "atk_up", "composite" }.Select(id => Add(b1, a2, id) != string.Empty));
-		Assert.Contains("flow_wudi", a2.GetAvatarController().flowTexts);
+		Assert.Contains("Invincible", a2.GetAvatarController().flowTexts);
 		Assert.Equal(0, Hit(b1, a2, 50).value);
 		Assert.Equal(300, HP(a2));
 	}

@@ -116,7 +116,7 @@ public class GGTests : IDisposable
 		Tap("landscape/row1/edit_name");
 		Assert.True(TouchScreenKeyboard.visible);
 		GGScreens.Back();
-		Assert.False(GGScreens.Type("x"));
+		Assert.StartsWith("no keyboard is open", GameHost.Run("gg type x"));
 		Assert.Equal(new[] { "Open" }, GG.instance.asked);
 		GGScreens.Back();
 		Assert.Equal(new[] { "Open", "Exit" }, GG.instance.asked);

@@ -44,6 +44,22 @@ public class GuideTests
 	}
 
 	[Fact]
+	public void GuideOnACityObjectCoversItAndEnds()
+	{
+		GameServer server = TestGame.StartServer();
+		TestGame.Login(server);
+		server.Stop();
+		new GameObject("fuben").transform.position = GlobalManager.mainCamera.ViewportToWorldPoint(new Vector3(0.75f, 0.25f, 10));
+		JsonTree result = null;
+		UIGuideClick.ShowGuideUI(JsonTree.Create("widget_path", "fuben", "words", "guide_click_play"), e => result = e);
+		EngineHost.Frame();
+		Near(GlobalManager.uiCamera.ViewportToWorldPoint(new Vector3(0.75f, 0.25f, 0)), Find("GuideClickUI/Btn").transform.position);
+		GameHost.Run("click GuideClickUI/Btn");
+		Assert.False(UIMgr.instance.IsUIActive("GuideClickUI"));
+		Assert.False(result.GetBool("cancel"));
+	}
+
+	[Fact]
 	public void HeroDialogShowsTheConfiguredHeroWithItsTipAndNextClosesIt()
 	{
 		TestGame.Boot();

@@ -65,7 +65,14 @@ public class LoginTests : IDisposable
 			GameHost.Run("click MainUI/" + b[0]);
 			Assert.True(Shown(b[1]), b[1]);
 		}
+		GameHost.Run("quit");
+		Assert.True(GlobalManager.isQuitting);
+	}
 
+	[Fact]
+	public void AnchorsAndModelsFollowTheCityCamera()
+	{
+		Login();
 		TairAnchor anchor = new GameObject("anchored").AddComponent<TairAnchor>();
 		ModelFollowUI follower = new GameObject("model").AddComponent<ModelFollowUI>();
 		follower.m_target = GameHost.FindUIObject("MainUI/Hero").transform;

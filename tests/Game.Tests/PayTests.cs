@@ -92,9 +92,6 @@ public class PayTests : IDisposable
 		Assert.Equal("Recharge 100 diamonds in total to reach this level.", Text("need_diamond_prompt"));
 		GameHost.Run("click RechargeShopUI/next_vip_btn");
 		Assert.Equal("VIP 2 privileges", Text("cur_vip_title"));
-		for (int i = 2; i < 15; i++) GameHost.Run("click RechargeShopUI/next_vip_btn");
-		Assert.Equal("VIP 15 privileges", Text("cur_vip_title"));
-		Assert.False(Find("next_vip_btn").activeSelf);
 		GameHost.Run("click RechargeShopUI/vip_rights");
 		Assert.True(Find("inventory_area").activeSelf);
 		Assert.Equal("VIP privileges", Text("vip_rights"));

@@ -46,6 +46,7 @@ public class UITests
 		Assert.Equal("UserPlatformLogin", GlobalManager.instance.currentState.name);
 		Assert.False(UIMgr.instance.IsUIActive("SelectLangUI"));
 		Assert.Equal("German", closedWith);
+		Assert.Equal("Abbrechen", Label("MessageBoxUI/CancelBtn/label").text);
 
 		TestGame.Boot(false);
 		Assert.Equal("German", LocalizationMgr.language);
