@@ -17,7 +17,17 @@ public static class Program
 		string line;
 		while ((line = Console.ReadLine()) != null)
 		{
-			string output = GameHost.Run(line);
+			string output;
+			try
+			{
+				output = GameHost.Run(line);
+			}
+			catch (Exception e)
+			{
+				// As the engine does with a script's exception: log it and go on.
+				UnityEngine.Debug.LogException(e);
+				continue;
+			}
 			if (output == null) break;
 			Console.WriteLine("> " + output);
 		}

@@ -321,9 +321,9 @@ public class EffectTests
 		Start(r => r.SetSubJsonTree("a_player.heros.a2.skill", JsonTree.Parse("{\"summon_totem\": {}}")));
 		Assert.NotNull(Unit("a2").GetCombatController().UseSkill(Unit("b1"), "summon_totem"));
 		Until(() => GlobalManager.instance.currentBattleState.aPlayerFormation.Count() == 4);
-		Blink(Unit("b1"), GlobalManager.instance.currentBattleState.aPlayerFormation.Last());
-		Until(() => TestGame.log.Any(l => l.StartsWith("totem#") && l.Contains(" uses heal")));
-		Assert.Contains(TestGame.log, l => l.StartsWith("totem#") && l.Contains(" uses heal"));
+		Hit(Unit("b1"), Unit("a1"), 50);
+		Until(() => TestGame.log.Any(l => l.StartsWith("totem#") && l.Contains(" heals ")));
+		Assert.Contains(TestGame.log, l => l.StartsWith("totem#") && l.Contains(" heals "));
 	}
 
 	[Fact]
