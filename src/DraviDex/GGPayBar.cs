@@ -36,6 +36,8 @@ namespace DraviDex
 			WWW get = new WWW(url);
 			
 			yield return get;
+			if (get.error != null)
+				yield break;
 
 			JSONNode r_json = JSONNode.Parse(get.text); //Parse
 			Debug.Log("re_json" + r_json.ToString());

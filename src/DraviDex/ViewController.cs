@@ -164,8 +164,7 @@ namespace DraviDex {
 					keyboard.text = string.Empty;
 					break;
 				case "sign_in":
-					input_name = WWW.EscapeURL(input_name);
-					StartCoroutine(GG.instance.AuthenSSO(input_name, input_pwd));
+					StartCoroutine(GG.instance.AuthenSSO(WWW.EscapeURL(input_name), input_pwd));
 					if (keyboard != null)
 					keyboard.active = false;
 					break;

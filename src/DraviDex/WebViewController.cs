@@ -58,7 +58,7 @@ namespace DraviDex {
 		{
 			string gateway_endpoint = string.Empty;
 
-			gateway_endpoint = "http://auth.portal.example/Authenticate_V3/TheEnd.aspx?";
+			gateway_endpoint = "https://auth.portal.example/Authenticate_V3/TheEnd.aspx?";
 			if (loadingUrl != null && loadingUrl.StartsWith(gateway_endpoint, StringComparison.Ordinal)) {
 				string url = loadingUrl;
 				url = url.Remove(0, gateway_endpoint.Length);
@@ -69,14 +69,14 @@ namespace DraviDex {
 				string fbat = val[1].Remove(0, gateway_endpoint.Length);
 				webview.Stop();
 				webview.Hide();
-				Destroy(webview);
+				Destroy(webview.gameObject);
 				platform.app_code = WWW.UnEscapeURL(code);
 				platform.FBAT = WWW.UnEscapeURL(fbat).Replace("#_=_", string.Empty);
 				platform.StartCoroutine(platform.HandleCodeAndFBAT());
 				platform.Loading(false);
 				UnloadEvent();
 			}
-			else if (loadingUrl.Contains("http://auth.portal.example/Authenticate_V3/FacebookGateWay.aspx?error=access_denied")) {
+			else if (loadingUrl.Contains("https://auth.portal.example/Authenticate_V3/FacebookGateWay.aspx?error=access_denied")) {
 				webview.Stop();
 				webview.GoBack();
 				platform.Loading(false);

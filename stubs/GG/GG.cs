@@ -75,7 +75,7 @@ namespace DraviDex
 		public void LoginFacebook()
 		{
 			Ask("LoginFacebook");
-			openWebView("http://auth.portal.example/Authenticate_V3/FacebookGateWay.aspx?app_id=" + app_id);
+			openWebView("https://auth.portal.example/Authenticate_V3/FacebookGateWay.aspx?app_id=" + app_id);
 		}
 
 		public IEnumerator AuthenSSO(string name, string pwd)

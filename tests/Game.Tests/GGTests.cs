@@ -10,7 +10,7 @@ using Object = UnityEngine.Object;
 
 public class GGTests : IDisposable
 {
-	const string Gateway = "http://auth.portal.example/Authenticate_V3/";
+	const string Gateway = "https://auth.portal.example/Authenticate_V3/";
 	GameServer m_server;
 
 	public void Dispose()
@@ -66,8 +66,9 @@ public class GGTests : IDisposable
 		GGScreens.Type("secret");
 		Assert.Equal("alice smith", Shown("landscape/row1/edit_name"));
 		Assert.Equal("******", Shown("landscape/row1/edit_pwd"));
-		foreach (string button in new[] { "landscape/row1/sign_in", "slider/create_gg_passport", "slider/forgot_id", "guest/next_step", "slider/exit" }) Tap(button);
-		Assert.Equal(new[] { "Open", "AuthenSSO alice+smith secret", "Register", "ForgotPwd", "CompleteGuestLogin", "Exit" }, GG.instance.asked);
+		foreach (string button in new[] { "landscape/row1/sign_in", "landscape/row1/sign_in", "slider/create_gg_passport", "slider/forgot_id", "guest/next_step", "slider/exit" }) Tap(button);
+		Assert.Equal("alice smith", Shown("landscape/row1/edit_name"));
+		Assert.Equal(new[] { "Open", "AuthenSSO alice+smith secret", "AuthenSSO alice+smith secret", "Register", "ForgotPwd", "CompleteGuestLogin", "Exit" }, GG.instance.asked);
 		Assert.False(GGScreens.Tap(GameObject.Find("slider/create_gg_passport")));
 	}
 
@@ -86,6 +87,7 @@ public class GGTests : IDisposable
 		Assert.Equal(new[] { "Open", "LoginFacebook", "HandleCodeAndFBAT a+b tok=1" }, GG.instance.asked);
 		Assert.False(GG.instance.isLoading);
 		Assert.True(web == null);
+		Assert.Null(GameObject.Find("webview(Clone)"));
 	}
 
 	[Fact]
