@@ -72,8 +72,8 @@ public class BehaviorController : XObjectBehaviour, IEnumerable, IEnumerable<Key
 		base.OnStart ();
 		
 		string behaviorID = this.gameObject.GetPropController().GetString("behavior_id");
-		// This must run before the states are added, because the no_move check below reads
-		// behaviorCfg.
+		// This must run before the states are added, because the no_move check below reads the
+		// flag it sets from behaviorCfg.
 		SetBehaviorID(behaviorID);
 		
 		m_bati = false;
@@ -89,7 +89,7 @@ public class BehaviorController : XObjectBehaviour, IEnumerable, IEnumerable<Key
 		
         // Movement states are registered only once, here, from the config's no_move. A later
         // SetNoMove does not add or remove them.
-        if (!behaviorCfg.GetBool("no_move"))
+        if (!m_noMove)
         {
             m_fsm.AddState(new XLeanBackState("LeanBack", this));
             m_fsm.AddState(new XMoveState("Move", this));

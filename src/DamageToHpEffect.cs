@@ -74,9 +74,9 @@ public class DamageToHpEffect : XObjectEffect
         // 回血
         if (healValue > 0)
         {
-            // The heal is reported with the attacker UID as both source and target before it is
-            // applied to the target.
-            CombatVerifyMgr.instance.PushCombatHeal(m_attackerUID, m_attackerUID, healValue);
+            // The heal is reported with the attacker UID as source and the target's UID as target
+            // before it is applied to the target.
+            CombatVerifyMgr.instance.PushCombatHeal(m_attackerUID, GameObjectComponentEx.GetPropController(target).GetString("uid"), healValue);
             GameObjectComponentEx.GetCombatController(target).HealHP(healValue);
             GameObjectComponentEx.GetAvatarController(target).FlowTextByID("flow_damage_to_hp", "+" + healValue);
         }

@@ -26,7 +26,8 @@ public class MaterialEffect : XObjectEffect {
         m_newMaterial = ResourceManager.LoadMaterial(materialName);
         if (m_newMaterial != null) {
             // A copy is assigned so the loaded material asset itself is never changed.
-            m_gameObject.GetComponentInChildren<SkinnedMeshRenderer>().material = new Material(m_newMaterial);
+            m_newMaterial = new Material(m_newMaterial);
+            m_gameObject.GetComponentInChildren<SkinnedMeshRenderer>().material = m_newMaterial;
         }
         return true;
     }
@@ -36,6 +37,7 @@ public class MaterialEffect : XObjectEffect {
         // it was.
         if (m_gameObject != null && m_newMaterial != null) {
             m_gameObject.GetComponentInChildren<SkinnedMeshRenderer>().material = m_oldMaterial;
+            Object.Destroy(m_newMaterial);
         }
 
         base.Stop();

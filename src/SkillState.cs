@@ -374,7 +374,7 @@ public class XReliveState : XBehaviorState
 
 		// The revive delay comes from the misc config, 10 s when missing.
 		m_overTime = GetTime() + ConfigManager.GetConfig("misc").GetFloat("arena_relive_time", 10);
-		m_avatarCtrl.SetVisible(true);
+		m_avatarCtrl.SetVisible(false);
 		if (cfg != null) {
 			// Without a relive_sp point the unit revives where it stands.
 			GameObject relivePoint = cfg.GetObject("relive_sp") as GameObject;
@@ -496,7 +496,7 @@ public class XJingShiYiBangState : XBehaviorState
 
 		m_animCtrl.Play("Attack2_Run");
 		m_movCtrl.MoveToFrontLine(tgt, m_dist);
-		// Bati and NoMiss stay on until OnEnd clears them.
+		// Bati and NoMiss stay on until the state ends.
 		gameObject.GetBehaviorController().SetBati(true);
 		gameObject.GetBehaviorController().SetNoMiss(true);
 
@@ -652,6 +652,9 @@ public class XJingShiYiBangState : XBehaviorState
 	{
 		base.End();
 		m_movCtrl.StopMove();
+		gameObject.GetEventController().RemoveEventListener("damage_modify", null, new CsCallbackFunc(this.BeDamage));
+		gameObject.GetBehaviorController().SetBati(false);
+		gameObject.GetBehaviorController().SetNoMiss(false);
 	}
 	#endregion
 

@@ -23,15 +23,15 @@ public class StealNumericEffect : XObjectEffect {
             m_masterEcpPercent = m_gameObject.GetCombatController().GetEcpPercent();
         }
 
+        // Resetting here gives each Start a fresh total and first tick.
+        m_added = 0;
+        m_nextStealTime = 0;
+
         // A missing or dead target or attacker stops the effect at once, so no steal happens.
         if (m_gameObject.IsNullOrDead() || m_attacker.IsNullOrDead()) {
             Stop();
             return false;
         }
-
-        // Resetting here gives each Start a fresh total and first tick.
-        m_added = 0;
-        m_nextStealTime = 0;
 
         m_count = m_prop.GetInt("count");
         // For example, keep_time 4 with count 4 steals every 1. The first steal lands on the first

@@ -174,6 +174,23 @@ public class CombatTests
 	}
 
 	[Fact]
+	public void AFighterWithNoBehaviourRowStillFallsAndOneKilledWhileAbsorbingLosesItsFlags()
+	{
+		JsonTree report = Report(7);
+		report.SetString("b_player.heros.b1.behavior_id", "none");
+		BattleState battle = Start(report);
+		GameObject warrior = Unit(battle.aPlayerFormation, "a1"), enemy = Unit(battle.bPlayerFormation, "b1");
+		Kill(enemy);
+		Assert.Equal("Death", State(enemy));
+
+		EffectBuilder.AddXObjectEffect(warrior, warrior, "jing_shi", warrior.GetCombatController().GetSkillProp("leap"), "1", "warrior", "a1", warrior.GetCombatController().GetNakedCp(), null, null, 5, true);
+		Until(() => State(warrior) == "JingShiYiBang", 10);
+		Assert.True(warrior.GetBehaviorController().isBati);
+		Kill(warrior);
+		Assert.False(warrior.GetBehaviorController().isBati || warrior.GetBehaviorController().noMiss);
+	}
+
+	[Fact]
 	public void ASleeperWakesWhenAnEnemyEntersItsAlerter()
 	{
 		JsonTree report = Report(7);

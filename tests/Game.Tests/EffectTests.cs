@@ -430,6 +430,7 @@ public class EffectTests
 		EngineHost.Frames(4);
 		Assert.Equal(new[] { 47f, 37f, 5f, 12f }, new[] { Stat(a1, "attack"), Stat(b2, "attack"), slash.GetFloat("cd"), Stat(b1, "physical_defense") });
 		Assert.Equal("stone", model.material.name);
+		XEffect steal = b2.GetEffectController().GetEffect(uids[0]);
 		a1.GetEffectController().RemoveEffect(uids[1]);
 		a1.GetEffectController().RemoveEffect(uids[2]);
 		b1.GetEffectController().RemoveEffect(uids[3]);
@@ -438,6 +439,9 @@ public class EffectTests
 		Assert.Equal("hero_warrior", model.material.name);
 		EngineHost.Frames(4);
 		Assert.Equal(0, a1.GetEffectController().GetEffectCount() + b2.GetEffectController().GetEffectCount());
+		Hit(b1, b2, 1000);
+		steal.Start();
+		Assert.Equal(42, Stat(a1, "attack"));
 	}
 
 	[Fact]
