@@ -549,9 +549,9 @@ public class FriendController : XActorBehaviour
     public bool IsCanRefresh()
     {
         int refresh_min_second = ConfigManager.GetConfig("misc").GetInt("friend_suggest_refresh_min_second");
-        // Measured against the local clock, in seconds. With no refresh time recorded,
+        // Measured against the server clock, in seconds. With no refresh time recorded,
         // DateTime.MinValue makes the wait count as over.
-        var lastSec = m_friend.GetTime("suggest_friend.refresh_time", DateTime.MinValue).GetSecondsBetween(System.DateTime.Now);
+        var lastSec = m_friend.GetTime("suggest_friend.refresh_time", DateTime.MinValue).GetSecondsBetween(GlobalManager.serverUTCTime);
         // Strictly greater: with a minimum of 60, refresh is allowed at 61 seconds, not at 60.
         return lastSec > refresh_min_second;
     }

@@ -37,6 +37,13 @@ public class GameCenterController : XActorBehaviour
         
     }
 
+    void OnDestroy()
+    {
+        GooglePlayConnection.ActionConnectionResultReceived -= ActionConnectionResultReceived;
+        GooglePlayManager.ActionAchievementUpdated -= OnGoogleAchievementsUpdated;
+        GooglePlayManager.ActionAchievementsLoaded -= OnGoogleAchievementsLoaded;
+    }
+
 
     protected override void OnStart()
     {
@@ -147,6 +154,7 @@ public class GameCenterController : XActorBehaviour
                         {                          
                             Debug.Log("increment archievement " + cfg.GetString("id")+" , "+inc);
                             SA_Singleton<GooglePlayManager>.instance.IncrementAchievementById(ggs_id, inc);
+                            m_aMap[ggs_id] = total;
                             updateOK = true;
                         }
                     }
@@ -159,8 +167,7 @@ public class GameCenterController : XActorBehaviour
 
         if (updateOK)
         {
-            // Reloads after sending, so m_aMap matches the service and the next call does not add
-            // the same difference again.
+            // Reloads after sending, so m_aMap matches the service.
             LoadAchievements();
         }
         

@@ -47,12 +47,13 @@ public class MainActorController : XActorBehaviour
 
 				m_guideCtrl.OnLevelUp();
 
-				// m_curLevel advances only when this deferred callback runs, and the popup reads
-				// the old value before that.
+				// The level baseline advances immediately, and the previous level is captured for
+				// the deferred popup.
+				int lastLevel = m_curLevel;
+				m_curLevel = level;
 				NextFrame(delegate(XEvent o)
 				{
-					UIMgr.instance.ShowUI("LevelUpUI", JsonTree.Create("lastLevel", m_curLevel, "curLevel", level));
-					m_curLevel = level;
+					UIMgr.instance.ShowUI("LevelUpUI", JsonTree.Create("lastLevel", lastLevel, "curLevel", level));
 				}); 
 			}
 		});

@@ -826,7 +826,7 @@ public class MainlineController : XActorBehaviour, IEnumerable, IEnumerable<Json
     {
         get
         {
-            return this.m_propCtrl.GetSubJsonTree("mainline.team");
+            return this.m_propCtrl.GetSubJsonTree("mainline.team") ?? new JsonTree();
         }
     }
 

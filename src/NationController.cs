@@ -17,7 +17,7 @@ public class NationController : XActorBehaviour
 
         // Read once at start, so a later change of nation_id does not refresh m_nationProp.
         string nationID = m_propCtrl.GetString("nation_id");
-        m_nationProp = NationMgr.instance.GetNationData(nationID);
+        m_nationProp = NationMgr.instance.GetNationData(nationID) ?? new JsonTree();
 
         m_myNationProp = gameObject.GetPropController().GetSubJsonTree("nation");
     }
@@ -96,7 +96,7 @@ public class NationController : XActorBehaviour
     float GetResourceAddpercent(string resourceName)
     {
         JsonTree nationGrow = ConfigManager.GetConfig("nation_grow", nationLevel);
-        return nationGrow.GetFloat(resourceName);
+        return nationGrow != null ? nationGrow.GetFloat(resourceName) : 0;
     }
 
     public int wmlFragmentCount

@@ -195,7 +195,7 @@ public class SignInController : XActorBehaviour
             DateTime dt = m_signInProp.GetTime("signin_time", DateTime.MinValue);
             // The count resets to 0 when the last sign-in fell in another month, so each month's
             // list starts over.
-            if (dt.Month !=GlobalManager.serverUTCTime.Month)
+            if (dt.Month !=GlobalManager.serverUTCTime.Month || dt.Year != GlobalManager.serverUTCTime.Year)
             {
                 return 0;
             }

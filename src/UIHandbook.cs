@@ -54,6 +54,7 @@ public class UIHandbook : XUI
         m_guideCtrl = GlobalManager.main_actor.GetGuideController();
         // The handbook always opens on type "1".
         m_currentType = "1";
+        m_currentSubType = string.Empty;
         m_typeTab.SetTab(m_currentType, false);
         UpdateUI();
 

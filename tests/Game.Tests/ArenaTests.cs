@@ -246,7 +246,7 @@ public class ArenaTests : IDisposable
 	[Fact]
 	public void MainlineEntryAndSweepsAreCheckedInOrder()
 	{
-		Login("{'vip_level':1,'stamina':10,'diamond':300,'mainline':{'team':{},'areas':{'a1':{'dungeons':{'d1':{'levels':{'l1':{'pass':true},'l2':{'cur_times':3}}},"
+		Login("{'vip_level':1,'stamina':10,'diamond':300,'mainline':{'areas':{'a1':{'dungeons':{'d1':{'levels':{'l1':{'pass':true},'l2':{'cur_times':3}}},"
 			+ "'d2':{'levels':{'l3':{'pass':true}}}}}}}}");
 		MainlineController ml = Actor.GetMainlineController();
 		Func<string, string> entry = id =>

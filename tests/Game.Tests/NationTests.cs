@@ -165,6 +165,15 @@ public class NationTests : IDisposable
 		Assert.Equal(new[] { "Northreach", "n1", "1234.56K", "Town", "+50%", "+25%", "+10%", "Recruit Corps" }, shown.Select(l => Text("NationMainUI/" + l)));
 	}
 
+	[Fact]
+	public void ANationWithoutDataGivesNoBonus()
+	{
+		TestGame.Login(Server("n9"));
+		GlobalManager.main_actor.GetMainActorController().BuyEnergy();
+		EngineHost.Frame();
+		Assert.Equal("Buy 60 energy (0 from your nation) for 50 diamonds? Bought 0 times today.", Text("MessageBoxUI/text"));
+	}
+
 	static IEnumerator Scene(int steps)
 	{
 		for (int i = 0; i < steps; i++) yield return new WaitForSeconds(2);

@@ -152,5 +152,10 @@ public class NotificationTests : IDisposable
 		SetProps("{\"level\":10}");
 		Assert.Equal(new KeyValuePair<string, int>("gp_ach_level", 4), gp.increments[1]);
 		Assert.Equal(10, gp.serviceSteps["gp_ach_level"]);
+
+		// Two rises before the reload answers: each sends only its own step.
+		GlobalManager.main_actor.GetPropController().UpdatePropertySet(JsonTree.Parse("{\"level\":11}"));
+		SetProps("{\"level\":12}");
+		Assert.Equal(12, gp.serviceSteps["gp_ach_level"]);
 	}
 }

@@ -187,6 +187,13 @@ public class ScreensTests : IDisposable
 		Click("HandbookExchangeUI/exchange");
 		Assert.Contains("/item/handbookExchange {\"hand_book_id\":\"101\",\"index\":\"2\"}", m_server.log);
 		Assert.False(Shown("HandbookExchangeUI"));
+
+		// Another type's page, closed: the handbook opens again on type 1's first sub-type.
+		Click("HandbookUI/type_category/2");
+		Assert.Equal(0, Find("HandbookUI/finding_list").GetComponent<XList>().count);
+		Click("HandbookUI/Close");
+		Click("MainUI/hand_book");
+		Assert.Equal(9, Find("HandbookUI/finding_list").GetComponent<XList>().count);
 	}
 
 	[Fact]

@@ -193,7 +193,8 @@ public class SocialTests : IDisposable
 		{
 			d["player"]["level"] = 10;
 			d["player"]["vip_level"] = 2;
-			Set(d, "friend", "{\"friends\":{\"u2\":{\"uid\":\"u2\",\"name\":\"Bo\",\"stamina\":2}},\"requests\":{},\"my_requests\":{},\"brokerage\":120}");
+			Set(d, "friend", "{\"friends\":{\"u2\":{\"uid\":\"u2\",\"name\":\"Bo\",\"stamina\":2}},\"requests\":{},\"my_requests\":{},\"brokerage\":120,"
+				+ "\"suggest_friend\":{\"refresh_time\":\"2030-03-10T07:58:00Z\"}}");
 			Reply(d, "/friend/takeStamina", "{\"props\":{\"friend\":{\"friends\":{\"u2\":{\"stamina\":0}}}}}");
 			Reply(d, "/friend/giveAllStamina", "{\"res\":{\"count\":2}}");
 			Reply(d, "/friend/takeAllStamina", "{\"res\":{\"count\":3}}");
@@ -228,15 +229,16 @@ public class SocialTests : IDisposable
 			{
 				friends["u" + i] = new JsonObject { ["uid"] = "u" + i, ["name"] = "F" + i, ["stamina"] = 0 };
 			}
-			Set(d, "friend", "{\"requests\":{},\"my_requests\":{},\"give_stamina_list\":{\"u1\":{\"give_stamina_time\":\"2030-03-09T12:00:00Z\"},"
+			Set(d, "friend", "{\"requests\":{},\"my_requests\":{},\"suggest_friend\":{\"refresh_time\":\"2030-03-10T07:59:30Z\"},\"give_stamina_list\":{\"u1\":{\"give_stamina_time\":\"2030-03-09T12:00:00Z\"},"
 				+ "\"u2\":{\"give_stamina_time\":\"2030-03-09T07:00:00Z\"}}}");
 			d["player"]["friend"]["friends"] = friends;
 		});
 		FriendController f = Get<FriendController>();
 		string[] expected = { "There is no stamina to take.", "You gave this friend stamina less than a day ago.", "", "Opens at VIP 2.",
-			"Opens at VIP 2.", "Your friend list is full.", "Your friend list and requests are full." };
+			"Opens at VIP 2.", "Your friend list is full.", "Your friend list and requests are full.", "Refresh again a little later." };
 		Action[] acts = { () => f.TakeStamina("u1", Cb), () => f.GiveStamina("u1", Cb), () => f.GiveStamina("u2", null),
-			() => f.GiveAllStamina(Cb), () => f.TakeAllStamina(Cb), () => f.RequestAddFriend("u99", Cb), () => f.SearchFriendAndFriend("Zed", Cb) };
+			() => f.GiveAllStamina(Cb), () => f.TakeAllStamina(Cb), () => f.RequestAddFriend("u99", Cb), () => f.SearchFriendAndFriend("Zed", Cb),
+			() => f.RefreshSuggestedFriend(Cb) };
 		for (int i = 0; i < acts.Length; i++)
 		{
 			UIMgr.instance.SystemCloseUI("MessageTipUI");
