@@ -305,7 +305,7 @@ public class BattleState : MonoBehaviour
 		return found;
 	}
 
-	// ---- account battles: arena, cave and mainline (issue 13) ----
+	// ---- account battles: arena, cave and mainline ----
 
 	int m_aHeroCount;
 

@@ -136,7 +136,7 @@ public static class GameObjectComponentEx
 		return go.CheckAddComponent<PayController>();
 	}
 
-	// ---- mail and lottery (issue 6) ----
+	// ---- mail and lottery ----
 
 	public static MailController GetMailController(this GameObject go)
 	{

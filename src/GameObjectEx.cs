@@ -69,7 +69,7 @@ public static class GameObjectEx
 		return head.FindSubObject(path.Substring(slash + 1));
 	}
 
-	// ---- children and scale (issue 6) ----
+	// ---- children and scale ----
 
 	public static System.Collections.Generic.IEnumerable<GameObject> GetSubObjects(this GameObject go)
 	{

@@ -163,7 +163,7 @@ public class HeroController : XActorBehaviour, IEnumerable<JsonTree>
 		return power;
 	}
 
-	// ---- line-up (issue 13) ----
+	// ---- line-up ----
 
 	/// <summary>
 	/// Where the hero stands in a team: its "formation_row", or that of its "object" config row.

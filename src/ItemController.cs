@@ -6,7 +6,7 @@ using System.Collections.Generic;
 public class ItemController : XActorBehaviour
 {
 
-	// ---- counts, the handbook's findings, opening and selling (issue 6) ----
+	// ---- counts, the handbook's findings, opening and selling ----
 
 	/// <summary>
 	/// How many of the item the player has: the "items" property, counts by item id.

@@ -312,7 +312,7 @@ public class UIMgr : MonoBehaviour
 		Destroy(fx, duration);
 	}
 
-	// ---- helpers of the mail, lottery and get-hero screens (issue 6) ----
+	// ---- helpers of the mail, lottery and get-hero screens ----
 
 	public static GameObject MutualActivate(GameObject parent, string childName)
 	{
@@ -327,7 +327,7 @@ public class UIMgr : MonoBehaviour
 		Debug.Log("sound " + soundID);
 	}
 
-	// ---- mainline (issue 13) ----
+	// ---- mainline ----
 
 	public IEnumerator ShowUIAsync(string uiName, JsonTree ps)
 	{

@@ -55,7 +55,7 @@ public class XList : MonoBehaviour
 			this[i].GetComponent<UILabel>().text = texts[i];
 	}
 
-	// ---- scrolling (issue 6) ----
+	// ---- scrolling ----
 
 	public enum AUTO_SCROLL_MODE
 	{
