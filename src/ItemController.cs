@@ -43,9 +43,9 @@ public class ItemController : XActorBehaviour
 	/// <summary>
 	/// Opens count random boxes ("/item/openRandomBox"); cb gets the reply's "rewards".
 	/// </summary>
-	public void OpenRandomBox(string itemUID, int count, UIEventCallback cb)
+	public void OpenRandomBox(string itemID, int count, UIEventCallback cb)
 	{
-		GlobalManager.requestMgr.Request("/item/openRandomBox", JsonTree.Create("item_id", itemUID, "count", count), delegate(string url, JsonTree req, string error, JsonTree res)
+		GlobalManager.requestMgr.Request("/item/openRandomBox", JsonTree.Create("item_id", itemID, "count", count), delegate(string url, JsonTree req, string error, JsonTree res)
 		{
 			if (cb != null) cb(res.GetSubJsonTree("rewards") ?? new JsonTree());
 		});
@@ -54,9 +54,9 @@ public class ItemController : XActorBehaviour
 	/// <summary>
 	/// Sells (uses, decomposes) count of the item ("/item/sale"); the reply's props carry the result.
 	/// </summary>
-	public void SaleItem(string itemUID, int count, EventDelegate.Callback cb)
+	public void SaleItem(string itemID, int count, EventDelegate.Callback cb)
 	{
-		GlobalManager.requestMgr.Request("/item/sale", JsonTree.Create("item_id", itemUID, "count", count), delegate(string url, JsonTree req, string error, JsonTree res)
+		GlobalManager.requestMgr.Request("/item/sale", JsonTree.Create("item_id", itemID, "count", count), delegate(string url, JsonTree req, string error, JsonTree res)
 		{
 			if (cb != null) cb();
 		});

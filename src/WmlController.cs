@@ -120,14 +120,14 @@ public class WmlController : XActorBehaviour
 		return isRobot ? Localization.Get("s_nation_yijie") : NationMgr.instance.GetNationName(nationID);
 	}
 
-	public void AbandonTarget(string targetUID, EventDelegate.Callback cb)
+	public void AbandonTarget(string targetID, EventDelegate.Callback cb)
 	{
-		Request("wml/abandonTarget", JsonTree.Create("target_id", targetUID), cb);
+		Request("wml/abandonTarget", JsonTree.Create("target_id", targetID), cb);
 	}
 
-	public void InLeagueWithTarget(string targetUID, EventDelegate.Callback cb)
+	public void InLeagueWithTarget(string targetID, EventDelegate.Callback cb)
 	{
-		Request("wml/inLeague", JsonTree.Create("target_id", targetUID), cb);
+		Request("wml/inLeague", JsonTree.Create("target_id", targetID), cb);
 	}
 
 	// ---- league requests received ----
