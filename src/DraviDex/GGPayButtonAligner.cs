@@ -57,8 +57,8 @@ namespace DraviDex
 				float total_size_x = size_x*button_count;
 				float total_size_y = size_y*button_count;
 
-				float j = total_size_x/2 - size_x/2;
-				float jj = total_size_y/2 - size_y/2;
+				float offset_x = total_size_x/2 - size_x/2;
+				float offset_y = total_size_y/2 - size_y/2;
 
 				for (int i = 0; i < button_to_align.Count; i++)
 				{
@@ -66,8 +66,8 @@ namespace DraviDex
 						= transform.position
 						+ Vector3.down*size_y*i                 //Base on Y
 						+ Vector3.right*size_x*i                //Base on X
-						- Vector3.down*jj
-						- Vector3.right*j;
+						- Vector3.down*offset_y
+						- Vector3.right*offset_x;
 				}
 			}
 
