@@ -290,8 +290,7 @@ namespace DraviDex {
 		}
 		
 		public static bool isPortrait() {
-			bool isPortrait = Screen.orientation == ScreenOrientation.Portrait || Screen.orientation == ScreenOrientation.PortraitUpsideDown;
-			return isPortrait;
+			return Screen.orientation == ScreenOrientation.Portrait || Screen.orientation == ScreenOrientation.PortraitUpsideDown;
 		}
 
 		public void AlignAds() {
