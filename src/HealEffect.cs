@@ -16,7 +16,7 @@ public class HealEffect : XObjectEffect {
         m_nextTime = 0.0f;
         // For example, keep_time 6 with count 3 heals every 2. A count of zero gives an infinite
         // interval by float division.
-        m_intervalTime = (float)keep_time / m_count;
+        m_intervalTime = keep_time / m_count;
     }
 
     public override void Update() {

@@ -36,7 +36,7 @@ public class StealNumericEffect : XObjectEffect {
         m_count = m_prop.GetInt("count");
         // For example, keep_time 4 with count 4 steals every 1. The first steal lands on the first
         // update.
-        m_intervalTime = (float)keep_time / m_count;
+        m_intervalTime = keep_time / m_count;
 
         string numericType = m_prop.GetString("numeric_type");
         // The total cap is a fraction of the target's combat stat at Start. For example, 0.3 of
