@@ -1165,7 +1165,6 @@ public class XSkillExecuteState : XBehaviorState
 		TARGET_CAMP smallTargetCamp = skillProp.GetEnum<TARGET_CAMP>("small_target_range_camp");
 		string attackType = skillProp.GetString("attack_type");
 
-		List<GameObject> smallTargets;
 		// An empty range falls back to [1, 1].
 		if (smallRange.Count == 0) {
 			smallRange = new List<int> {
@@ -1177,9 +1176,8 @@ public class XSkillExecuteState : XBehaviorState
 		GlobalManager.Assert(smallTargetCamp != TARGET_CAMP.CORPSE);
 
 
-		smallTargets = GlobalManager.instance.FindXObjectsByLineMode(attackCamp, smallTargetCamp,
+		return GlobalManager.instance.FindXObjectsByLineMode(attackCamp, smallTargetCamp,
 			spot, smallRange[0], smallRange[1], art, smallCount, null);
-		return smallTargets;
 	}
 
 	/// <summary>
