@@ -65,9 +65,9 @@ public class ColliderDamageEffect : XObjectEffect
 	{
 		// The squared distance is compared with the radius itself. For example, radius 2 triggers
 		// a rescan after moving more than about 1.41 units.
-		float x = (Vector3.SqrMagnitude(pos - m_lastCheckPos));
+		float sqrMoved = (Vector3.SqrMagnitude(pos - m_lastCheckPos));
 
-		if (x > m_radius)
+		if (sqrMoved > m_radius)
 		{
 			m_lastCheckPos = pos;
 

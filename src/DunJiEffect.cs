@@ -46,10 +46,10 @@ public class DunJiEffect : DamagePercentDecreaseEffect
 		}
 		else if (m_state == STATE.PRE_ATTACK)
 		{
-			List<string> cfg = m_prop.GetStringList("fx_id_2");
+			List<string> fxIds = m_prop.GetStringList("fx_id_2");
 			// fx_id_2 needs two entries. Entry 0 plays on depletion and entry 1 plays before the
 			// strike.
-			target.GetAvatarController().AddFX(target, cfg[1]);
+			target.GetAvatarController().AddFX(target, fxIds[1]);
 			m_time = GetTime() + 1.0f;
 			m_state = STATE.ATTACK;
 		}
@@ -69,13 +69,13 @@ public class DunJiEffect : DamagePercentDecreaseEffect
 
 	public override void DecreaseValueEnd()
 	{
-		List<string> cfg = m_prop.GetStringList("fx_id_2");
+		List<string> fxIds = m_prop.GetStringList("fx_id_2");
 		if (!target.IsNullOrDead())
 		{
 			// 移除吸收伤害特效
 			RemoveFx();
 			// 添加反弹效果特效
-			target.GetAvatarController().AddFX(target, cfg[0]);
+			target.GetAvatarController().AddFX(target, fxIds[0]);
 		}
 		// Moves on even when the target is dead. DoDamage then returns without hitting anything.
 		m_state = STATE.PRE_ATTACK;
@@ -120,7 +120,7 @@ public class DunJiEffect : DamagePercentDecreaseEffect
 		}
 
 		// 给所有范围内的敌人添加效果附加buff
-		List<string> fxID = m_prop.GetStringList("attach_effect_id");
+		List<string> attachEffectIds = m_prop.GetStringList("attach_effect_id");
 		
 		foreach (var go in results)
 		{
@@ -164,12 +164,12 @@ public class DunJiEffect : DamagePercentDecreaseEffect
 				
 
 			// 添加buff
-			if (fxID != null)
+			if (attachEffectIds != null)
 			{
-				foreach (var go2 in fxID)
+				foreach (var effectId in attachEffectIds)
 				{
 					// Every id in attach_effect_id is added to every enemy that was hit.
-					EffectBuilder.AddXObjectEffect(m_attacker, go, go2, m_skillProp,
+					EffectBuilder.AddXObjectEffect(m_attacker, go, effectId, m_skillProp,
 												   m_camp, m_attackerID, m_attackerUID, m_attackerNakedNcp, m_attackerEcp, m_attackerEcpPercent, m_attackerLevel,true);
 				}
 			}

@@ -67,8 +67,8 @@ public class TakeSoulEffect : XEffect
 
         int effectCountLimit= m_prop.GetInt("effect_count_limit");
 
-        int num = m_master.GetEffectController().GetEffectCount(effectID);
-        if (num >= effectCountLimit)
+        int effectCount = m_master.GetEffectController().GetEffectCount(effectID);
+        if (effectCount >= effectCountLimit)
         {
             return;
         }
@@ -82,7 +82,7 @@ public class TakeSoulEffect : XEffect
             TARGET_CAMP.CORPSE, m_master.GetPosition(), radius[0], radius[1], null, onceLimit);
         foreach (GameObject corpse in corpses)
         {
-            if (num >= effectCountLimit)
+            if (effectCount >= effectCountLimit)
             {
                 return;
             }
@@ -124,7 +124,7 @@ public class TakeSoulEffect : XEffect
             // The corpse is destroyed now, before the fx arrives, so a later search cannot take it
             // again.
             GlobalManager.instance.currentBattleState.DestroyCorpse(corpse);
-            ++num;
+            ++effectCount;
         }
     }
 

@@ -77,9 +77,9 @@ public class ZhuiLuoJiaSuoEffect : XEffect
         int attackerGridX, attackerGridZ;
         gm.GetGridXZ(m_attacker, out attackerGridX, out attackerGridZ);
 
-        int taregetGridX, TargetGridZ;
-        gm.GetGridXZ(m_master, out taregetGridX, out TargetGridZ);
-        int dist = Mathf.Abs(TargetGridZ - attackerGridZ);
+        int targetGridX, targetGridZ;
+        gm.GetGridXZ(m_master, out targetGridX, out targetGridZ);
+        int dist = Mathf.Abs(targetGridZ - attackerGridZ);
         if (m_dist < dist)
         {
             Stop();
