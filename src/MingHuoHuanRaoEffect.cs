@@ -6,21 +6,21 @@ using UnityEngine;
 /// in the line range. After that it runs the inherited update.
 /// </summary>
 public class MingHuoHuanRaoEffect : DamageGenerateEffect {
-    private bool dizzy = false;
+    private bool attached = false;
 
     public MingHuoHuanRaoEffect(JsonTree prop) : base(prop) {
     }
 
     public override bool Start() {
-        dizzy = false;
+        attached = false;
         return base.Start();
     }
 
     public override void Update() {
         // The flag limits attaching to once per Start. Start clears it, so a restart attaches
         // again.
-        if (!dizzy) {
-            dizzy = true;
+        if (!attached) {
+            attached = true;
 
             List<GameObject> xObjects = GlobalManager.instance.FindXObjectsByLineMode(m_gameObject.GetCombatController().camp, TARGET_CAMP.ENEMY, pos,
                 m_range[0], m_range[1], null, 0, null);
