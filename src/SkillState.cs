@@ -1117,34 +1117,34 @@ public class XSkillExecuteState : XBehaviorState
 		int zIndex;
 		GridManager.instance.GetGridXZ(attackerPos, out xIndex, out zIndex);
 
-		int delta = oldZIndex - zIndex;
-		int delta1 = newZIndex - zIndex;
+		int oldDelta = oldZIndex - zIndex;
+		int newDelta = newZIndex - zIndex;
 
 		
 		
 		// Old and new points lie on opposite sides of the attacker's row, so the old point is
 		// kept.
-		if (delta * delta1 < 0) {
+		if (oldDelta * newDelta < 0) {
 			newRefPos = oldRefPos;
 			return;
 		}
 
 		
-		delta = Mathf.Abs(delta);
-		delta1 = Mathf.Abs(delta1);
+		oldDelta = Mathf.Abs(oldDelta);
+		newDelta = Mathf.Abs(newDelta);
 		// The new point is no farther than the old one, so it is accepted unchanged.
-		if (delta >= delta1)
+		if (oldDelta >= newDelta)
 			return;
 
 		
 		
 		// Example: formationRow 2 and skillRange 4 give a limit of 6. A new point 5 rows away cuts
 		// skillRange to 1, one 7 rows away is rejected, and one 2 rows away changes nothing.
-		int delta2 = formationRow + skillRange;
-		if (delta1 > delta2) {
+		int maxDelta = formationRow + skillRange;
+		if (newDelta > maxDelta) {
 			newRefPos = oldRefPos;
-		} else if (formationRow < delta1 && delta1 <= delta2) {
-			skillRange = delta2 - delta1;
+		} else if (formationRow < newDelta && newDelta <= maxDelta) {
+			skillRange = maxDelta - newDelta;
 		} else
 			return;
 	}
@@ -1177,13 +1177,13 @@ public class XSkillExecuteState : XBehaviorState
 
 
 		return GlobalManager.instance.FindXObjectsByLineMode(attackCamp, smallTargetCamp,
-			spot, smallRange[0], smallRange[1], art, smallCount, null);
+			spot, smallRange[0], smallRange[1], s_aliveFilter, smallCount, null);
 	}
 
 	/// <summary>
 	/// Filter that leaves dead objects out of small-range searches.
 	/// </summary>
-	static System.Predicate<GameObject> art = delegate(GameObject o) {
+	static System.Predicate<GameObject> s_aliveFilter = delegate(GameObject o) {
 		if (o.IsDead())
 			return false;
 
