@@ -37,7 +37,7 @@ public class ObjectNumericEffect : XObjectEffect {
             GlobalManager.Assert(numericType == "blood_absorb");
         }
 
-        if (m_prop.GetInt("buff_type", 1) == (int)BUFF_TYPE.DEBUFF) {
+        if (m_prop.GetInt("buff_type", (int)BUFF_TYPE.BUFF) == (int)BUFF_TYPE.DEBUFF) {
             m_gameObject.GetAvatarController().FlowBuffText(numericType, false);
         } else {
             m_gameObject.GetAvatarController().FlowBuffText(numericType, true);
@@ -46,7 +46,7 @@ public class ObjectNumericEffect : XObjectEffect {
 
     protected void AddValue(bool add) {
         string numericType = m_prop.GetString("numeric_type");
-        bool debuffType = (m_prop.GetInt("buff_type", 1) == (int)BUFF_TYPE.DEBUFF);
+        bool debuffType = (m_prop.GetInt("buff_type", (int)BUFF_TYPE.BUFF) == (int)BUFF_TYPE.DEBUFF);
         bool percent = (m_prop.GetEnum<UNIT>("unit") == UNIT.PERCENT);
         float addValue = GetAddValue(m_prop, effect_level);
         float basePercentAdd = m_prop.GetFloat("base_percent_added");

@@ -22,7 +22,7 @@ public class SkillNumericEffect : XEffect {
 
     protected virtual void AddValue(bool add) {
         string numericType = m_prop.GetString("numeric_type");
-        bool debuffType = (m_prop.GetInt("buff_type", 1) == (int)BUFF_TYPE.DEBUFF);
+        bool debuffType = (m_prop.GetInt("buff_type", (int)BUFF_TYPE.BUFF) == (int)BUFF_TYPE.DEBUFF);
         bool percent = (m_prop.GetEnum<UNIT>("unit") == UNIT.PERCENT);
         float addValue = SkillNumericEffect.GetAddValue(m_prop, effect_level);
 

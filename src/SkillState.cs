@@ -911,7 +911,7 @@ public class XSkillExecuteState : XBehaviorState
 				// The farthest enemy's offset from the mid-line origin is projected on the attack
 				// direction, then pulled back by (skillRange - 1) * 1.2. For example, a projection
 				// of 6 with skill_range 3 gives 6 - 2.4 = 3.6 along the direction.
-				float gridDis = dotDis - (skillRange - 1) * 1.2f;
+				float gridDis = dotDis - (skillRange - 1) * GridManager.cellSize;
 				Vector3 dirSigned = dir * gridDis;
 
 				tmpRefPos = midLineOrigin + dirSigned;
