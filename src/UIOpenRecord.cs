@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using fastJSON;
-using IXNOREN;
 
 /// <summary>
 /// One opened panel and the config it was opened with. A full-screen record also keeps the overlays

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using fastJSON;
-using IXNOREN;
 
 /// <summary>
 /// A stack of full-screen panels, each with its own overlay stack. Going back takes the newest

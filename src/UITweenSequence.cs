@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using IXNOREN;
 using fastJSON;
 /// <summary>
 /// Plays the queued tween configs one after another on this object, then runs onFinished and

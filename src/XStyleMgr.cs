@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using fastJSON;
-using IXNOREN;
 using TMPro;
 
 public class XStyleMgr : MonoBehaviour {
