@@ -142,7 +142,7 @@ public class UIGuideClick : XUI
             Vector3 rightUp = GlobalManager.uiCamera.WorldToScreenPoint(corners[2]);
             // Highlight radius is half the button's on-screen width, e.g. corners at x 100 and 180
             // give 40.
-            float area_radius = (float)(rightUp.x - leftDown.x) / 2;
+            float area_radius = (rightUp.x - leftDown.x) / 2;
             v.SetAreaHighlight(clickBtn.GetPosition(), Convert.ToInt32(area_radius));
         }
     }

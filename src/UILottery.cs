@@ -89,7 +89,7 @@ public class UILottery : XUI {
             widget.GetWidget<UILabel>("lbl_money_count_once").text = config.GetString("need_currency");
             // The ten-draw price is 10 × consec_discount × the single price, rounded. For example,
             // 10 × 0.9 × 100 = 900.
-            widget.GetWidget<UILabel>("lbl_money_count_ten").text = System.Math.Round((float)(10 * config.GetFloat("consec_discount") * config.GetInt("need_currency"))).ToString();
+            widget.GetWidget<UILabel>("lbl_money_count_ten").text = System.Math.Round(10 * config.GetFloat("consec_discount") * config.GetInt("need_currency")).ToString();
             
             GameObject free_area = widget.gameObject.FindSubObject("free_area");
             int free_times = money_lottery.GetInt("free_times");
@@ -154,7 +154,7 @@ public class UILottery : XUI {
             widget.GetWidget<UILabel>("lottery_name").SetTextKey(config.GetString("name"));
             widget.GetWidget<UILabel>("lottery_desc").SetTextKey(config.GetString("desc"));
             widget.GetWidget<UILabel>("lbl_money_count_once").text = config.GetString("need_currency");
-            widget.GetWidget<UILabel>("lbl_money_count_ten").text = System.Math.Round((float)(10 * config.GetFloat("consec_discount") * config.GetInt("need_currency"))).ToString();
+            widget.GetWidget<UILabel>("lbl_money_count_ten").text = System.Math.Round(10 * config.GetFloat("consec_discount") * config.GetInt("need_currency")).ToString();
             
             // 钻石抽奖提示
             string tip = string.Empty;
@@ -257,7 +257,7 @@ public class UILottery : XUI {
             widget.GetWidget<UILabel>("lottery_name").SetTextKey(config.GetString("name"));
             widget.GetWidget<UILabel>("lottery_desc").SetTextKey(config.GetString("desc"));
             widget.GetWidget<UILabel>("lbl_money_count_once").text = config.GetString("need_currency");
-            widget.GetWidget<UILabel>("lbl_money_count_ten").text = System.Math.Round((float)(10 * config.GetFloat("consec_discount") * config.GetInt("need_currency"))).ToString();
+            widget.GetWidget<UILabel>("lbl_money_count_ten").text = System.Math.Round(10 * config.GetFloat("consec_discount") * config.GetInt("need_currency")).ToString();
 
             widget.GetWidget<UILabel>("lottery_hero_desc").SetTextKey(ConfigManager.GetConfig("object", box_type).GetString("name2"));
 

@@ -24,12 +24,12 @@ public class UISelectMainland : XUI
         // position.
         xPageArea.SetListener(delegate
         {
-            GlobalManager.RayCast2DClick((Vector3)UICamera.lastWorldPosition);
+            GlobalManager.RayCast2DClick(UICamera.lastWorldPosition);
         });
 
         xPageArea.SetPressListener(delegate(UnityEngine.GameObject xObj, bool isPress)
         {
-            GlobalManager.RayCast2DPress((Vector3)UICamera.lastWorldPosition, isPress);
+            GlobalManager.RayCast2DPress(UICamera.lastWorldPosition, isPress);
         });
     }
 
