@@ -61,9 +61,8 @@ public class UITweenMonitor  {
 		bool __AllFinished = true;
 		
 		{
-			foreach (UITweener temp in m_tweenList)
+			foreach (UITweener t in m_tweenList)
 			{
-				UITweener t = temp;
 				if(t.enabled == true)
 				{
 					t.SetOnFinished(OnTweenFinished);

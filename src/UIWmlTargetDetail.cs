@@ -150,11 +150,9 @@ public class UIWmlTargetDetail : XUI
 		var drop = ConfigManager.misc.GetInt("wml_robot_drop_item_count");
 		if(minWeight == maxWeight)
 		{
-			var ret = string.Format(Localization.Get("s_wml_robot_fragment_get_rate_1"), minWeight.ToString("p"), drop);
-			return ret;
+			return string.Format(Localization.Get("s_wml_robot_fragment_get_rate_1"), minWeight.ToString("p"), drop);
 		}else{
-			var ret = string.Format(Localization.Get("s_wml_robot_fragment_get_rate_2"), minWeight.ToString("p"), maxWeight.ToString("p"), drop);
-			return ret;
+			return string.Format(Localization.Get("s_wml_robot_fragment_get_rate_2"), minWeight.ToString("p"), maxWeight.ToString("p"), drop);
 		}
 	}
 

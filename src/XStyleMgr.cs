@@ -104,9 +104,7 @@ public class XStyleMgr : MonoBehaviour {
             template_name = "cssRoot/" + template_name;
         }
 
-        GameObject newObj = ResourceObjectPool.instance.Allocate(parent, template_name);
-
-        return newObj;
+        return ResourceObjectPool.instance.Allocate(parent, template_name);
     }
 
     /// <summary>
