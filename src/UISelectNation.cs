@@ -9,7 +9,7 @@ using System.Text;
 /// </summary>
 public class UISelectNation : XUI
 {
-    JsonTree m_malineCfg;
+    JsonTree m_mainlandCfg;
     string m_mainlandID;
     int m_nationEachPageCount;
     EventDelegate.Callback m_cb;
@@ -36,7 +36,7 @@ public class UISelectNation : XUI
 
         m_nationEachPageCount = ConfigManager.misc.GetInt("nation_each_page_count", 10);
         m_mainlandID = e.ps.GetString("mainland_id");
-        m_malineCfg = ConfigManager.GetConfig("mainland", m_mainlandID);
+        m_mainlandCfg = ConfigManager.GetConfig("mainland", m_mainlandID);
         m_cb = e.ps.GetObject("cb") as EventDelegate.Callback;
 
         UpdateUI();
@@ -55,9 +55,9 @@ public class UISelectNation : XUI
         UILabel xMainlandDescUI = this.xWidget<UILabel>("MainlandDesc");
         UISprite xMainlandIconUI = this.xWidget<UISprite>("MainlandIcon");
 
-        xMainlandNameUI.SetTextKey(m_malineCfg.GetString("name"));
-        xMainlandDescUI.SetTextKey(m_malineCfg.GetString("desc"));
-        xMainlandIconUI.SetSpriteName(m_malineCfg.GetString("icon"));
+        xMainlandNameUI.SetTextKey(m_mainlandCfg.GetString("name"));
+        xMainlandDescUI.SetTextKey(m_mainlandCfg.GetString("desc"));
+        xMainlandIconUI.SetSpriteName(m_mainlandCfg.GetString("icon"));
     }
 
     /// <summary>
@@ -70,15 +70,15 @@ public class UISelectNation : XUI
         xNationListUI.Resize(endOrderIdx - beginOrderIdx + 1);
         UIScrollView scrollView = this.xWidget<UIScrollView>("NationListPanel");
         scrollView.ResetPosition();
-        int viewBeginOrderIdx = 0;
+        int orderIdx = 0;
         foreach (JsonTree nation in nationList)
         {
             // 不显示在指定区间外的国家
-            if (!(viewBeginOrderIdx >= beginOrderIdx && viewBeginOrderIdx <= endOrderIdx)) 
+            if (!(orderIdx >= beginOrderIdx && orderIdx <= endOrderIdx)) 
             {
                 // The counter also advances for skipped nations, so it always equals the nation's
                 // position in nationList.
-                ++viewBeginOrderIdx;
+                ++orderIdx;
                 continue;
             }
             JsonTree cfg = nation;
@@ -91,7 +91,7 @@ public class UISelectNation : XUI
             string nationName = Localization.Get(cfg.GetString("name"));
             string nationID = cfg.GetString("nation_id");
 
-            UIWidget nationWidget = xNationListUI[viewBeginOrderIdx-beginOrderIdx];
+            UIWidget nationWidget = xNationListUI[orderIdx-beginOrderIdx];
             UnityEngine.GameObject xNationIcon = GameObjectEx.FindSubObjectRecursive(nationWidget.gameObject, "Icon");
             UnityEngine.GameObject xIconBorder = GameObjectEx.FindSubObjectRecursive(nationWidget.gameObject, "IconBorder");
             UnityEngine.GameObject xLockIcon = GameObjectEx.FindSubObjectRecursive(nationWidget.gameObject, "LockIcon");
@@ -195,7 +195,7 @@ public class UISelectNation : XUI
             {
                 nationWidget.gameObject.SetActive(false);
             }
-            viewBeginOrderIdx++;
+            orderIdx++;
         }
     }
 
