@@ -168,9 +168,9 @@ public class UIHandbook : XUI
         // Index of the last page. For example, 20 items give (19)/9 = 2, so pages 0 to 2, shown as
         // "(1/3)". An empty list gives -1/9 = 0, because C# truncates toward zero, so one empty
         // page.
-        var total_field = (item_list.Count - 1) / HAND_PAGE_SIZE;
-        if (page_no > total_field) page_no = total_field;
-        m_maxPageNo = total_field;
+        var max_page_no = (item_list.Count - 1) / HAND_PAGE_SIZE;
+        if (page_no > max_page_no) page_no = max_page_no;
+        m_maxPageNo = max_page_no;
         m_pageNo = page_no;
         int start_idx = page_no * HAND_PAGE_SIZE;
         // The last page may be short: page 2 of 20 items covers indices 18 to 20, so 2 entries.
@@ -178,7 +178,7 @@ public class UIHandbook : XUI
         finding_list_ui.Resize(end_idx - start_idx);
 
         // 设置页码
-        xLabel("pages").text = "(" + (page_no + 1) + "/" + (total_field + 1) + ")";
+        xLabel("pages").text = "(" + (page_no + 1) + "/" + (max_page_no + 1) + ")";
 
         // The listeners are replaced on every call and read the fields, so they always page from
         // the current state.
