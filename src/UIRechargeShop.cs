@@ -286,10 +286,10 @@ public class UIRechargeShop : XUI
 
             wobj.gameObject.FindSubObjectRecursive("gift_plan").SetActive(giftPlan != null);
 
-            bool t = sku.GetBool("recommend");
+            bool isRecommend = sku.GetBool("recommend");
             GameObject extraInfo = wobj.gameObject.FindSubObjectRecursive("extra_info");
 
-            if (t)
+            if (isRecommend)
             {
                 extraInfo.SetActive(true);
                 extraInfo.GetComponentInChildren<UILabel>().SetTextKey("s_btn_recommend");
@@ -360,11 +360,11 @@ public class UIRechargeShop : XUI
 
             if (giftPlan != null)
             {
-                int nd = GlobalManager.main_actor.GetPayController().GetGiftPlanRemainingDays(giftPlanName);
+                int remainingDays = GlobalManager.main_actor.GetPayController().GetGiftPlanRemainingDays(giftPlanName);
 
                 // A gift plan with days remaining counts as bought: the "bought" marker shows and
                 // the recommend tag is hidden.
-                if (nd > 0)
+                if (remainingDays > 0)
                 {
                     btn.isEnabled = false;
                     wobj.gameObject.FindSubObject("bought").SetActive(true);
