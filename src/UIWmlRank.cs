@@ -111,18 +111,18 @@ public class UIWmlRank : XUI
 				}
 				NGUIEx.SetSpriteName(panel.GetWidget<UISprite>("icon"), icon);
 
-				var myInfo = info.GetString("name");
+				var displayName = info.GetString("name");
 				if(m_rankName == NATION_TOTAL_WM_TW_RANK_NAME)
 				{
-					myInfo = nationName;
+					displayName = nationName;
 				}
 				var name = panel.GetWidget<UILabel>("name");
 				var infoLabel = panel.GetWidget<UILabel>("info");
-				NGUIEx.SetTextKey(name, myInfo);
+				NGUIEx.SetTextKey(name, displayName);
 				if(m_rankName != NATION_TOTAL_WM_TW_RANK_NAME)
 				{
 					// The highlight matches on display name, not uid.
-					if(myInfo == m_mainActorName)
+					if(displayName == m_mainActorName)
 					{
 						name.color = XColorTable.NameToColor("yellow");
 					}else{

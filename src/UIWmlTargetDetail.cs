@@ -70,9 +70,9 @@ public class UIWmlTargetDetail : XUI
 		UpdateHeader();
 		UpdateTeamList();
 
-		var myLeagues = m_target.GetSubJsonTree("wml.leagues");
+		var leagues = m_target.GetSubJsonTree("wml.leagues");
 		var fragmentsGO = GameObjectEx.FindSubObjectRecursive(gameObject, "fragments");
-		if(myLeagues.Count > 0)
+		if(leagues.Count > 0)
 		{
 			fragmentsGO.SetActive(true);
 
