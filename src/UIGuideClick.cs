@@ -134,7 +134,7 @@ public class UIGuideClick : XUI
             clickBtn.SetPosition(UIMgr.WorldPosToUIWorldPos(m_widget.GetPosition()));
         }
         NGUIEx.SetListener(clickBtn, ClickBtnCb);
-        XScreenModalShade v = gameObject.GetComponentInChildren<XScreenModalShade>();
+        XScreenModalShade shade = gameObject.GetComponentInChildren<XScreenModalShade>();
         if (modal == MODAL_TYPE.MODAL_WITH_DARK)
         {
             var corners = clickBtn.GetComponent<UIWidget>().worldCorners;
@@ -143,7 +143,7 @@ public class UIGuideClick : XUI
             // Highlight radius is half the button's on-screen width, e.g. corners at x 100 and 180
             // give 40.
             float area_radius = (rightUp.x - leftDown.x) / 2;
-            v.SetAreaHighlight(clickBtn.GetPosition(), Convert.ToInt32(area_radius));
+            shade.SetAreaHighlight(clickBtn.GetPosition(), Convert.ToInt32(area_radius));
         }
     }
     private void ClickBtnCb()
