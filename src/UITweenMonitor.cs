@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using IXNOREN;
 using fastJSON;
 
 /// <summary>
@@ -62,9 +61,8 @@ public class UITweenMonitor  {
 		bool __AllFinished = true;
 		
 		{
-			foreach (UITweener temp in m_tweenList)
+			foreach (UITweener t in m_tweenList)
 			{
-				UITweener t = temp;
 				if(t.enabled == true)
 				{
 					t.SetOnFinished(OnTweenFinished);

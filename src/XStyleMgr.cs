@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using fastJSON;
-using IXNOREN;
 using TMPro;
 
 public class XStyleMgr : MonoBehaviour {
@@ -105,9 +104,7 @@ public class XStyleMgr : MonoBehaviour {
             template_name = "cssRoot/" + template_name;
         }
 
-        GameObject newObj = ResourceObjectPool.instance.Allocate(parent, template_name);
-
-        return newObj;
+        return ResourceObjectPool.instance.Allocate(parent, template_name);
     }
 
     /// <summary>
