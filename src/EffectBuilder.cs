@@ -155,7 +155,7 @@ public class EffectBuilder {
 		
 		string type = effectJT.GetString ("effect_type");
 		if (type == "ObjectNumeric") {
-			return effectJT.GetInt("buff_type") == 1;
+			return effectJT.GetInt("buff_type") == (int)BUFF_TYPE.BUFF;
 		}
 		else if (type == "Composite") {
 			List<string> effectIDs = effectJT.GetStringList("attach_effect_id");
