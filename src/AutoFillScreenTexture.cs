@@ -25,7 +25,7 @@ public class AutoFillScreenTexture : UITexture
         {
             Vector2 screenSize = UIMgr.desktopFullSize;
 
-            float screen_aspect = (float)screenSize.x / (float)screenSize.y;
+            float screen_aspect = screenSize.x / screenSize.y;
             float main_aspect = (float)mainTexture.width / (float)mainTexture.height;
 
             if(screen_aspect <= main_aspect)

@@ -262,7 +262,7 @@ public class FriendController : XActorBehaviour
             }
             if (cb != null)
             {
-                UIFlowTip.FlowGetResourceTip("stamina", UnityEngine.Vector3.zero, (int)ConfigManager.misc.GetInt("friend_give_stamina"));
+                UIFlowTip.FlowGetResourceTip("stamina", UnityEngine.Vector3.zero, ConfigManager.misc.GetInt("friend_give_stamina"));
                 cb();
             }
         }, true, true);
@@ -593,7 +593,7 @@ public class FriendController : XActorBehaviour
     {
         get
         {
-            return (int)m_friend.GetInt("brokerage");
+            return m_friend.GetInt("brokerage");
         }
     }
 }
