@@ -89,10 +89,8 @@ public class QuavenorAppsFlyerProvider : MonoBehaviour {
         System.Collections.Generic.Dictionary<string, string> p = new System.Collections.Generic.Dictionary<string, string>();
         string currency = req.GetString("currency_type");
         float price = req.GetFloat("price");
-        string val1 = currency;
-        float val2 = price;
-        p.Add("af_currency", val1);
-        p.Add("af_revenue", val2.ToString());
+        p.Add("af_currency", currency);
+        p.Add("af_revenue", price.ToString());
         p.Add("af_quantity", "1");
         AppsFlyer.trackRichEvent("af_purchase", p);
     }
