@@ -58,19 +58,19 @@ public class NotificationController : XActorBehaviour
             // it.
             notif.prototype = notifConfig;
 
-            bool taskCanTake = false;
+            bool taskCanNotTake = false;
             int delay = 0;
             DateTime postTime = new DateTime(now.Year, now.Month, now.Day, hour, minute, 0);
             string taskType = notifConfig.GetString("task_type");
             if (!String.IsNullOrEmpty(taskType))
             {
-                taskCanTake = !this.gameObject.GetTaskController().IsCanTakeRewardToday(taskType);
+                taskCanNotTake = !this.gameObject.GetTaskController().IsCanTakeRewardToday(taskType);
             }
 
             // Already past today's time, or a task reward that can't be taken today, pushes the
             // post to tomorrow. Example: 12:00 at 10:30 gives 5400 s, and at 13:00 it gives 82800
             // s.
-            if (reachPostTime || taskCanTake)
+            if (reachPostTime || taskCanNotTake)
             {
                 postTime = postTime.AddDays(1);
                 TimeSpan delta = postTime - now;
