@@ -33,7 +33,7 @@ public class SignInController : XActorBehaviour
     /// </summary>
     void CheckIsNeedHandle()
     {
-        GuideController m_guideController = gameObject.GetGuideController();
+        GuideController guideController = gameObject.GetGuideController();
         bool isNeedHandle = false;
         DateTime nsignIn = m_signInProp.GetTime("signin_time", DateTime.MinValue);
 
@@ -50,7 +50,7 @@ public class SignInController : XActorBehaviour
             isNeedHandle = true;
         }
 
-        m_guideController.SetHandleState("signin", isNeedHandle);
+        guideController.SetHandleState("signin", isNeedHandle);
     }
 
     override protected void SmartUpdate()
@@ -128,12 +128,12 @@ public class SignInController : XActorBehaviour
     {
         DateTime now = GlobalManager.serverUTCTime;
         DateTime nsignIn = m_signInProp.GetTime("signin_time", DateTime.MinValue);
-        DateTime nextvipsignin_time = m_signInProp.GetTime("vip_signin_time", DateTime.MinValue);
+        DateTime lastvipsignin_time = m_signInProp.GetTime("vip_signin_time", DateTime.MinValue);
         // VIP sign-in is open only within 24 hours after a normal sign-in, and at most once per 24
         // hours.
         if (XDateEx.GetHoursBetween(nsignIn, now) <= 24)
         {
-            if (XDateEx.GetHoursBetween(nextvipsignin_time, now) <= 24)
+            if (XDateEx.GetHoursBetween(lastvipsignin_time, now) <= 24)
             {
                 return false;
             }
