@@ -99,10 +99,10 @@ public class MemoryController : XActorBehaviour, IEnumerable<JsonTree>
 				return;
 			}
 
-			JsonTree x = m_heroCtrl.GetHeroByUID(hero.GetString("uid"));
-			string heroUid = x.GetString("uid");
+			JsonTree heroProp = m_heroCtrl.GetHeroByUID(hero.GetString("uid"));
+			string heroUid = heroProp.GetString("uid");
 
-			JsonTree memory = GetNextMemoryNeedActivate(x);
+			JsonTree memory = GetNextMemoryNeedActivate(heroProp);
 			bool isMemoryCanActivate = IsMemoryCanActivate(memory);
 			// Memory states are keyed by hero uid, while activation states below are keyed by the
 			// config id.
