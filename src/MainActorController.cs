@@ -363,9 +363,9 @@ public class MainActorController : XActorBehaviour
 		// When no discount is stored, 1.0 is used, meaning full price. A discount of 0.8 on a
 		// price of 50 costs 40.
 		float buyCostDiscount = m_psCtrl.GetFloat("vip.buy_energy_discount", 1.0f);
-		int buyCost2 = Mathf.RoundToInt(buyCostDiscount * buyCost.GetInt("buy_energy"));
+		int discountedCost = Mathf.RoundToInt(buyCostDiscount * buyCost.GetInt("buy_energy"));
 		string msg = string.Format(Localization.Get("s_buy_energy_prompt"),
-		                           buyCost2,
+		                           discountedCost,
 		                           (originEnergyAdd + nationEnergyAdd), nationEnergyAdd, buy_energy_times);
 		UIMgr.instance.ShowOKCancelMessageBox(msg,
 		                                      delegate()
@@ -389,9 +389,9 @@ public class MainActorController : XActorBehaviour
         int originStaminaAdd = buyCost.GetInt("buy_stamina_count");
         int nationStaminaAdd = Convert.ToInt32(m_nationCtrl.staminaAddPercent * originStaminaAdd);
         float buyCostDiscount = m_psCtrl.GetFloat("vip.buy_stamina_discount", 1.0f);
-        int buyCost2 = Mathf.RoundToInt(buyCostDiscount * buyCost.GetInt("buy_stamina"));
+        int discountedCost = Mathf.RoundToInt(buyCostDiscount * buyCost.GetInt("buy_stamina"));
         string msg = string.Format(Localization.Get("s_buy_stamina_prompt"),
-                                            buyCost2,
+                                            discountedCost,
                                             (originStaminaAdd + nationStaminaAdd), nationStaminaAdd, buy_stamina_times);
         UIMgr.instance.ShowOKCancelMessageBox(msg,
                                               delegate()
