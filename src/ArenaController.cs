@@ -356,11 +356,11 @@ public class ArenaController : XActorBehaviour {
             return;
         }
         // The price config is chosen by how many purchases were already made today.
-        JsonTree e = mAC.GetBuyResourceCfg( mAC.buy_arena_times );
+        JsonTree buyCfg = mAC.GetBuyResourceCfg( mAC.buy_arena_times );
 
         string msg = string.Format (Localization.Get ("s_buy_arena_prompt"),
-                                    e.GetInt("buy_arena_times"),
-                                    e.GetInt("buy_arena_times_count"),
+                                    buyCfg.GetInt("buy_arena_times"),
+                                    buyCfg.GetInt("buy_arena_times_count"),
                                     mAC.buy_arena_times
         ).ToString ();
         
