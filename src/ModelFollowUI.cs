@@ -27,8 +27,8 @@ public class ModelFollowUI : MonoBehaviour {
     public Vector3 UIWorldPosToWorldPos(Vector3 uiWorldPos)
     {
         Camera camera = NGUITools.FindCameraForLayer(m_target.gameObject.layer);
-        Vector3 localPos = camera.WorldToViewportPoint(uiWorldPos);
-        Vector3 worldPos = myCamera.ViewportToWorldPoint(localPos);
+        Vector3 viewportPos = camera.WorldToViewportPoint(uiWorldPos);
+        Vector3 worldPos = myCamera.ViewportToWorldPoint(viewportPos);
         return worldPos;
     }
 }
